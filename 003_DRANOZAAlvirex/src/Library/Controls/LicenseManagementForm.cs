@@ -1,0 +1,740 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using DRANOZA.Alvirex.Library;
+using DRANOZA.Alvirex.Resources;
+
+namespace DRANOZA.Alvirex.Library.Controls
+{
+    public class LicenseManagementForm : Form
+    {
+        private LicenseFile licenseFile = new LicenseFile();
+        public bool _islicensed=false;
+        public string licenseFileFinalDestination = "";
+
+        private IParnianModule m_Module;
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.Label lblCompanyName;
+        private System.Windows.Forms.Label lblEmail;
+        private System.Windows.Forms.TextBox txtCompanyNameInsert;
+        private System.Windows.Forms.TextBox txtEmailInsert;
+        private System.Windows.Forms.Button btnAutomaticSend;
+        private System.Windows.Forms.Button btnSaveFile;
+        private System.Windows.Forms.SaveFileDialog saveXMLFile;
+        private System.Windows.Forms.GroupBox grpGenerateLicense;
+        private System.Windows.Forms.Button btnGenerate;
+        private System.Windows.Forms.GroupBox grpInformation;
+        private System.Windows.Forms.TextBox txtexepirationDateDate;
+        private System.Windows.Forms.BindingSource licenseFileBindingSource;
+        private System.Windows.Forms.TextBox txtcreateDateDate;
+        private System.Windows.Forms.TextBox txtcompanyName;
+        private System.Windows.Forms.TextBox txtemail;
+        private System.Windows.Forms.TextBox txtmoduleName;
+        private System.Windows.Forms.GroupBox grpRecieveLicense;
+        private System.Windows.Forms.PictureBox pbIsLicenced;
+        private System.Windows.Forms.Button btnBrowse;
+        private System.Windows.Forms.OpenFileDialog openFileDialog1;
+        private System.Windows.Forms.ErrorProvider epCheckNullFields;
+        private System.Windows.Forms.Label lblSettings4;
+        private System.Windows.Forms.Label lblSettings2;
+        private System.Windows.Forms.Label lblSettings1;
+        private System.Windows.Forms.Button btnClose;
+        private System.Windows.Forms.TextBox txtFileRecieveMessage;
+        private System.Windows.Forms.Panel grpBody;
+
+        /// <summary>
+        /// Reads from the module passed to the constructor, so it only works on an instance built
+        /// with a module.
+        /// </summary>
+        public string ModuleName
+        {
+            get
+            {
+                return m_Module.Name;
+            }
+        } 
+        public LicenseManagementForm()
+        {
+            InitializeComponent();
+        }
+
+        public LicenseManagementForm(IParnianModule module)
+        {
+            InitializeComponent();
+            this.m_Module = module;
+            // This is a relative path, so it resolves against the process working directory rather
+            // than the shared data folder.
+            licenseFileFinalDestination = "Licenses\\" + ModuleName + ".xml";
+        }
+
+        private void LicenseManagementForm_Load(object sender, EventArgs e)
+        {
+            if (NativeLibraryHelper.CheckLicense(ModuleName))
+            {
+                _islicensed = true;
+                this.pbIsLicenced.Visible = true;
+                // DeSerialize returns an empty LicenseFile when the file is absent, so the bound
+                // boxes then show default values instead of throwing.
+                licenseFileBindingSource.DataSource = DeSerialize(licenseFileFinalDestination);
+            }
+        }
+
+
+        #region Methods
+
+        /// <summary>
+        /// Each field either sets or clears its own error marker, so stale markers from an earlier
+        /// attempt disappear. Returns true only when both fields pass.
+        /// </summary>
+        private bool ValidateInputData()
+        {
+            bool error = false;
+            bool result = (txtCompanyNameInsert.Text.Trim() != "");
+            if (!result)
+            {
+                epCheckNullFields.SetError(txtCompanyNameInsert, "نام شرکت باید پرشود");error = true;
+            }
+            else
+            {
+                epCheckNullFields.SetError(txtCompanyNameInsert, "");
+            }
+
+            result = (txtEmailInsert.Text.Trim() != "");
+            if (!result)
+            {
+                epCheckNullFields.SetError(txtEmailInsert, "پست الکترونیکی باید پر شود"); error = true;
+            }
+            else
+            {
+                result = Regex.IsMatch(txtEmailInsert.Text,
+                                        @"^[a-zA-Z][\w\.-]{2,28}[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$");
+                if (!result)
+                {
+                    epCheckNullFields.SetError(txtEmailInsert, "پست الکترونیکی صحیح نیست"); error = true;
+                }
+                else
+                {
+                    epCheckNullFields.SetError(txtEmailInsert, "");
+                }
+
+            }
+            return !error;
+        }
+        #endregion
+
+        #region Actions
+        private void btnGenerate_Click(object sender, EventArgs e)
+        {
+            bool error = !ValidateInputData();
+
+            if (!error)
+            {
+                // BuildLicenseFile fills and returns the same field instance, so the later save
+                // and send handlers reuse these values.
+                licenseFile = BuildLicenseFile();
+
+                // If the dialog is cancelled, the request is built but nothing is written.
+                error = (saveXMLFile.ShowDialog() != System.Windows.Forms.DialogResult.OK); if (!error)
+
+                    CreateXMLFile(licenseFile, saveXMLFile.FileName);
+            }
+            }
+
+        private void btnAutomaticSend_Click(object sender, EventArgs e)
+        {
+            CreateXMLFile(licenseFile, "LicenseFile.xml");
+            System.Net.WebClient wc = new System.Net.WebClient();
+            byte[] bytes=wc.UploadFile("http://localhost:58349/mainForm.aspx", "LicenseFile.xml");  
+            // Both buttons are disabled after one send, so the request leaves this form at most
+            // once.
+            this.btnAutomaticSend.Enabled = false;
+            this.btnSaveFile.Enabled = false;
+        }
+
+        private void btnSaveFile_Click(object sender, EventArgs e)
+        {
+            if (saveXMLFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                CreateXMLFile(licenseFile, saveXMLFile.FileName);
+                this.btnAutomaticSend.Enabled = false;
+                this.btnSaveFile.Enabled = false;
+            }
+        }
+
+        /// <summary>
+        /// This captures the machine's hardware identifiers with the user's details. The expiration
+        /// is set to DateTime.MaxValue, user and directory fields are null and AlgorithmID is 0;
+        /// the returned license fills in the real values.
+        /// </summary>
+        private LicenseFile BuildLicenseFile()
+        {
+            string s = GlobalInsance.Default.NativeLibraryServices.GetCurrentMachineCPUID(0);
+            licenseFile.CpuID = GlobalInsance.Default.NativeLibraryServices.GetCurrentMachineCPUID(0);
+            licenseFile.ModuleName = ModuleName;
+            licenseFile.CompanyName = txtCompanyNameInsert.Text;
+            licenseFile.Email = txtEmailInsert.Text;
+            licenseFile.ComputerName = System.Windows.Forms.SystemInformation.ComputerName.ToString();
+            licenseFile.CreateDate = System.DateTime.Now;
+            licenseFile.ExepirationDate = DateTime.MaxValue;
+            licenseFile.LicensedUser = null;
+            licenseFile.ActiveDirectoryGUID = null;
+            licenseFile.MacAddress = LicenseManagement.GetMACAddress();
+            licenseFile.UUIDMainBoard = LicenseManagement.GetUUID();
+            licenseFile.HDDSerialNumber=LicenseManagement.GetHDDSerial();
+            licenseFile.AlgorithmID = 0;
+
+            return licenseFile;
+        }
+
+
+
+
+
+
+        /// <summary>
+        /// Serializes first and then copies to the shared folder. Copy errors are swallowed, but
+        /// serialization or write errors propagate to the caller.
+        /// </summary>
+        private void CreateXMLFile(LicenseFile licenseFile, string fileName)
+        {
+           
+            
+             XmlSerializer xmlSerializer = new XmlSerializer(typeof(LicenseFile));
+             TextWriter textWriter = new StreamWriter(fileName);
+
+            xmlSerializer.Serialize(textWriter, licenseFile);
+            textWriter.Close(); 
+            try
+            {
+                // This assigns the form's own Name property, which then serves as the copy's file
+                // name.
+                if (ModuleName == "CRM2011")
+                    this.Name = "CRM2011LicenseFile.xml";
+                else
+                this.Name = "LicenseFile.xml";
+                string desPath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Parnian7";
+                // The copy only happens when the shared folder already exists; it is never created
+                // here. An existing copy is overwritten.
+                if (Directory.Exists(desPath))
+                    File.Copy(fileName, Path.Combine(desPath, this.Name), true);
+            }
+            catch (Exception)
+            {
+                
+            }
+        }
+
+        private void SetLicenseFileName(string ModuleName, string licenseFile)
+        {
+
+            NativeLibraryHelper.SetLicenseFileName(ModuleName, licenseFile);
+
+        }
+
+        /// <summary>
+        /// A missing file yields an empty LicenseFile rather than an error. A malformed file still
+        /// throws from Deserialize.
+        /// </summary>
+        public static LicenseFile DeSerialize(string filename)
+        {
+            if (File.Exists(filename))
+            {
+                TextReader textReader = new StreamReader(filename);
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(LicenseFile));
+                LicenseFile licenseFile;
+                licenseFile = (LicenseFile)xmlSerializer.Deserialize(textReader);
+                textReader.Close();
+
+                return licenseFile;
+            }
+            else
+                return new LicenseFile();
+        }
+
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            DialogResult dr = openFileDialog1.ShowDialog();
+            string finalDestination = String.Empty;
+            bool islicensed = false;
+            if (dr == DialogResult.OK)
+            {
+                string licenseFilePath = openFileDialog1.FileName;
+                if (!string.IsNullOrEmpty(licenseFilePath))
+                {
+                    // The chosen file is validated before anything is copied or registered. An
+                    // invalid file only shows the message below.
+                    islicensed = NativeLibraryHelper.CheckLicense(ModuleName, licenseFilePath);
+                    if (islicensed)
+                    {
+                        _islicensed = true;
+                        this.pbIsLicenced.Visible = true;
+                        if (File.Exists(licenseFilePath))
+                        {
+                            try
+                            {
+                                string tempFileName = String.Empty;
+                                if (ModuleName == "CRM2011")
+                                    tempFileName = "CRM2011LicenseFinal.xml";
+                                else
+                                    tempFileName = "LicenseFinal.xml";
+
+                                string desPath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Parnian7";
+                        
+                                // The final path is registered before the copy, so it points at
+                                // the shared folder even when the folder is missing and no copy is
+                                // made.
+                                SetLicenseFileName(ModuleName, Path.Combine(desPath, tempFileName));
+                                // The details shown come from the file the user picked, not from
+                                // the copy.
+                                licenseFileBindingSource.DataSource = DeSerialize(openFileDialog1.FileName);
+                                if (Directory.Exists(desPath))
+                                    File.Copy(licenseFilePath, Path.Combine(desPath, tempFileName), true);
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
+                    }
+
+                    else
+                    {
+                        this.txtFileRecieveMessage.Text = "این فایل معتبر نمی باشد!";
+                    }
+                }
+            }
+        }
+
+
+        #endregion
+
+        private void btnClose_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LicenseManagementForm));
+            this.lblCompanyName = new System.Windows.Forms.Label();
+            this.lblEmail = new System.Windows.Forms.Label();
+            this.txtCompanyNameInsert = new System.Windows.Forms.TextBox();
+            this.txtEmailInsert = new System.Windows.Forms.TextBox();
+            this.btnAutomaticSend = new System.Windows.Forms.Button();
+            this.btnSaveFile = new System.Windows.Forms.Button();
+            this.saveXMLFile = new System.Windows.Forms.SaveFileDialog();
+            this.grpGenerateLicense = new System.Windows.Forms.GroupBox();
+            this.lblSettings4 = new System.Windows.Forms.Label();
+            this.lblSettings2 = new System.Windows.Forms.Label();
+            this.lblSettings1 = new System.Windows.Forms.Label();
+            this.btnGenerate = new System.Windows.Forms.Button();
+            this.grpInformation = new System.Windows.Forms.GroupBox();
+            this.pbIsLicenced = new System.Windows.Forms.PictureBox();
+            this.txtexepirationDateDate = new System.Windows.Forms.TextBox();
+            this.licenseFileBindingSource = new System.Windows.Forms.BindingSource(this.components);
+            this.txtcreateDateDate = new System.Windows.Forms.TextBox();
+            this.txtcompanyName = new System.Windows.Forms.TextBox();
+            this.txtemail = new System.Windows.Forms.TextBox();
+            this.txtmoduleName = new System.Windows.Forms.TextBox();
+            this.grpRecieveLicense = new System.Windows.Forms.GroupBox();
+            this.txtFileRecieveMessage = new System.Windows.Forms.TextBox();
+            this.btnBrowse = new System.Windows.Forms.Button();
+            this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+            this.epCheckNullFields = new System.Windows.Forms.ErrorProvider(this.components);
+            this.btnClose = new System.Windows.Forms.Button();
+            this.grpBody = new System.Windows.Forms.Panel();
+            System.Windows.Forms.Label companyNameLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label createDateLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label emailLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label exepirationDateLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label moduleNameLabel = new System.Windows.Forms.Label();
+            this.grpGenerateLicense.SuspendLayout();
+            this.grpInformation.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.pbIsLicenced)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.licenseFileBindingSource)).BeginInit();
+            this.grpRecieveLicense.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.epCheckNullFields)).BeginInit();
+            this.grpBody.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // companyNameLabel
+            // 
+            companyNameLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            companyNameLabel.AutoSize = true;
+            companyNameLabel.Location = new System.Drawing.Point(472, 33);
+            companyNameLabel.Name = "companyNameLabel";
+            companyNameLabel.Size = new System.Drawing.Size(54, 13);
+            companyNameLabel.TabIndex = 2;
+            companyNameLabel.Text = "نام شرکت";
+            // 
+            // createDateLabel
+            // 
+            createDateLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            createDateLabel.AutoSize = true;
+            createDateLabel.Location = new System.Drawing.Point(443, 114);
+            createDateLabel.Name = "createDateLabel";
+            createDateLabel.Size = new System.Drawing.Size(83, 13);
+            createDateLabel.TabIndex = 8;
+            createDateLabel.Text = "تاریخ فعال سازی";
+            // 
+            // emailLabel
+            // 
+            emailLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            emailLabel.AutoSize = true;
+            emailLabel.Location = new System.Drawing.Point(441, 60);
+            emailLabel.Name = "emailLabel";
+            emailLabel.Size = new System.Drawing.Size(85, 13);
+            emailLabel.TabIndex = 10;
+            emailLabel.Text = "پست الکترونیکی";
+            // 
+            // exepirationDateLabel
+            // 
+            exepirationDateLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            exepirationDateLabel.AutoSize = true;
+            exepirationDateLabel.Location = new System.Drawing.Point(471, 141);
+            exepirationDateLabel.Name = "exepirationDateLabel";
+            exepirationDateLabel.Size = new System.Drawing.Size(55, 13);
+            exepirationDateLabel.TabIndex = 12;
+            exepirationDateLabel.Text = "تاریخ انقضا";
+            // 
+            // moduleNameLabel
+            // 
+            moduleNameLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            moduleNameLabel.AutoSize = true;
+            moduleNameLabel.Location = new System.Drawing.Point(469, 87);
+            moduleNameLabel.Name = "moduleNameLabel";
+            moduleNameLabel.Size = new System.Drawing.Size(57, 13);
+            moduleNameLabel.TabIndex = 20;
+            moduleNameLabel.Text = "نام محصول";
+            // 
+            // lblCompanyName
+            // 
+            this.lblCompanyName.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.lblCompanyName.AutoSize = true;
+            this.lblCompanyName.Location = new System.Drawing.Point(472, 115);
+            this.lblCompanyName.Name = "lblCompanyName";
+            this.lblCompanyName.Size = new System.Drawing.Size(54, 13);
+            this.lblCompanyName.TabIndex = 0;
+            this.lblCompanyName.Text = "نام شرکت";
+            // 
+            // lblEmail
+            // 
+            this.lblEmail.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.lblEmail.AutoSize = true;
+            this.lblEmail.Location = new System.Drawing.Point(441, 150);
+            this.lblEmail.Name = "lblEmail";
+            this.lblEmail.Size = new System.Drawing.Size(85, 13);
+            this.lblEmail.TabIndex = 1;
+            this.lblEmail.Text = "پست الکترونیکی";
+            // 
+            // txtCompanyNameInsert
+            // 
+            this.txtCompanyNameInsert.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtCompanyNameInsert.Location = new System.Drawing.Point(232, 112);
+            this.txtCompanyNameInsert.Name = "txtCompanyNameInsert";
+            this.txtCompanyNameInsert.Size = new System.Drawing.Size(195, 21);
+            this.txtCompanyNameInsert.TabIndex = 2;
+            // 
+            // txtEmailInsert
+            // 
+            this.txtEmailInsert.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtEmailInsert.Location = new System.Drawing.Point(232, 142);
+            this.txtEmailInsert.Name = "txtEmailInsert";
+            this.txtEmailInsert.Size = new System.Drawing.Size(195, 21);
+            this.txtEmailInsert.TabIndex = 3;
+            // 
+            // btnAutomaticSend
+            // 
+            this.btnAutomaticSend.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.btnAutomaticSend.Enabled = false;
+            this.btnAutomaticSend.Location = new System.Drawing.Point(15, 22);
+            this.btnAutomaticSend.Name = "btnAutomaticSend";
+            this.btnAutomaticSend.Size = new System.Drawing.Size(99, 23);
+            this.btnAutomaticSend.TabIndex = 4;
+            this.btnAutomaticSend.Text = "ارسال خودکار";
+            this.btnAutomaticSend.UseVisualStyleBackColor = true;
+            this.btnAutomaticSend.Visible = false;
+            this.btnAutomaticSend.Click += new System.EventHandler(this.btnAutomaticSend_Click);
+            // 
+            // btnSaveFile
+            // 
+            this.btnSaveFile.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.btnSaveFile.Enabled = false;
+            this.btnSaveFile.Location = new System.Drawing.Point(18, 52);
+            this.btnSaveFile.Name = "btnSaveFile";
+            this.btnSaveFile.Size = new System.Drawing.Size(75, 23);
+            this.btnSaveFile.TabIndex = 5;
+            this.btnSaveFile.Text = "ذخیره";
+            this.btnSaveFile.UseVisualStyleBackColor = true;
+            this.btnSaveFile.Visible = false;
+            this.btnSaveFile.Click += new System.EventHandler(this.btnSaveFile_Click);
+            // 
+            // saveXMLFile
+            // 
+            this.saveXMLFile.DefaultExt = "xml";
+            this.saveXMLFile.FileName = "LicenseFile.xml";
+            // 
+            // grpGenerateLicense
+            // 
+            this.grpGenerateLicense.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
+            this.grpGenerateLicense.Controls.Add(this.lblSettings4);
+            this.grpGenerateLicense.Controls.Add(this.lblSettings2);
+            this.grpGenerateLicense.Controls.Add(this.lblSettings1);
+            this.grpGenerateLicense.Controls.Add(this.btnGenerate);
+            this.grpGenerateLicense.Controls.Add(this.txtEmailInsert);
+            this.grpGenerateLicense.Controls.Add(this.lblCompanyName);
+            this.grpGenerateLicense.Controls.Add(this.btnSaveFile);
+            this.grpGenerateLicense.Controls.Add(this.lblEmail);
+            this.grpGenerateLicense.Controls.Add(this.btnAutomaticSend);
+            this.grpGenerateLicense.Controls.Add(this.txtCompanyNameInsert);
+            this.grpGenerateLicense.Location = new System.Drawing.Point(11, 203);
+            this.grpGenerateLicense.Name = "grpGenerateLicense";
+            this.grpGenerateLicense.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.grpGenerateLicense.Size = new System.Drawing.Size(550, 180);
+            this.grpGenerateLicense.TabIndex = 6;
+            this.grpGenerateLicense.TabStop = false;
+            this.grpGenerateLicense.Text = "ایجاد فایل مجوز";
+            // 
+            // lblSettings4
+            // 
+            this.lblSettings4.AutoSize = true;
+            this.lblSettings4.Location = new System.Drawing.Point(330, 75);
+            this.lblSettings4.Name = "lblSettings4";
+            this.lblSettings4.Size = new System.Drawing.Size(206, 13);
+            this.lblSettings4.TabIndex = 10;
+            this.lblSettings4.Text = "2. فایل ذخیره شده را به شرکت ارسال کنید.";
+            // 
+            // lblSettings2
+            // 
+            this.lblSettings2.AutoSize = true;
+            this.lblSettings2.Location = new System.Drawing.Point(186, 53);
+            this.lblSettings2.Name = "lblSettings2";
+            this.lblSettings2.Size = new System.Drawing.Size(351, 13);
+            this.lblSettings2.TabIndex = 8;
+            this.lblSettings2.Text = "1.اطلاعات مورد نیاز فیلدها را وارد کرده و بر روی دکمه ذخیره فایل کلیک کنید.";
+            // 
+            // lblSettings1
+            // 
+            this.lblSettings1.AutoSize = true;
+            this.lblSettings1.Location = new System.Drawing.Point(237, 29);
+            this.lblSettings1.Name = "lblSettings1";
+            this.lblSettings1.Size = new System.Drawing.Size(300, 13);
+            this.lblSettings1.TabIndex = 7;
+            this.lblSettings1.Text = "کاربر گرامی جهت ایجاد و ارسال فایل مجوز مراحل زیر را طی کنید:";
+            // 
+            // btnGenerate
+            // 
+            this.btnGenerate.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.btnGenerate.FlatAppearance.BorderColor = System.Drawing.Color.Silver;
+            this.btnGenerate.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnGenerate.Image = ((System.Drawing.Image)(resources.GetObject("btnGenerate.Image")));
+            this.btnGenerate.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btnGenerate.Location = new System.Drawing.Point(37, 115);
+            this.btnGenerate.Name = "btnGenerate";
+            this.btnGenerate.Size = new System.Drawing.Size(160, 39);
+            this.btnGenerate.TabIndex = 6;
+            this.btnGenerate.Text = "ذخیره فایل";
+            this.btnGenerate.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btnGenerate.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+            this.btnGenerate.UseVisualStyleBackColor = true;
+            this.btnGenerate.Click += new System.EventHandler(this.btnGenerate_Click);
+            // 
+            // grpInformation
+            // 
+            this.grpInformation.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
+            this.grpInformation.Controls.Add(this.pbIsLicenced);
+            this.grpInformation.Controls.Add(this.txtexepirationDateDate);
+            this.grpInformation.Controls.Add(this.txtcreateDateDate);
+            this.grpInformation.Controls.Add(companyNameLabel);
+            this.grpInformation.Controls.Add(this.txtcompanyName);
+            this.grpInformation.Controls.Add(createDateLabel);
+            this.grpInformation.Controls.Add(emailLabel);
+            this.grpInformation.Controls.Add(this.txtemail);
+            this.grpInformation.Controls.Add(exepirationDateLabel);
+            this.grpInformation.Controls.Add(moduleNameLabel);
+            this.grpInformation.Controls.Add(this.txtmoduleName);
+            this.grpInformation.Location = new System.Drawing.Point(11, 19);
+            this.grpInformation.Name = "grpInformation";
+            this.grpInformation.Size = new System.Drawing.Size(550, 178);
+            this.grpInformation.TabIndex = 7;
+            this.grpInformation.TabStop = false;
+            this.grpInformation.Text = "اطلاعات مجوز";
+            // 
+            // pbIsLicenced
+            // 
+            this.pbIsLicenced.Image = DRANOZA.Alvirex.Resources.Common.keepassx;
+            this.pbIsLicenced.Location = new System.Drawing.Point(18, 30);
+            this.pbIsLicenced.Name = "pbIsLicenced";
+            this.pbIsLicenced.Size = new System.Drawing.Size(115, 129);
+            this.pbIsLicenced.TabIndex = 24;
+            this.pbIsLicenced.TabStop = false;
+            // 
+            // txtexepirationDateDate
+            // 
+            this.txtexepirationDateDate.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtexepirationDateDate.BackColor = System.Drawing.Color.White;
+            this.txtexepirationDateDate.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.licenseFileBindingSource, "ExepirationDate", true));
+            this.txtexepirationDateDate.Location = new System.Drawing.Point(227, 138);
+            this.txtexepirationDateDate.Name = "txtexepirationDateDate";
+            this.txtexepirationDateDate.ReadOnly = true;
+            this.txtexepirationDateDate.Size = new System.Drawing.Size(200, 21);
+            this.txtexepirationDateDate.TabIndex = 23;
+            // 
+            // licenseFileBindingSource
+            // 
+            this.licenseFileBindingSource.DataSource = typeof(LicenseFile);
+            // 
+            // txtcreateDateDate
+            // 
+            this.txtcreateDateDate.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtcreateDateDate.BackColor = System.Drawing.Color.White;
+            this.txtcreateDateDate.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.licenseFileBindingSource, "CreateDate", true));
+            this.txtcreateDateDate.Location = new System.Drawing.Point(227, 111);
+            this.txtcreateDateDate.Name = "txtcreateDateDate";
+            this.txtcreateDateDate.ReadOnly = true;
+            this.txtcreateDateDate.Size = new System.Drawing.Size(200, 21);
+            this.txtcreateDateDate.TabIndex = 22;
+            // 
+            // txtcompanyName
+            // 
+            this.txtcompanyName.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtcompanyName.BackColor = System.Drawing.Color.White;
+            this.txtcompanyName.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.licenseFileBindingSource, "CompanyName", true));
+            this.txtcompanyName.Location = new System.Drawing.Point(227, 30);
+            this.txtcompanyName.Name = "txtcompanyName";
+            this.txtcompanyName.ReadOnly = true;
+            this.txtcompanyName.Size = new System.Drawing.Size(200, 21);
+            this.txtcompanyName.TabIndex = 3;
+            // 
+            // txtemail
+            // 
+            this.txtemail.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtemail.BackColor = System.Drawing.Color.White;
+            this.txtemail.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.licenseFileBindingSource, "Email", true));
+            this.txtemail.Location = new System.Drawing.Point(227, 57);
+            this.txtemail.Name = "txtemail";
+            this.txtemail.ReadOnly = true;
+            this.txtemail.Size = new System.Drawing.Size(200, 21);
+            this.txtemail.TabIndex = 11;
+            // 
+            // txtmoduleName
+            // 
+            this.txtmoduleName.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtmoduleName.BackColor = System.Drawing.Color.White;
+            this.txtmoduleName.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.licenseFileBindingSource, "ModuleName", true));
+            this.txtmoduleName.Location = new System.Drawing.Point(227, 84);
+            this.txtmoduleName.Name = "txtmoduleName";
+            this.txtmoduleName.ReadOnly = true;
+            this.txtmoduleName.Size = new System.Drawing.Size(200, 21);
+            this.txtmoduleName.TabIndex = 21;
+            // 
+            // grpRecieveLicense
+            // 
+            this.grpRecieveLicense.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
+            this.grpRecieveLicense.Controls.Add(this.txtFileRecieveMessage);
+            this.grpRecieveLicense.Controls.Add(this.btnBrowse);
+            this.grpRecieveLicense.Location = new System.Drawing.Point(12, 389);
+            this.grpRecieveLicense.Name = "grpRecieveLicense";
+            this.grpRecieveLicense.Size = new System.Drawing.Size(550, 69);
+            this.grpRecieveLicense.TabIndex = 8;
+            this.grpRecieveLicense.TabStop = false;
+            this.grpRecieveLicense.Text = "دریافت فایل مجوز جهت فعال سازی محصول";
+            // 
+            // txtFileRecieveMessage
+            // 
+            this.txtFileRecieveMessage.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            this.txtFileRecieveMessage.ForeColor = System.Drawing.Color.Red;
+            this.txtFileRecieveMessage.Location = new System.Drawing.Point(226, 33);
+            this.txtFileRecieveMessage.Name = "txtFileRecieveMessage";
+            this.txtFileRecieveMessage.Size = new System.Drawing.Size(307, 14);
+            this.txtFileRecieveMessage.TabIndex = 11;
+            // 
+            // btnBrowse
+            // 
+            this.btnBrowse.FlatAppearance.BorderColor = System.Drawing.Color.Silver;
+            this.btnBrowse.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnBrowse.Image = ((System.Drawing.Image)(resources.GetObject("btnBrowse.Image")));
+            this.btnBrowse.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.btnBrowse.Location = new System.Drawing.Point(36, 20);
+            this.btnBrowse.Name = "btnBrowse";
+            this.btnBrowse.Size = new System.Drawing.Size(160, 39);
+            this.btnBrowse.TabIndex = 9;
+            this.btnBrowse.Text = "افزودن فایل مجوز دریافتی ";
+            this.btnBrowse.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.btnBrowse.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+            this.btnBrowse.UseVisualStyleBackColor = true;
+            this.btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
+            // 
+            // epCheckNullFields
+            // 
+            this.epCheckNullFields.ContainerControl = this;
+            // 
+            // btnClose
+            // 
+            this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnClose.Location = new System.Drawing.Point(21, 469);
+            this.btnClose.Name = "btnClose";
+            this.btnClose.Size = new System.Drawing.Size(75, 23);
+            this.btnClose.TabIndex = 9;
+            this.btnClose.Text = "بستن";
+            this.btnClose.UseVisualStyleBackColor = true;
+            this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
+            // 
+            // grpBody
+            // 
+            this.grpBody.Controls.Add(this.grpInformation);
+            this.grpBody.Controls.Add(this.btnClose);
+            this.grpBody.Controls.Add(this.grpGenerateLicense);
+            this.grpBody.Controls.Add(this.grpRecieveLicense);
+            this.grpBody.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.grpBody.Location = new System.Drawing.Point(0, 0);
+            this.grpBody.Name = "grpBody";
+            this.grpBody.Size = new System.Drawing.Size(577, 506);
+            this.grpBody.TabIndex = 11;
+            // 
+            // LicenseManagementForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.Color.White;
+            this.ClientSize = new System.Drawing.Size(577, 506);
+            this.Controls.Add(this.grpBody);
+            this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "LicenseManagementForm";
+            this.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.RightToLeftLayout = true;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Text = "مدیریت لایسنس";
+            this.Load += new System.EventHandler(this.LicenseManagementForm_Load);
+            this.grpGenerateLicense.ResumeLayout(false);
+            this.grpGenerateLicense.PerformLayout();
+            this.grpInformation.ResumeLayout(false);
+            this.grpInformation.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.pbIsLicenced)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.licenseFileBindingSource)).EndInit();
+            this.grpRecieveLicense.ResumeLayout(false);
+            this.grpRecieveLicense.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.epCheckNullFields)).EndInit();
+            this.grpBody.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+    }
+
+
+}

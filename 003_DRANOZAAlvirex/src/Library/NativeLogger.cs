@@ -1,0 +1,9 @@
+namespace DRANOZA.Alvirex.Library
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class NativeLogger
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace DRANOZA.Alvirex.Saga
+{
+    public enum SagaImportanceLevel
+    {
+        /// <summary>
+        /// Mandatory is 0, so it is the default for a new action.
+        /// </summary>
+        Mandatory = 0,
+        Optional = 1
+    }
+}

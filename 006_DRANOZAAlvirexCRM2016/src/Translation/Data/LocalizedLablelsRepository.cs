@@ -1,0 +1,9 @@
+namespace DRANOZA.Alvirex.CRM2016.Translation.Data
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class LocalizedLablelsRepository
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class | AttributeTargets.Assembly)]
+    sealed class ExtensionAttribute :Attribute
+    {
+
+    }
+}
