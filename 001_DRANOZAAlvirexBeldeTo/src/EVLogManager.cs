@@ -10,7 +10,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using DRANOZA.Alvirex.BeldeTo;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 { 
     public class EVLogManager : ILogManager
     {
@@ -202,7 +202,13 @@ namespace DRANOZA.Alvirex.BeldeTo
 
         public void SetLevel(LogLevel Level)
         {
-            throw new NotSupportedException();
+            SetLevel(Level, DefualtSourceName, true);
+        }
+
+        public LogLevel GetLevel()
+        {
+            var source = GetTraceSource(DefualtSourceName) ?? AlvirexTraceSource;
+            return source == null ? LogLevel.CRITICAL : source.LogLevel;
         }
 
         public void SetLevel(LogLevel Level, string name, bool save = false)
@@ -495,7 +501,7 @@ namespace DRANOZA.Alvirex.BeldeTo
 
             public string ConfigurationFileName
             {
-                get { return AlvirexConfigPath.Replace("%APPDATA%", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)); }
+                get { return AlvirexConfigPath.Replace("%APPDATA%", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)).Replace('\\', Path.DirectorySeparatorChar); }
             }
 
             #endregion

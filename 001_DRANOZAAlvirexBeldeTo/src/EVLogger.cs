@@ -1,10 +1,11 @@
 using System;
 using DRANOZA.Alvirex.BeldeTo;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 {
-    class EVLogger : ILogger
+    public class EVLogger : ILogger
     {
+        public DRANOZA.Alvirex.Library.ILogger Internal { get; set; }
 
         EVLogManager.EvTraceSource _TraceSource = null;
         string _Name = null;
@@ -383,7 +384,7 @@ namespace DRANOZA.Alvirex.BeldeTo
             SendLog(LogLevel.WARN, fmt, Params);
         }
 
-        public void Start(string MethodName, string fmt, params object[] Params)
+        public void Start(string MethodName, string fmt = null, params object[] Params)
         {
             SendLog(LogLevel.DEBUG, fmt, Params);
         }
@@ -404,7 +405,7 @@ namespace DRANOZA.Alvirex.BeldeTo
         }
 
 
-        public void Returns(bool result, string MethodName, string fmt, params object[] Params)
+        public void Returns(bool result, string MethodName, string fmt = null, params object[] Params)
         {
             if (result)
                 SendLog(LogLevel.DEBUG, fmt, Params);

@@ -1,6 +1,6 @@
 using System;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 {
     /// <summary>
     /// One captured log line, with the process and logger that wrote it.

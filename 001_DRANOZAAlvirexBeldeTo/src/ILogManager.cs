@@ -1,7 +1,6 @@
-using Microsoft.Crm.Platform.Logging;
 using System;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 {
     /// <summary>
     /// Hands out loggers, sets levels per type, per source name or overall, and exposes the pool.

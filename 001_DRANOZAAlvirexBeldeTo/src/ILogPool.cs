@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 {
     /// <summary>
     /// Live collection of log entries, controlled by Start and Stop, with an OnLog event.

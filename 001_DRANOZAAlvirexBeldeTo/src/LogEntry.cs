@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace DRANOZA.Alvirex.BeldeTo
+namespace DRANOZA.Alvirex.Logging
 {
   internal class LogEntry : ILogEntry
   {

@@ -8,6 +8,7 @@ using Microsoft.Crm.Application.Security;
 
 using DRANOZA.Alvirex.Library.BeldeTo.Attributes;
 using DRANOZA.Alvirex.BeldeTo;
+using DRANOZA.Alvirex.Logging;
 using DRANOZA.Alvirex.BeldeTo.CRM2019.Resources;
 
 namespace DRANOZA.Alvirex.BeldeTo.CRM2019
@@ -450,7 +451,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
     /// Every logging call does nothing. Requires and Ensures still throw when the condition is
     /// false.
     /// </summary>
-    public class NullLogger : ILogger_dep
+    public class NullLogger : Library.ILogger
     {
 
         private Type m_Type;
@@ -460,6 +461,8 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
             m_Type = type;
 
         }
+
+        public DRANOZA.ILogger Internal { get { return null; } set { } }
 
         public NullLogger(string tracesource)
         {

@@ -4,7 +4,6 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
   using System;
   using Microsoft.Crm;
   using Microsoft.Crm.BusinessEntities;
-  using Microsoft.Crm.Query.WhereExpressionParser;
   using System.Collections;
   using System.Globalization;
   using Microsoft.Xrm.Sdk.Metadata.Query;
@@ -15,6 +14,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
   using Microsoft.Xrm.Sdk.Query;
   using Microsoft.Xrm.Sdk;
   using DRANOZA.Alvirex.Library.BeldeTo.Attributes;
+  using DRANOZA.Alvirex.BeldeTo.CRM2016;
 
   [Rider]
   public class BeldeTo_CrmSqlSelectCommandStrategy

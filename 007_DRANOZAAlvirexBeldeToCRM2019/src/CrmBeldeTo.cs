@@ -13,38 +13,24 @@ using System.Web.UI;
 using Microsoft.Crm;
 using Microsoft.Crm.Caching;
 using Microsoft.Crm.BusinessEntities;
-using Microsoft.Crm.CrmDataObject;
 using Microsoft.Crm.Diagnostics;
-using Microsoft.Crm.Common;
 using Microsoft.Crm.ObjectModel;
 using Microsoft.Crm.Formatting;
 using Microsoft.Crm.Query;
 using Microsoft.Crm.Utility;
 using Microsoft.Crm.Security;
 using Microsoft.Crm.Sdk;
-using Microsoft.Crm.Sdk.Query;
 using Microsoft.Crm.Application.Security;
-using Microsoft.Crm.Application.Jobs.DataTransfer;
-using Microsoft.Crm.Platform.Impersonation;
 using Microsoft.Crm.Setup.Database;
 using Microsoft.Crm.Application.Commands;
 using Microsoft.Crm.Application.Platform;
 using Microsoft.Crm.Application.Utility;
-using Microsoft.Crm.Application.ResourceManager;
 using Microsoft.Crm.Tools.Admin;
 using Microsoft.Crm.Application.Controls;
-using Microsoft.Crm.Application.Query;
-using Microsoft.Crm.Tools.Admin.DMSnapin;
 using Microsoft.Crm.Controls;
 
 using DRANOZA.Alvirex.Library.BeldeTo.Attributes;
-using DRANOZA.Alvirex.CRM.Common.Logger;
-using DRANOZA.Alvirex.CRM.Common.Helper;
-using DRANOZA.Alvirex.CRM.Modules.OrgName.Adapters;
-using DRANOZA.Alvirex.CRM.Modules.FormatingDate.Adapters;
-using DRANOZA.Alvirex.CRM.Modules.WorkflowActivities;
-using DRANOZA.Alvirex.CRM.Modules.CrmJS;
-using DRANOZA.Alvirex.CRM.Modules.ApprovedSolution;
+using DRANOZA.Alvirex.BeldeTo.CRM2016;
 using DRANOZA.Alvirex.BeldeTo.CRM2019.Resources;
 
 
@@ -54,8 +40,8 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
     public class CrmBeldeTo
     {
         
-		private static ILogger_dep __logger;
-		private static ILogger_dep _GetLogger()
+		private static Library.ILogger __logger;
+		private static Library.ILogger _GetLogger()
 		{
 			if(__logger == null) __logger = new NullLogger(typeof(CrmBeldeTo));
 			return __logger;
@@ -249,7 +235,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
         if(dateAndTime.Year > 600 && dateAndTime.Year < 1899)
         {
             try {
-                dateAndTime = PersianCultureHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day, dateAndTime.Hour, dateAndTime.Minute, dateAndTime.Second, dateAndTime.Millisecond);
+                dateAndTime = PersianCalendarHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day, dateAndTime.Hour, dateAndTime.Minute, dateAndTime.Second, dateAndTime.Millisecond);
             } 
             catch {}
         }
@@ -272,7 +258,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
         if(dateAndTime.Year > 600 && dateAndTime.Year < 1899)
         {
             try {
-                dateAndTime = PersianCultureHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day, dateAndTime.Hour, dateAndTime.Minute, dateAndTime.Second, dateAndTime.Millisecond);
+                dateAndTime = PersianCalendarHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day, dateAndTime.Hour, dateAndTime.Minute, dateAndTime.Second, dateAndTime.Millisecond);
             } 
             catch {}
         }
@@ -368,7 +354,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
                 crmCultureInfo.DateTimeFormat.Calendar = new GregorianCalendar(GregorianCalendarTypes.Localized);
             }
 
-            bool b = DateTime.TryParse(dateToParse, out parsed);
+            bool b = DateTime.TryParse(dateToParse, crmCultureInfo, DateTimeStyles.None, out parsed);
             // The same 1900 lower bound as above. A failed parse leaves parsed at
             // DateTime.MinValue, so this also returns false.
             return parsed.Year < 1900 ? false : b;
@@ -1055,9 +1041,9 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
 							context.CallerLanguageCode == 1065 ? 
 							@"(SELECT
 										CASE
-										WHEN MONTH({0}) = 1 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) >=52 THEN master.dbo.GNDatePart(''YEAR'', {0}) - 1
-										WHEN MONTH({0}) = 12 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) = 1 THEN master.dbo.GNDatePart(''YEAR'', {0}) + 1
-										ELSE master.dbo.GNDatePart(''YEAR'', {0})
+										WHEN MONTH({0}) = 1 and master.dbo.GNDatePart('ISO_WEEK', {0}) >=52 THEN master.dbo.GNDatePart('YEAR', {0}) - 1
+										WHEN MONTH({0}) = 12 and master.dbo.GNDatePart('ISO_WEEK', {0}) = 1 THEN master.dbo.GNDatePart('YEAR', {0}) + 1
+										ELSE master.dbo.GNDatePart('YEAR', {0})
 										END)" :
 							@"(SELECT
 										CASE

@@ -1,6 +1,3 @@
-using DRANOZA.Alvirex.BeldeTo.CustomAttributes;
-using DRANOZA.Alvirex.BeldeTo.Helpers;
-using DRANOZA.Alvirex.BeldeTo.Interface;
 using DRANOZA.Alvirex.Library.BeldeTo.Attributes;
 using Microsoft.Crm.Caching;
 using Microsoft.Crm.Diagnostics;
@@ -29,7 +26,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
         /// Static and shared by every call; the static constructor sets it to a NullLogger so the
         /// logging calls below never meet null.
         /// </summary>
-        private static ILogger_dep __logger;
+        private static Library.ILogger __logger;
         #endregion
 
         #region Crm Fix
@@ -185,9 +182,9 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                         // 2018-12-31 is in ISO week 1, so it goes under 2019.
                         var str = context.CallerLanguageCode == 1065 ? @"(SELECT
 											CASE
-											WHEN MONTH({0}) = 1 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) >=52 THEN master.dbo.GNDatePart(''YEAR'', {0}) - 1
-											WHEN MONTH({0}) = 12 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) = 1 THEN master.dbo.GNDatePart(''YEAR'', {0}) + 1
-											ELSE master.dbo.GNDatePart(''YEAR'', {0})
+											WHEN MONTH({0}) = 1 and master.dbo.GNDatePart('ISO_WEEK', {0}) >=52 THEN master.dbo.GNDatePart('YEAR', {0}) - 1
+											WHEN MONTH({0}) = 12 and master.dbo.GNDatePart('ISO_WEEK', {0}) = 1 THEN master.dbo.GNDatePart('YEAR', {0}) + 1
+											ELSE master.dbo.GNDatePart('YEAR', {0})
 											END)" : @"(SELECT
 											CASE
 											WHEN MONTH({0}) = 1 and DATEPART(ISO_WEEK, {0}) >=52 THEN DATEPART(YEAR, {0}) - 1
@@ -250,7 +247,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
             }
         }
 
-        private static ILogger_dep _GetLogger()
+        private static Library.ILogger _GetLogger()
         {
             // Lazy fallback in case the field was cleared after the static constructor ran.
             if (__logger == null) __logger = new NullLogger(typeof(BeldeTo));
@@ -518,7 +515,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                 // original value is formatted instead.
                 try
                 {
-                    dateAndTime = PersianCultureHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day,
+                    dateAndTime = PersianCalendarHelper.DefaultPersianCulture.Calendar.ToDateTime(dateAndTime.Year, dateAndTime.Month, dateAndTime.Day,
                         dateAndTime.Hour, dateAndTime.Minute, dateAndTime.Second, dateAndTime.Millisecond);
                 }
                 catch (Exception)
@@ -606,7 +603,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                         culture.DateTimeFormat.Calendar = new GregorianCalendar(GregorianCalendarTypes.Localized);
                     }
                 }
-                var res = DateTime.TryParse(dateToParse, out parsed);
+                var res = DateTime.TryParse(dateToParse, culture, DateTimeStyles.None, out parsed);
                 // Same rule as the Persian branch: results before 1900, including the MinValue
                 // left by a failed parse, count as failure.
                 if (parsed.Year < 1900)

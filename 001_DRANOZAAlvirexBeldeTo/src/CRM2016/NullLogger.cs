@@ -2,7 +2,7 @@ using DRANOZA.Alvirex.BeldeTo;
 
 namespace DRANOZA.Alvirex.BeldeTo.CRM2016
 {
-    public class NullLogger : ILogger_dep
+    public class NullLogger : Library.ILogger
     {
 
 
@@ -17,6 +17,8 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
 
 
 
+
+        public DRANOZA.ILogger Internal { get { return null; } set { } }
 
         public NullLogger(string tracesource)
         {

@@ -94,7 +94,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
             if ((User.Current != null) && (User.Current.AppLanguageId == 1065))
             {
                 // Replace /_static/_controls/datetime/date.js with /_static/_controls/datetime/fadate.js.
-                file.Path = file.Path.Replace("date.js", "fadate.js");
+                file.Path = file.Path.Replace("/date.js", "/fadate.js");
             }
             // Upper-casing with the invariant culture makes the global-script checks ignore case.
             // For example, "/_static/_common/scripts/global.js" still matches.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Reflection;
-using DRANOZA.Alvirex.BeldeTo.CRM2016.CultureHelper;
 
 namespace DRANOZA.Alvirex.BeldeTo.CRM2016
 {
@@ -23,9 +22,9 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
         const int HijriCalendarMaximumYear = 1500;
         #endregion // Constants
 
-        private static ILogger_dep __logger = new NullLogger(typeof(PersianCalendarHelper));
+        private static Library.ILogger __logger = new NullLogger(typeof(PersianCalendarHelper));
 
-        private static ILogger_dep _GetLogger()
+        private static Library.ILogger _GetLogger()
         {
             if (__logger == null) __logger = new NullLogger(typeof(PersianCalendarHelper));
             return __logger;
@@ -59,7 +58,8 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         private static FieldInfo dateTimeFormatInfoReadOnly = typeof(DateTimeFormatInfo).GetField("m_isReadOnly",
-            BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            ?? typeof(DateTimeFormatInfo).GetField("_isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic); // Mono's name
 
         private static FieldInfo dateTimeFormatInfoCalendar = typeof(DateTimeFormatInfo).GetField("calendar",
             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -486,7 +486,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
         /// <summary>
         /// Returns a clone, which can be changed without touching the shared read-only instance.
         /// </summary>
-        private static CultureInfo DefaultPersianCulture
+        public static CultureInfo DefaultPersianCulture
         {
             get
             {
@@ -716,19 +716,19 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                             case CalendarId.GREGORIAN_ARABIC:
                             case CalendarId.GREGORIAN_XLIT_ENGLISH:
                             case CalendarId.GREGORIAN_XLIT_FRENCH:
-                                SuitableCulture = CultureHelper.PersianCultureHelper.GetCultureInfo(1033,
+                                SuitableCulture = PersianCalendarHelper.GetCultureInfo(1033,
                                     PersianCalendarHelper.GetCalendar(CalendarId.GREGORIAN));
                                 break;
                             case CalendarId.HIJRI:
-                                SuitableCulture = CultureHelper.PersianCultureHelper.GetCultureInfo(1025,
+                                SuitableCulture = PersianCalendarHelper.GetCultureInfo(1025,
                                     PersianCalendarHelper.GetCalendar(CalendarId.HIJRI));
                                 break;
                             default:
-                                SuitableCulture = CultureHelper.PersianCultureHelper.GetCultureInfo(1033,
+                                SuitableCulture = PersianCalendarHelper.GetCultureInfo(1033,
                                     PersianCalendarHelper.GetCalendar(CalendarId.GREGORIAN));
                                 break;
                         }
-                        CultureInfo EnUsCulture = CultureHelper.PersianCultureHelper.GetCultureInfo(1033,
+                        CultureInfo EnUsCulture = PersianCalendarHelper.GetCultureInfo(1033,
                                     PersianCalendarHelper.GetCalendar(CalendarId.GREGORIAN));
 
                         // The second attempt is also range-checked. If it fails, HasPassed stays

@@ -1,4 +1,4 @@
-using Microsoft.Crm.Platform.Logging;
+using DRANOZA.Alvirex.Logging;
 using System;
 using System.Globalization;
 

@@ -7,7 +7,7 @@ namespace DRANOZA.Alvirex.Library.BeldeTo.Attributes
     /// readers can tell them apart only by attribute type.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    class RiderType : Attribute
+    public class RiderType : Attribute
     {
         private string m_Name;
         public RiderType(string name)
@@ -25,7 +25,7 @@ namespace DRANOZA.Alvirex.Library.BeldeTo.Attributes
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    class RiderOptions : Attribute
+    public class RiderOptions : Attribute
     {
         private string m_Name;
         public RiderOptions(string name)
@@ -40,7 +40,7 @@ namespace DRANOZA.Alvirex.Library.BeldeTo.Attributes
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    class Rider : Attribute
+    public class Rider : Attribute
     {
         private string m_Name;
         public Rider(string name)
@@ -55,7 +55,7 @@ namespace DRANOZA.Alvirex.Library.BeldeTo.Attributes
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    class RideIf : Attribute
+    public class RideIf : Attribute
     {
         private string m_Name;
         public RideIf(string name)
@@ -74,7 +74,7 @@ namespace DRANOZA.Alvirex.Library.BeldeTo.Attributes
     /// no identifier still has a value.
     /// </summary>
     [AttributeUsage(AttributeTargets.Assembly)]
-    class ModuleId : Attribute
+    public class ModuleId : Attribute
     {
         private string m_ModuleId;
         public ModuleId(string Id)

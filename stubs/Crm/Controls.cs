@@ -1,0 +1,112 @@
+// Stand-in for the Dynamics CRM web controls (Microsoft.Crm.Controls, .Application.Controls) and
+// setup database helper (Microsoft.Crm.Setup.Database): the fields and members the BeldeTo hooks
+// reach, directly or by reflection, with in-memory state.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using Microsoft.Crm.Application.Utility;
+
+namespace Microsoft.Crm.Controls
+{
+    public class MonthCalendar
+    {
+        DateTime _localNow;
+
+        public MonthCalendar(DateTime localNow)
+        {
+            _localNow = localNow;
+        }
+    }
+
+    /// <summary>The scripts, styles, resources and client variables a page renders.</summary>
+    public class PageResourceManager
+    {
+        public Dictionary<string, CrmUri> _styles = new Dictionary<string, CrmUri>();
+        public Dictionary<string, CrmUri> _scripts = new Dictionary<string, CrmUri>();
+        Dictionary<string, bool> _scriptsDetails = new Dictionary<string, bool>();
+        readonly List<string> _objectTags = new List<string>();
+
+        public readonly Dictionary<string, string> Resources = new Dictionary<string, string>();
+        public readonly Dictionary<string, string> ClientVars = new Dictionary<string, string>();
+        public static readonly Dictionary<string, string> InternalStrings = new Dictionary<string, string>();
+
+        public bool HasRendered { get; set; }
+
+        public void SetResource(string resourceId, string value)
+        {
+            Resources[resourceId] = value;
+        }
+
+        public void SetClientVar(string varId, string varValue)
+        {
+            ClientVars[varId] = varValue;
+        }
+
+        public void SetClientVar(string varId, bool varValue)
+        {
+            ClientVars[varId] = varValue ? "true" : "false";
+        }
+
+        public void SetScriptFile(string file)
+        {
+            var key = file.ToLowerInvariant();
+            if (!IsScriptFileLoaded(key))
+            {
+                _scripts.Add(key, CrmUri.Create(file, null));
+                _scriptsDetails.Add(key, false);
+            }
+        }
+
+        bool IsScriptFileLoaded(string scriptFilePath)
+        {
+            return _scripts.ContainsKey(scriptFilePath.ToLowerInvariant());
+        }
+
+        void SetShortMonthNamesResource()
+        {
+            SetResource("LOCID_SHORT_MONTH_NAMES", string.Join(",", CrmCultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames));
+        }
+
+        static string PrepareDatePattern(string shortDateFormat)
+        {
+            return shortDateFormat;
+        }
+
+        void AddObjectTag(CrmUri file)
+        {
+            _objectTags.Add(file.Path);
+        }
+
+        string GetInternalString(string resourceId)
+        {
+            string value;
+            return InternalStrings.TryGetValue(resourceId, out value) ? value : null;
+        }
+    }
+}
+
+namespace Microsoft.Crm.Application.Controls
+{
+    public class AppGrid
+    {
+        NameValueCollection Parameters { get; set; } = new NameValueCollection();
+    }
+}
+
+namespace Microsoft.Crm.Setup.Database
+{
+    public class SupportedCollationDictionary : Dictionary<int, string>
+    {
+    }
+
+    public static class DatabaseUtility
+    {
+        static SupportedCollationDictionary collationMap = new SupportedCollationDictionary();
+
+        public static string GetCollation(int lcid)
+        {
+            string collation;
+            return collationMap.TryGetValue(lcid, out collation) ? collation : null;
+        }
+    }
+}
