@@ -1,13 +1,14 @@
 using System;
 using System.Windows.Forms;
 using DRANOZA.Alvirex.CommandParser;
-using DRANOZA.Alvirex.Controls.ConsoleProgram;
+using DRANOZA.Alvirex.Controls;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Extensions;
 using DRANOZA.Alvirex.Library.Test;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.Net20;
 using DRANOZA.Alvirex.Logging;
+using DRANOZA.Alvirex.IPCExchange;
 
 namespace DRANOZA.Alvirex.CRM2016.Console
 {
@@ -21,7 +22,7 @@ namespace DRANOZA.Alvirex.CRM2016.Console
             string cmdLine = "";
             // The Xrm SDK resolver is registered before anything else, so that assemblies loaded
             // by the following steps can already be found.
-            GN_Parnian_Crm2016.Initialize_Microsoft_Xrm_Sdk_AssemblyResolver();
+            GN_Alvirex_Crm2016.Initialize_Microsoft_Xrm_Sdk_AssemblyResolver();
             if (args != null && args.Length > 0)
             {
                 foreach (var item in args)
@@ -61,7 +62,7 @@ namespace DRANOZA.Alvirex.CRM2016.Console
                 x.Parnian().EnableParnianNativeLog = false;
             });
 
-            DRANOZA.Alvirex.CRM2016.GN_Parnian_Crm2016.Crm2016(GlobalContext.Current.Extensions);
+            DRANOZA.Alvirex.CRM2016.GN_Alvirex_Crm2016.Crm2016(GlobalContext.Current.Extensions);
 
 
 
@@ -92,7 +93,7 @@ namespace DRANOZA.Alvirex.CRM2016.Console
                 }
                 else
                 {
-                    var module = new DRANOZA.Alvirex.Modules.ParnianModule();
+                    var module = DRANOZA.Alvirex.Modules.AlvirexModule.Instance;
                     module.Launch("");
                     System.Environment.Exit(0);
 
@@ -148,7 +149,7 @@ namespace DRANOZA.Alvirex.CRM2016.Console
                 cfg.HandleLog = log =>
                 {
                     // Entries below Debug are consumed without being printed.
-                    if (log.Level < LogEntryLevels.Debug)
+                    if (log.Level < LogLevel.DEBUG)
                         return true;
 
                     // Entries from other processes are indented and tagged with the process name

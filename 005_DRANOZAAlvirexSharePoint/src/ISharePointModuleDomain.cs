@@ -1,8 +1,6 @@
 using DRANOZA.Alvirex.SharePoint.Installation;
-using DRANOZA.Library;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.SharePoint.BeldeTo.Helpers;
 using DRANOZA.Alvirex.ServiceContext;
 using System.Diagnostics.Contracts;
 

@@ -5,12 +5,10 @@ using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
 using System.Windows.Forms;
-using DRANOZA.Alvirex.Controls.Dialogs;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Net20;
 using DRANOZA.Alvirex.ServiceContext;
 
-using DRANOZA.Alvirex.SharePoint.Controllers;
 using DRANOZA.Alvirex.SharePoint.Installation;
 using DRANOZA.Alvirex.SharePoint.Resources;
 
@@ -70,6 +68,7 @@ namespace DRANOZA.Alvirex.SharePoint
                 }
                 var result = moduleApplicationServices.ExcecuteDefaultInstallationSaga(x =>
                     {
+                        InstallationOptionsForm.Instance.Configure(x);
                     });
 
                 var test = (result == true);

@@ -3,20 +3,14 @@ using DRANOZA.Alvirex.DI;
 using DRANOZA.Alvirex.Library.GAC;
 using DRANOZA.Alvirex.SharePoint.Installation.Saga;
 using DRANOZA.Alvirex.SharePoint.Localization.Helpers;
-using DRANOZA.Alvirex.SharePoint.Localization.Saga;
-using DRANOZA.Alvirex.SharePoint.Services;
-using DRANOZA.Alvirex.SharePoint.SharePointServices;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.Services;
-using DRANOZA.Alvirex.Web.UI.Widgets;
-using Microsoft.Ajax.Utilities;
-using Microsoft.SharePoint;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.SharePoint.Configuration;
+using DRANOZA.Alvirex.SharePoint.BeldeTo;
 
 namespace DRANOZA.Alvirex.SharePoint
 {

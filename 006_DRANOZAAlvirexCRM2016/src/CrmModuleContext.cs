@@ -1,5 +1,7 @@
 using DRANOZA.Alvirex.CRM2016.Health;
 using DRANOZA.Alvirex.CRM2016.Installation;
+using DRANOZA.Alvirex.CRM2016.Messages;
+using DRANOZA.Alvirex.Messaging;
 using DRANOZA.Alvirex.CRM2016.Translation;
 using DRANOZA.Alvirex.DI;
 using DRANOZA.Alvirex.Library;
@@ -26,6 +28,15 @@ namespace DRANOZA.Alvirex.CRM2016 {
       registrar.Register<IContextApplication<ICrmModuleContext>, CrmModuleApplication>();
       registrar.Register<ICrmModuleDomain, CrmModuleApplication>();
       registrar.Register<IContextDomainServices<ICrmModuleContext>, CrmModuleApplication>();
+      // The console commands reach the application through the message bus.
+      registrar.Register<IMessageHandler<StatusCommmand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<ConnectCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<SagaCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<SagaCommitCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<SagaRollBackCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<SagaVerifyCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<ExportTranslationCommand>, CrmModuleApplication>();
+      registrar.Register<IMessageHandler<UploadTranslationCommand>, CrmModuleApplication>();
 
       // Transient lifetime means each resolution builds a new instance.
       registrar.Register<ICrmModuleConfiguration, CrmModuleConfiguration>(DependencyLifetime.Transient);

@@ -115,7 +115,7 @@ namespace DRANOZA.Alvirex.CRM2016
         public static readonly string LegacyFixupJs = Properties.Resources.app_legacy_fixup;
         public static readonly string AppJsFixup = Properties.Resources.app_js_fixup;
        
-        public static readonly string Alvirex_DateJs_CodeFragment = Properties.Resources.alvirex_fragment;
+        public static readonly string Alvirex_DateJs_CodeFragment = Properties.Resources.parnian_fragment;
         public static readonly string Alvirex_DateJs_Coe = Properties.Resources.date_persian;
         /// <summary>
         /// Hard-coded English text, not taken from the resource file, so it is never localized.

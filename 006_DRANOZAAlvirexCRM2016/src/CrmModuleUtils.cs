@@ -11,7 +11,6 @@ using Microsoft.Win32;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.GAC;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.CRM2016.Functional.Functions;
 using DRANOZA.Alvirex.CRM2016.Translation;
 using System.ServiceModel;
 using System.Timers;
@@ -34,7 +33,7 @@ namespace DRANOZA.Alvirex.CRM2016
         public const string REGKEY_VERIFICATION = "Software\\Microsoft\\StrongName\\Verification";
 
         public static string UserSuppliedServerUrl = "";
-        private static ILogger log = AlvirexModuleExtensions.GetAlvirexLogger(typeof(CrmModuleUtils));
+        private static ILogger log = typeof(CrmModuleUtils).GetLogger();
 
         #region Version Conversions 
 
@@ -321,6 +320,40 @@ namespace DRANOZA.Alvirex.CRM2016
                 , string.Concat(assemblyName.GetPublicKeyToken().Select(i => i.ToString("x2"))).ToUpperInvariant());
         }
 
+        /// <summary>
+        /// The satellite assemblies are delay-signed with the public key in Properties.Resources.crm, so
+        /// verification skipping is enabled when "*,&lt;its token&gt;" is registered.
+        /// </summary>
+        AssemblyName VerficationSkippingCrmAssemblyName()
+        {
+            var name = new AssemblyName { Name = "*" };
+            name.SetPublicKey(Properties.Resources.crm);
+            return name;
+        }
+
+        public bool IsVerificationSkippingEnabled()
+        {
+            var key = VerficationSkippingGetKey(VerficationSkippingCrmAssemblyName());
+            return VerficationSkippingGetAll().Any(k => string.Equals(k, key, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public bool EnableVerificationSkipping()
+        {
+            return VerficationSkippingAdd(VerficationSkippingCrmAssemblyName());
+        }
+
+        [System.Runtime.InteropServices.DllImport("advapi32.dll", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        static extern bool LogonUser(string user, string domain, string password, int logonType, int logonProvider, out IntPtr token);
+
+        public IDisposable Impersonate(string user, string domain, string password)
+        {
+            IntPtr token;
+            // LOGON32_LOGON_INTERACTIVE (2) with the default provider (0).
+            if (!LogonUser(user, domain, password, 2, 0, out token))
+                throw new System.ComponentModel.Win32Exception(System.Runtime.InteropServices.Marshal.GetLastWin32Error());
+            return System.Security.Principal.WindowsIdentity.Impersonate(token);
+        }
+
         public List<string> VerficationSkippingGetAll()
         {
             List<string> keys = new List<string>();
@@ -355,7 +388,7 @@ namespace DRANOZA.Alvirex.CRM2016
             , RegistryHive baseHive = RegistryHive.LocalMachine, RegistryView view = RegistryView.Default)
         {
             RegistryKey result = null;
-            result = Functional.Functions.UtilityFunctions.TryGetRegistryKey(path, writable, create, Throw, baseHive, view);          
+            result = new CRMUtility().TryGetRegistryKey(path, writable, create, Throw, baseHive, view);          
             return result;
         }
 
@@ -411,12 +444,12 @@ namespace DRANOZA.Alvirex.CRM2016
 
         public string _GetLangPackInstalledVersion(string langId)
         {
-            return LangPacks.GetLangPackInstalledVersion(langId, CrmModuleUtils.CRMLocationRegistryPath);
+            return GetLangPackInstalledVersion(langId);
         }
 
         public bool _SetLangPackInstalledVersion(string langId, string version)
         {
-            return LangPacks.SetLangPackInstalledVersion(langId, version, CrmModuleUtils.CRMLocationRegistryPath);
+            return SetLangPackInstalledVersion(langId, version);
         }
 
         public string GetLangPackInstalledVersion(string langId)
@@ -505,8 +538,8 @@ namespace DRANOZA.Alvirex.CRM2016
             {
                 log.Start(methodName);
 
-                string fragment = Resources.alvirex_fragment;
-                string datePersian = Resources.date_persian;
+                string fragment = Properties.Resources.parnian_fragment;
+                string datePersian = Properties.Resources.date_persian;
 
                 var packPath = Path.Combine(this.GetCRMInstallationPath(), @"CRMWeb\_static\_controls\datetime");
                 var datePath = Path.Combine(this.GetCRMInstallationPath(), @"CRMWeb\_static\_controls\datetime\date.js");
@@ -585,7 +618,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 const string disengage = "\r\n // Alvirex End";
 
                 string file = Path.Combine(this.GetCRMInstallationPath(), @"CRMWeb\_static\_common\scripts\wall.control.js");
-                string wallFragment = Resources.Wall_Control_Fragment;
+                string wallFragment = Properties.Resources.Wall_Control_Fragment;
                 if (!File.Exists(file)) throw new InvalidTimeZoneException(string.Format("File not found. WallControl.Js was not found in the expected location: {0}", file));
                 string original = File.ReadAllText(file);
                 int p = original.IndexOf(engage);
@@ -630,7 +663,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 const string disengage = "\r\n // Alvirex End";
 
                 string file = Path.Combine(this.GetCRMInstallationPath(), @"CRMWeb\_static\_grid\action.js");
-                string wallFragment = Resources.wijmo_calendar_fixup;
+                string wallFragment = Properties.Resources.wijmo_calendar_fixup;
                 if (!File.Exists(file)) throw new InvalidTimeZoneException(string.Format("File not found. Action.Js was not found in the expected location: {0}", file));
                 string original = File.ReadAllText(file);
                 int p = original.IndexOf(engage);
@@ -800,7 +833,7 @@ namespace DRANOZA.Alvirex.CRM2016
             string targetJsFile = "presence.js";
             try
             {
-                string fileFragment = Resources.installedLocales_fragment;
+                string fileFragment = Properties.Resources.installedLocales_fragment;
                 string filePath = Path.Combine(this.GetCRMInstallationPath(), @"CRMWeb\_static\_common\scripts\presence.js");
                 if (!File.Exists(filePath))
                 {
@@ -878,7 +911,7 @@ namespace DRANOZA.Alvirex.CRM2016
 
         public string GetServerLanguagePackPath()
         {
-            return LangPacks.GetServerLangPackPath(this.IsCrmInstalled, this.GetCRMInstallationPath);
+            return UtilsEx.GetServerLangPackPath();
 
         }
 

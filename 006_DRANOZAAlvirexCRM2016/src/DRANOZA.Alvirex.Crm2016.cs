@@ -111,12 +111,12 @@ namespace DRANOZA.Alvirex.CRM2016
             }
             return result;
         }
-        public static IEnumerable<Alvirex.CRM2016.XrmWebResourceEx> GetAllWebResources(
+        public static IEnumerable<Translation.XrmWebResource> GetAllWebResources(
             this IOrganizationServiceEx This,
             int langCode
             )
         {
-            List<Alvirex.CRM2016.XrmWebResourceEx> result = new List<Alvirex.CRM2016.XrmWebResourceEx>();
+            List<Translation.XrmWebResource> result = new List<Translation.XrmWebResource>();
 
 
             Microsoft.Xrm.Sdk.IOrganizationService service = This.TryGetService(true, true) as Microsoft.Xrm.Sdk.IOrganizationService;
@@ -128,16 +128,16 @@ namespace DRANOZA.Alvirex.CRM2016
             };
 
             var res = service.RetrieveMultiple(q);
-            result = res.Entities.Select(x => new Alvirex.CRM2016.XrmWebResourceEx(x.Attributes)).ToList();
+            result = res.Entities.Select(x => new Translation.XrmWebResource(x)).ToList();
             return result;
         }
 
-        public static IEnumerable<XrmWebResourceEx> GetWebResourcesByLanguageId(
+        public static IEnumerable<Translation.XrmWebResource> GetWebResourcesByLanguageId(
             this IOrganizationServiceEx This,
             int langCode
             )
         {
-            List<Alvirex.CRM2016.XrmWebResourceEx> result = new List<Alvirex.CRM2016.XrmWebResourceEx>();
+            List<Translation.XrmWebResource> result = new List<Translation.XrmWebResource>();
 
 
             Microsoft.Xrm.Sdk.IOrganizationService service = This.TryGetService(true, true) as Microsoft.Xrm.Sdk.IOrganizationService;
@@ -154,17 +154,17 @@ namespace DRANOZA.Alvirex.CRM2016
             q.Criteria.AddCondition("languagecode", Microsoft.Xrm.Sdk.Query.ConditionOperator.Equal, langCode);
 
             var res = service.RetrieveMultiple(q);
-            result = res.Entities.Select(x => new Alvirex.CRM2016.XrmWebResourceEx(x.Attributes)).ToList();
+            result = res.Entities.Select(x => new Translation.XrmWebResource(x)).ToList();
 
 
             return result;
         }
 
 
-        internal static IEnumerable<Alvirex.CRM2016.XrmWebResourceEx> GetWebResourcesByName(this IOrganizationServiceEx This,
+        internal static IEnumerable<Translation.XrmWebResource> GetWebResourcesByName(this IOrganizationServiceEx This,
            string name)
         {
-            List<Alvirex.CRM2016.XrmWebResourceEx> result = new List<Alvirex.CRM2016.XrmWebResourceEx>();
+            List<Translation.XrmWebResource> result = new List<Translation.XrmWebResource>();
 
 
             Microsoft.Xrm.Sdk.IOrganizationService service = This.TryGetService(true, true) as Microsoft.Xrm.Sdk.IOrganizationService;
@@ -182,16 +182,16 @@ namespace DRANOZA.Alvirex.CRM2016
             var res = service.RetrieveMultiple(q);
 
 
-            result = res.Entities.Select(x => new Alvirex.CRM2016.XrmWebResourceEx(x.Attributes)).ToList();
+            result = res.Entities.Select(x => new Translation.XrmWebResource(x)).ToList();
             return result;
         }
 
-        internal static Alvirex.CRM2016.XrmCustomControlResourceEx GetCustomControlResourceForWebResource(
+        internal static Translation.XrmCustomControlResource GetCustomControlResourceForWebResource(
             this IOrganizationServiceEx This,
             Guid webResourceId
             )
         {
-            Alvirex.CRM2016.XrmCustomControlResourceEx result = null;
+            Translation.XrmCustomControlResource result = null;
 
             Microsoft.Xrm.Sdk.IOrganizationService service = This.TryGetService(true, true) as Microsoft.Xrm.Sdk.IOrganizationService;
 
@@ -206,7 +206,7 @@ namespace DRANOZA.Alvirex.CRM2016
             var res = service.RetrieveMultiple(q);
             // This gives null when no row matches. When several match, the query sets no order, so
             // which row comes first is not fixed.
-            result = res.Entities.Select(x => new Alvirex.CRM2016.XrmCustomControlResourceEx(x.Attributes)).ToList().FirstOrDefault();
+            result = res.Entities.Select(x => new Translation.XrmCustomControlResource(x.Attributes)).ToList().FirstOrDefault();
             return result;
         }
 
@@ -880,6 +880,14 @@ namespace DRANOZA.Alvirex.CRM2016
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// string.Format over the string, as the step messages use it.
+        /// </summary>
+        public static string fmt(this string format, params object[] args)
+        {
+            return string.Format(format, args);
         }
 
         public static System.Diagnostics.FileVersionInfo GetFileVersionInfo(this System.Reflection.Assembly assembly)

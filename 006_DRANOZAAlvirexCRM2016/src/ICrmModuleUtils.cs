@@ -59,5 +59,9 @@ namespace DRANOZA.Alvirex.CRM2016
         Version GetInstalledCrmServerVersion();
         string[] GetCrmOrganizationNames();
         void SetUserSuppliedServerUrl(string url);
+        /// <summary>
+        /// Runs as the given Windows user until the returned object is disposed.
+        /// </summary>
+        IDisposable Impersonate(string user, string domain, string password);
     }
 }

@@ -24,7 +24,7 @@ namespace DRANOZA.Alvirex.CRM2016
         string Password { get; }
         string OrganizationName { get; }
         bool IsConnected();
-        bool Update(XrmEntity entity);
+        bool Update(Translation.XrmWebResource entity);
         void Test();
         /// <summary>
         /// Nullable: there may be no user id to return.

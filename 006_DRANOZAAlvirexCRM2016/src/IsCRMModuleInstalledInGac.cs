@@ -14,7 +14,7 @@ namespace DRANOZA.Alvirex.CRM2016
     public class IsCRMModuleInstalledInGac : LoggingDiaognosticItem
     {
         public IsCRMModuleInstalledInGac(DRANOZA.ILogger logger)
-            : base(Resources.DIAG_GNCO_IsCRMModuleInstalled, Resources.DIAG_GNCO_IsCRMModuleInstalled_Description, logger)
+            : base(Properties.Resources.DIAG_GNCO_IsCRMModuleInstalled, Properties.Resources.DIAG_GNCO_IsCRMModuleInstalled_Description, logger)
         {
         }
 

@@ -12,7 +12,7 @@ namespace DRANOZA.Alvirex.CRM2016
     public class IsMicrosoftCRMInstalled : LoggingDiaognosticItem
     {
         public IsMicrosoftCRMInstalled(DRANOZA.ILogger logger)
-            :base(Resources.DIAG_UGlobal_IsMicrosoftCRMInstalled, Resources.DIAG_UGlobal_IsMicrosoftCRMInstalled_Description, logger)
+            :base(Properties.Resources.DIAG_UGlobal_IsMicrosoftCRMInstalled, Properties.Resources.DIAG_UGlobal_IsMicrosoftCRMInstalled_Description, logger)
         {
         }
 

@@ -13,7 +13,7 @@ namespace DRANOZA.Alvirex.CRM2016
     {
         // constructors
         public Is_faDate_JS_Installed(DRANOZA.ILogger  logger)
-            : base(Resources.DIAG_GNCO_Is_faDate_JS_Installed, Resources.DIAG_GNCO_Is_faDate_JS_Installed_Description,logger)
+            : base(Properties.Resources.DIAG_GNCO_Is_faDate_JS_Installed, Properties.Resources.DIAG_GNCO_Is_faDate_JS_Installed_Description,logger)
         {
         }
 

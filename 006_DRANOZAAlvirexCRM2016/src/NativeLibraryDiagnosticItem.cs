@@ -12,13 +12,13 @@ namespace DRANOZA.Alvirex.CRM2016
     public class IsParnianLibraryInstalledInGac : LoggingDiaognosticItem
     {
         public IsParnianLibraryInstalledInGac(DRANOZA.ILogger logger)
-            : base(Resources.DIAG_GNCO_ParnianLibraryInGac, Resources.DIAG_GNCO_ParnianLibraryInGac_Description, logger)
+            : base(Properties.Resources.DIAG_GNCO_ParnianLibraryInGac, Properties.Resources.DIAG_GNCO_ParnianLibraryInGac_Description, logger)
         {
         }
 
         public override bool Install()
         {
-            var assembly = typeof(CustomPersianCulture).Assembly;
+            var assembly = typeof(NativeLibraryHelper).Assembly;
             bool AssemblyPresent = false;
             string method = typeof(IsParnianLibraryInstalledInGac) + ".Install";
             Logger.Start(method, " Starts ");
@@ -65,7 +65,7 @@ namespace DRANOZA.Alvirex.CRM2016
         /// </summary>
         public override bool Uninstall()
         {
-            var assembly = typeof(CustomPersianCulture).Assembly;
+            var assembly = typeof(NativeLibraryHelper).Assembly;
             bool AssemblyPresent = false;
             bool Success = false;
             string method = typeof(IsParnianLibraryInstalledInGac) + ".Uninstall";
@@ -125,7 +125,7 @@ namespace DRANOZA.Alvirex.CRM2016
         DRANOZA.Alvirex.Library.IParnianModule m_Module;
 
         public IsCRMLicenseValid(DRANOZA.Alvirex.Library.IParnianModule Module, DRANOZA.ILogger logger)
-            : base(Resources.DIAG_GNCO_LicenseCheck, Resources.DIAG_GNCO_LicenseCheck_Description, logger)
+            : base(Properties.Resources.DIAG_GNCO_LicenseCheck, Properties.Resources.DIAG_GNCO_LicenseCheck_Description, logger)
         {
             // Module may be null. Install then reports failure without calling CheckLicense.
             m_Module = Module;
@@ -170,7 +170,7 @@ namespace DRANOZA.Alvirex.CRM2016
     public class CoreLibrary_AvailabilityCheck : LoggingDiaognosticItem
     {
         public CoreLibrary_AvailabilityCheck(DRANOZA.ILogger logger)
-            : base(Resources.DIAG_GNCO_CoreLibraryAvailabilityCheck, Resources.DIAG_GNCO_CoreLibraryAvailabilityCheck_Description, logger)
+            : base(Properties.Resources.DIAG_GNCO_CoreLibraryAvailabilityCheck, Properties.Resources.DIAG_GNCO_CoreLibraryAvailabilityCheck_Description, logger)
         {
         }
 

@@ -1,11 +1,9 @@
 using DRANOZA;
-using DRANOZA.CRM;
 using DRANOZA.Alvirex.BeldeTo.CRM2016;
 using DRANOZA.Alvirex.BeldeTo.CRM2019;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
-using Microsoft.Xrm.Sdk.Deployment;
 using Microsoft.Xrm.Sdk.Discovery;
 using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
@@ -263,8 +261,9 @@ namespace DRANOZA.Alvirex.CRM2016
                 {
                     // The discovery endpoint is built from scheme, host and port only, with no
                     // organization segment.
-                    var serviceConfiguration = ServiceConfigurationFactory.CreateManagement<IDiscoveryService>(_uri.GetDiscoveryServiceUri()); // Create Discovery Service Uri.
-                    _discoveryService = new DiscoveryServiceProxy(serviceConfiguration, _credential.GetClientCredentials());                  // Create Discovery Service.
+                    var serviceConfiguration = Stubs.CrmServer.CrmServerStandIn.IsStandIn(_uri) ? null : ServiceConfigurationFactory.CreateManagement<IDiscoveryService>(_uri.GetDiscoveryServiceUri()); // Create Discovery Service Uri.
+                    _discoveryService = Stubs.CrmServer.CrmServerStandIn.ConnectDiscovery(_uri.GetDiscoveryServiceUri(), _credential.GetClientCredentials().Windows.ClientCredential)
+                        ?? new DiscoveryServiceProxy(serviceConfiguration, _credential.GetClientCredentials());                  // Create Discovery Service.
                 }
                 catch 
                 {}
@@ -293,10 +292,11 @@ namespace DRANOZA.Alvirex.CRM2016
                         throw new InvalidOperationException(string.Format("Invalid Organization Name:'{0}'. To open an organization service we need a valid orgaanization name.", _uri.OrganizationName));
                     }
 
-                    _organizationService = new OrganizationServiceProxy(_uri.GetOrganizationServiceUri(), null, _credential.GetClientCredentials(), null);    //Create Organization Service.
+                    _organizationService = Stubs.CrmServer.CrmServerStandIn.ConnectOrganization(_uri.GetOrganizationServiceUri(), _credential.GetClientCredentials().Windows.ClientCredential)
+                        ?? new OrganizationServiceProxy(_uri.GetOrganizationServiceUri(), null, _credential.GetClientCredentials(), null);    //Create Organization Service.
                     // Twelve minutes: this proxy also carries long requests such as translation
                     // import, publish-all and language provisioning.
-                    if (_organizationService != null) ((OrganizationServiceProxy)_organizationService).Timeout = new TimeSpan(0, 12, 0);
+                    if (_organizationService is OrganizationServiceProxy) ((OrganizationServiceProxy)_organizationService).Timeout = new TimeSpan(0, 12, 0);
                     if (_organizationService == null && throwException)
                     {
                         throw new InvalidOperationException(string.Format("Organization Service Connection Failed. Url:'{0}', UserName:'{1}\\{2}'", _uri.GetOrganizationServiceUri().ToString(), _credential.DomainName, _credential.UserName));
@@ -563,7 +563,7 @@ namespace DRANOZA.Alvirex.CRM2016
             var coll = service.RetrieveMultiple(query);
         }
 
-        public bool Update(XrmEntity entity)
+        public bool Update(Translation.XrmWebResource entity)
         {
             bool ret = false;
             try
@@ -571,8 +571,8 @@ namespace DRANOZA.Alvirex.CRM2016
                 // An empty Id means a new record. The id returned by Create is written back onto
                 // the entity, so a second call with the same entity updates that record instead of
                 // creating another one.
-                if (entity.Entity.Id == System.Guid.Empty) entity.Entity.Id = TryGetService(true, true).Create(entity.Entity); else
-                    TryGetService(true, true).Update(entity.Entity);
+                if (entity.CrmEntity.Id == System.Guid.Empty) entity.CrmEntity.Id = TryGetService(true, true).Create(entity.CrmEntity); else
+                    TryGetService(true, true).Update(entity.CrmEntity);
 
                 ret = true;
 

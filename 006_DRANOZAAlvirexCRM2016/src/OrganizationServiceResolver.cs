@@ -1,4 +1,3 @@
-using DRANOZA.Alvirex.CRM2016.Requests;
 using DRANOZA.Alvirex.DI;
 using DRANOZA.Alvirex.ServiceContext;
 using System;

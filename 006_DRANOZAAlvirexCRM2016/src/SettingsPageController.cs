@@ -1,16 +1,10 @@
 using DRANOZA;
 using DRANOZA.Alvirex.CRM;
-using DRANOZA.Alvirex.CRM.Customization;
-using DRANOZA.Alvirex.CRM2016.Diagnostics;
 using DRANOZA.Alvirex.CRM2016.Installation;
-using DRANOZA.Alvirex.CRM2016.Sql.Statics;
 using DRANOZA.Alvirex.CRM2016.Translation;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-using DRANOZA.Alvirex.CRM2016.WebResources;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Controls;
-using DRANOZA.Alvirex.Library.Mvc;
-using DRANOZA.Alvirex.Library.Security;
 using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.ServiceContext;
 using Microsoft.Crm.Sdk.Messages;
@@ -319,7 +313,7 @@ namespace DRANOZA.Alvirex.CRM2016
             };
             Controls.EnableModule.Click = (ctrl) =>
             {
-                var res = this._CrmModuleApplication.ExceuteEnableParnianModuleSaga();
+                var res = this._CrmModuleApplication.ExceuteEnableAlvirexModuleSaga();
                 // The status is read again after enabling so the page shows the module state after
                 // the saga.
                 RefreshModuleStatus();
@@ -426,7 +420,7 @@ namespace DRANOZA.Alvirex.CRM2016
         }
         void RefreshModuleStatus()
         {
-            var mod = this._CrmModuleContext.ParnianModule;
+            var mod = this._CrmModuleContext.AlvirexModule;
             mod.ReadStatus(true);
             // Each status value is written as the string "TRUE" or "FALSE".
             this.Controls.Active.Value = mod.IsActive ? "TRUE" : "FALSE";
@@ -480,7 +474,7 @@ namespace DRANOZA.Alvirex.CRM2016
             {
                 x.ContextObject = this._installationOptions;
                 x.UseDefaultInteractiveDialogue();
-                x.Dialogue.PrimaryCaption = CrmModuleResources.SAGA_PersianDate_EnableParnianModule;
+                x.Dialogue.PrimaryCaption = CrmModuleResources.SAGA_PersianDate_EnableAlvirexModule;
                 x.Dialogue.PrimaryDescription = "";
                 x.ConfigureDialogue = y =>
                 {

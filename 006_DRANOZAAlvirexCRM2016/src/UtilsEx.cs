@@ -1,4 +1,3 @@
-using DRANOZA.Library.Services;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.CRM2016.Translation;
@@ -14,7 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using CRMModules;
 using System.Text;
 using System.Globalization;
 
@@ -28,7 +26,7 @@ namespace DRANOZA.Alvirex.CRM2016
         public const string CrmTranslationFileName = "CrmTranslations.xml";
 
         #region Internals And Debug
-        private static ILogger log = typeof(UtilsEx).GetAlvirexLogger();
+        private static ILogger log = typeof(UtilsEx).GetLogger();
         private static int MAX_COPY_TIMEOUT = 60000;
         #endregion
 
@@ -1101,7 +1099,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 {
                     throw new InvalidOperationException(string.Format("Invalid language id. Language should be a 4 digit string and should not be '1033'. Lang:{0}", lang));
                 }
-                if (invariant.Validate().Count > 0)
+                if (invariant.Validate(false).Count > 0)
                 {
                     List<MissingFile> missingFiles = invariant.Validate(false);
                     if (missingFiles.Count > 0)
@@ -1182,14 +1180,14 @@ namespace DRANOZA.Alvirex.CRM2016
                         }
 
                         // The satellite is saved with the target culture (from lanId, e.g. 1065)
-                        // and is delay-signed. It carries the public key from Resources.crm unless
+                        // and is delay-signed. It carries the public key from Properties.Resources.crm unless
                         // DonotSignResourceAssemblies is set.
                         ass.SaveAs(x =>
                         {
                             x.Path = binFolder;
                             x.Culture = new CultureInfo(lanId);
                             x.DelaySign = true;
-                            x.PublicToken = context.DonotSignResourceAssemblies ? null : Resources.crm;
+                            x.PublicToken = context.DonotSignResourceAssemblies ? null : Properties.Resources.crm;
                             fileName = Path.Combine(x.Path, x.FileName);
                         });
 
@@ -1461,7 +1459,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 {
                     throw new InvalidOperationException(string.Format("Invalid language id. Language should be a 4 digit string and should not be '1033'. Lang:{0}", lang));
                 }
-                if (invariant.Validate().Count > 0)
+                if (invariant.Validate(false).Count > 0)
                 {
                     List<MissingFile> missingFiles = invariant.Validate(false);
                     if (missingFiles.Count > 0)
@@ -1499,17 +1497,17 @@ namespace DRANOZA.Alvirex.CRM2016
                     });
 
                     ResourceAssemblyHelper ass = invariant.GetAssembyByFileName(file.FileName);
-                    ResourceWorksheet ws = xl.GetResourceWorksheet(file.ExcelTableName, false);
+                    ResourceWorksheet rws = xl.GetResourceWorksheet(file.ExcelTableName, false);
                     string fileName = string.Empty;
                     log.Debug(methodName, "Processing resource assembly:'{0}", file.FileName);
 
-                    if (ass != null && ws != null)
+                    if (ass != null && rws != null)
                     {
                         int stepCounter = 0;
                         int total = ass.ResourceTables[0].ResourceStrings.Count;
                         foreach (ResourceAssemblyHelper.ResourceString str in ass.ResourceTables[0].ResourceStrings)
                         {
-                            ResourceWorksheet.ResourceRow r = ws.GetByKey(str.Key);
+                            ResourceWorksheet.ResourceRow r = rws.GetByKey(str.Key);
                             string val = r != null && r.GetLabelCell(lang) != null ? r.GetLabelCell(lang).Value : str.Value;
                             ass.ResourceTables[0].AddResourceString(str.Key, val);
 
@@ -1522,7 +1520,7 @@ namespace DRANOZA.Alvirex.CRM2016
                         {
                             x.Path = binFolder;
                             x.Culture = new CultureInfo(lanId);
-                            x.PublicToken = Resources.crm;
+                            x.PublicToken = Properties.Resources.crm;
                             fileName = Path.Combine(x.Path, x.FileName);
                         });
 
@@ -3301,12 +3299,12 @@ namespace DRANOZA.Alvirex.CRM2016
                 if(crmVersion.Major == 9)
                 { 
                     if (serviceVersion.Minor < 1)
-                        r = new TranslationZipFile(null, new MemoryStream(Resources.DefaultTranslation_v9_0));
+                        r = new TranslationZipFile(null, new MemoryStream(Properties.Resources.DefaultTranslation_v9_0));
                     else
-                        r = new TranslationZipFile(null, new MemoryStream(Resources.DefaultTranslation_v9_1));
+                        r = new TranslationZipFile(null, new MemoryStream(Properties.Resources.DefaultTranslation_v9_1));
                 }
                 else
-                r = new TranslationZipFile(null, new MemoryStream(Resources.DefaultTranslation));
+                r = new TranslationZipFile(null, new MemoryStream(Properties.Resources.DefaultTranslation));
             }
             catch (Exception err)
             {
@@ -3345,7 +3343,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 // exception makes the answer false.
                 for (int i = 0; i < service.GetNumberOfActiveProcesses(); i++)
                 {
-                    AlvirexProcessRemoteInfo pr = new AlvirexProcessRemoteInfo(service.RemoteExecuteCommand(service.GetActiveProcessID(i), "info", 6).Reply);
+                    ParnianProcessRemoteInfo pr = new ParnianProcessRemoteInfo(service.RemoteExecuteCommand(service.GetActiveProcessID(i), "info", 6).Reply);
                     if (pr.FileName.ToLowerInvariant().Contains("w3wp.exe") && pr.IsActivated) return true;
                 }
             }

@@ -29,7 +29,7 @@ namespace DRANOZA.Alvirex.Office
         public const string AddinDescription = "Parnian Provides Persian Calendar support in Microsoft Office";
         public const string KEY_ROOT = @"SOFTWARE\Microsoft\Office";
 
-        private ILogger logger = GNExtensions.GetLogger(typeof(OfficeHelper));
+        private DRANOZA.ILogger logger = GNExtensions.GetLogger(typeof(OfficeHelper));
 
         public OfficeHelper()
         {
@@ -844,7 +844,7 @@ namespace DRANOZA.Alvirex.Office
 
         }
 
-        public IOfficeApplicationHelper[] GetAll(FuncNet20<IOfficeApplicationHelper, bool> selector = null)
+        public IOfficeApplicationHelper[] GetAll(Func<IOfficeApplicationHelper, bool> selector = null)
         {
 
             List<IOfficeApplicationHelper> result = new List<IOfficeApplicationHelper>();
@@ -874,6 +874,12 @@ namespace DRANOZA.Alvirex.Office
         {
             return this.GetAll(x => x.IsInstalled);
         }
+
+        /// <summary>
+        /// File name of the 32-bit Office add-in.
+        /// </summary>
+        public string GetOffice32bitApplicationName()
+            => ParnianOfficeResources.Constants.AddinFileName32;
 
         #endregion
     }

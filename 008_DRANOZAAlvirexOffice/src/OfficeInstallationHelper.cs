@@ -18,13 +18,13 @@ namespace DRANOZA.Alvirex.Office
     //
     // Summary:
     //     Installation helper for the Office module.
-    class OfficeInstallationHelper : IContextService<IAlvirexOfficeContext>, ISagaHealthFactory
+    class OfficeInstallationHelper : IContextService<IParnianOfficeContext>, ISagaHealthFactory
     {
         private IOfficeHelper officeHelper;
         private IResourceHelper resourceHelper;
         private IFontHelper fontHelper;
-        private IAlvirexOfficeContext _context;
-        private IAlvirexContextApplication _AlvirexModuleApplication = null;
+        private IParnianOfficeContext _context;
+        private IParnianContextApplication _AlvirexModuleApplication = null;
         /// <summary>
         /// Constructor
         /// </summary>
@@ -42,8 +42,8 @@ namespace DRANOZA.Alvirex.Office
         {
             officeHelper = new OfficeHelper();
             // _context must be resolved first, because the next three lines read from it.
-            _context = GNLibInstance<GNLib20, IGNLibInstance>.Context.GetContext<IAlvirexOfficeContext>();
-            _AlvirexModuleApplication = _context.Resolve<IAlvirexContextApplication>();
+            _context = GNLibInstance<GNLib20, IGNLibInstance>.Context.GetContext<IParnianOfficeContext>();
+            _AlvirexModuleApplication = _context.Resolve<IParnianContextApplication>();
             this.resourceHelper = this._context.GetContext<ILib20Context>().Utils.GetResourceHelper(this.GetType().Assembly);
             fontHelper = this._context.Utils.GetFontHelper();
         }
@@ -71,7 +71,7 @@ namespace DRANOZA.Alvirex.Office
         /// <returns></returns>
         public ISagaAction GetOfficeApplicationSaga(OfficeApplicationNames applicationName, SagaAction saga = null)
         {
-            var res = GN_Library_Net20.GetContext<IAlvirexOfficeContext>(this).Resources;
+            var res = GN_Library_Net20.GetContext<IParnianOfficeContext>(this).Resources;
 
             // A caller-supplied saga is filled in and returned. This lets the method configure a
             // child created by AddAction.
@@ -91,7 +91,7 @@ namespace DRANOZA.Alvirex.Office
                     default:
                         // Execute, and any operation not listed, registers the add-in. Reverse and
                         // IsValid do nothing and report success.
-                        this.officeHelper.RegisterAlvirexAddin(applicationName);
+                        this.officeHelper.RegisterParnianAddin(applicationName, false);
                         break;
                 }
                 return quit;
@@ -188,8 +188,8 @@ namespace DRANOZA.Alvirex.Office
         {
             // app comes from the global context, while the installation service comes from this
             // module's context.
-            IAlvirexContextApplication app = GlobalContextNet20.Current.GetContext<IAlvirexModuleContext>().ApplicationServices;
-            IAlvirexInstallationServices alvirexInstallationService = this._context.Resolve<IAlvirexInstallationServices>();
+            IParnianContextApplication app = GlobalContextNet20.Current.GetContext<IParnianModuleContext>().ApplicationServices;
+            IParnianInstallationServices alvirexInstallationService = this._context.Resolve<IParnianInstallationServices>();
 
             var result = saga ?? new SagaAction();
             result.Name = this._context.Resources.WINDOWS_SERVICE_SAGA_NAME;
@@ -199,11 +199,11 @@ namespace DRANOZA.Alvirex.Office
             {
                 SagaStatus result1 = SagaStatus.Undifined;
 
-                var options = ctx.ContextObject as AlvirexGeneralConfiguration;
+                var options = ctx.ContextObject as ParnianGeneralConfiguration;
                 var operation = ctx.Operation;
 
                 //If a general configuration is supplied, the operation follows its
-                //AlvirexGeneralConfiguration.WindowsService setting.
+                //ParnianGeneralConfiguration.WindowsService setting.
                 if (options != null)
                 {
                     // A supplied configuration overrides ctx.Operation, so even an IsValid run
@@ -213,7 +213,7 @@ namespace DRANOZA.Alvirex.Office
                 switch (operation)
                 {
                     case SagaOperations.Execute:
-                        var installService = this._context.Resolve<IAlvirexInstallationServices>();
+                        var installService = this._context.Resolve<IParnianInstallationServices>();
                         // Any installed service is uninstalled before InstallAndStart, so the new
                         // service points at the Alvirex32.exe next to this assembly.
                         if (installService.IsWindowsServiceInstalled())
@@ -221,7 +221,7 @@ namespace DRANOZA.Alvirex.Office
                             installService.InstallWindowsService(x => x.Action = InstallationServiceOptions.Actions.Uninstall);
                         }
 
-                        result1 = app.InstallAlvirexService(_opt =>
+                        result1 = app.InstallParnianService(_opt =>
                         {
                             // Alvirex32.exe is expected in the same folder as the assembly that
                             // holds this class.
@@ -334,7 +334,7 @@ namespace DRANOZA.Alvirex.Office
             result.Description = "Registers 'Native Library' Components.";
             // path is the folder of the assembly that holds the native service type. Registration
             // counts as successful only when the library is loaded from there.
-            var service = AlvirexOfficeExtensions.GetAlvirexContext(this._context).NativeServices;
+            var service = this._context.GetParnianContext().NativeServices;
             string path = Path.GetDirectoryName(service.GetType().Assembly.Location);
             result.Action = ctx =>
             {
@@ -343,7 +343,7 @@ namespace DRANOZA.Alvirex.Office
                 {
                     //Register
                     case SagaOperations.Execute:
-                        service.Initialize(true, true, -1, false, path);
+                        service.Initialize(true, true, (NativeLogLevel)(-1), false, path);
                         
                         // The paths are compared case-insensitively, so "C:\Lib" matches "c:\lib".
                         // A trailing backslash on only one side makes them differ.
@@ -391,7 +391,7 @@ namespace DRANOZA.Alvirex.Office
         public SagaAction ConfigureWindowsModuleSaga(SagaAction saga)
         {
             saga = saga ?? new SagaAction();
-            saga.DisplayName = ContextResources<AlvirexOfficeResources, IAlvirexOfficeContext>.Instance.SAGA_ENABLE_WINDOWS_MODULE;
+            saga.DisplayName = ContextResources<ParnianOfficeResources, IParnianOfficeContext>.Instance.SAGA_ENABLE_WINDOWS_MODULE;
             saga.Action = (ctx) =>
             {
                 SagaStatus res = SagaStatus.Faulted;
@@ -429,7 +429,7 @@ namespace DRANOZA.Alvirex.Office
                     default:
                         // AlvirexModule.Instance is enabled before the library module. The Reverse
                         // branch disables only the library module.
-                        var module = AlvirexModule.Instance;
+                        var module = ParnianModule.Instance;
                         module.Enable();
                         res = this._AlvirexModuleApplication.EnableLibraryModule() ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
                         break;
@@ -449,7 +449,7 @@ namespace DRANOZA.Alvirex.Office
         public SagaAction ConfigureWindowsServiceApplySettingsSaga(SagaAction saga)
         {
             saga = saga ?? new SagaAction();
-            IAlvirexInstallationServices alvirexInstallationService = this._context.Resolve<IAlvirexInstallationServices>();
+            IParnianInstallationServices alvirexInstallationService = this._context.Resolve<IParnianInstallationServices>();
             saga.Name = this._context.Resources.WINDOWS_SERVICE_SAGA_NAME;
             saga.DisplayName = this._context.Resources.WINDOWS_SERVICE_SAGA_DISPLAY_NAME;
             saga.Description = this._context.Resources.WINDOWS_SERVICE_SAGA_DESCRIPTION;
@@ -457,10 +457,10 @@ namespace DRANOZA.Alvirex.Office
             {
                 SagaStatus result = SagaStatus.ExecutedSuccessfuly;
 
-                // ctx.ContextObject must be a AlvirexGeneralConfiguration. Unlike
+                // ctx.ContextObject must be a ParnianGeneralConfiguration. Unlike
                 // ConfigureWindowsServiceInstallationSaga, this action has no fallback to
                 // ctx.Operation.
-                var options = ctx.ContextObject as AlvirexGeneralConfiguration;
+                var options = ctx.ContextObject as ParnianGeneralConfiguration;
 
                 alvirexInstallationService.InstallWindowsService(x =>
                  {
@@ -492,7 +492,7 @@ namespace DRANOZA.Alvirex.Office
         /// </summary>
         /// <param name="configure"></param>
         /// <returns></returns>
-        public SagaAction GetApplyWindowsSettingsSaga(Action<AlvirexGeneralConfiguration> configure)
+        public SagaAction GetApplyWindowsSettingsSaga(Action<ParnianGeneralConfiguration> configure)
         {
             var _res = this._context.Resources;
 
@@ -504,7 +504,7 @@ namespace DRANOZA.Alvirex.Office
             result.Description = _res.APPLY_GENERAL_SETTINGS_SAGA_DESCRIPTION;
             // This is the shared Current instance, and configure changes it in place. The child
             // actions below read it when they run, not when they are built.
-            var options = SimpleConfiguration<AlvirexGeneralConfiguration>.Current;
+            var options = SimpleConfiguration<ParnianGeneralConfiguration>.Current;
 
             if (configure != null)
                 configure(options);
@@ -520,8 +520,8 @@ namespace DRANOZA.Alvirex.Office
                 x.Action = (ctx) =>
                 {
                     SagaStatus res = SagaStatus.Undifined;
-                    var app = AlvirexOfficeExtensions.GetAlvirexContext(this._context).ApplicationServices;
-                    var module = AlvirexOfficeExtensions.GetAlvirexContext(this._context).LibraryModule;
+                    var app = this._context.GetParnianContext().ApplicationServices;
+                    var module = this._context.GetParnianContext().LibraryModule;
 
                     try
                     {
@@ -585,7 +585,7 @@ namespace DRANOZA.Alvirex.Office
         /// <returns></returns>
         public bool IsWindowsServiceRunning()
         {
-            return this._context.Resolve<IAlvirexInstallationServices>().IsWindowsServiceRunning();
+            return this._context.Resolve<IParnianInstallationServices>().IsWindowsServiceRunning();
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace DRANOZA.Alvirex.Office
         public bool IsWindowsPersianDateEnabled()
         {
             bool result = false;
-            var module = AlvirexOfficeExtensions.GetAlvirexContext(this._context).LibraryModule;
+            var module = this._context.GetParnianContext().LibraryModule;
             // ReadStatus refreshes the module state before IsActive is read.
             module.ReadStatus();
             result = module.IsActive;
@@ -667,12 +667,12 @@ namespace DRANOZA.Alvirex.Office
         public SagaAction ConfigureAddinRegisetrationSaga(SagaAction saga)
         {
             var result = saga ?? new SagaAction();
-            var res = ContextResources<AlvirexOfficeResources, IAlvirexOfficeContext>.Instance;
+            var res = ContextResources<ParnianOfficeResources, IParnianOfficeContext>.Instance;
 
             var utils = this._context.Utils;
             result.Name = "ALVIREX_ADDIN_REGISTERATION";
-            result.DisplayName = res.SAGA_ALVIREX_ADDIN_REGISTERATION_DISPLAYNAME;
-            result.Description = res.SAGA_ALVIREX_ADDIN_REGISTERATION_DESCRIPTION;
+            result.DisplayName = res.SAGA_PARNIAN_ADDIN_REGISTERATION_DISPLAYNAME;
+            result.Description = res.SAGA_PARNIAN_ADDIN_REGISTERATION_DESCRIPTION;
             result.Action = ctx =>
             {
                 var selfAction = result;
@@ -684,24 +684,24 @@ namespace DRANOZA.Alvirex.Office
                         {
                             // Registration is followed by a check of the registration state, and
                             // that check alone sets the result.
-                            utils.RegisterAlvirexCommAddin(false);
-                            res1 = utils.IsAlvirexComAddinRegistered(false) ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
+                            utils.RegisterParnianCommAddin(false);
+                            res1 = utils.IsParnianComAddinRegistered(false) ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
                             var myModules = System.Diagnostics.Process.GetCurrentProcess().Modules; 
 
                             break;
                         }
                     case SagaOperations.Reverse:
                         {
-                            utils.UnRegisterAlvirexCommAddin(false);
+                            utils.UnRegisterParnianCommAddin(false);
                             // Reverse succeeds only when the add-in no longer shows as registered.
-                            res1 = utils.IsAlvirexComAddinRegistered(false) == false ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
+                            res1 = utils.IsParnianComAddinRegistered(false) == false ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
                             break;
                         }
                     default:
                         {
                             // Operations other than Execute and Reverse only read the registration
                             // state.
-                            res1 = utils.IsAlvirexComAddinRegistered(false) ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
+                            res1 = utils.IsParnianComAddinRegistered(false) ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
                             break;
                         }
                 }
@@ -712,12 +712,12 @@ namespace DRANOZA.Alvirex.Office
             return result;
         }
 
-        public SagaAction ConfigureOfficeSagaAction(SagaAction saga, Action<AlvirexOfficeInstallationConfig> confiure)
+        public SagaAction ConfigureOfficeSagaAction(SagaAction saga, Action<ParnianOfficeInstallationConfig> confiure)
         {
             var result = saga ?? new SagaAction();
 
-            var config = SimpleConfiguration<AlvirexOfficeInstallationConfig>.Current;
-            var res = ContextResources<AlvirexOfficeResources, IAlvirexOfficeContext>.Instance;
+            var config = SimpleConfiguration<ParnianOfficeInstallationConfig>.Current;
+            var res = ContextResources<ParnianOfficeResources, IParnianOfficeContext>.Instance;
             var utils = this._context.Utils;
             // configure changes the shared Current configuration in place.
             if (confiure != null) confiure(config);
@@ -734,7 +734,7 @@ namespace DRANOZA.Alvirex.Office
 
                 bool convert = config.GetSelectedOfficeApplications().Where(x => x.Name == _item.Name).FirstOrDefault() != null;
                 result.Name = "OFFICE";
-                result.DisplayName = ContextResources<AlvirexOfficeResources, IAlvirexOfficeContext>.Instance.SAGA_OFFICE;
+                result.DisplayName = ContextResources<ParnianOfficeResources, IParnianOfficeContext>.Instance.SAGA_OFFICE;
                 // A child action is added for every installed application returned by
                 // GetAllInstalled.
                 result.AddAction(x =>
@@ -748,7 +748,7 @@ namespace DRANOZA.Alvirex.Office
         public SagaAction ConfigureDongleSaga(SagaAction saga, string moduleName, bool network, string ip)
         {
             var result = saga ?? new SagaAction();
-            var service = AlvirexOfficeExtensions.GetAlvirexContext(this._context).NativeServices;
+            var service = this._context.GetParnianContext().NativeServices;
             var res = this._context.Resources;
 
             result.DisplayName = string.Format(res.SAGA_CHECK_LICENSE_FOR_MODULE_DISPLAYNAME, moduleName);

@@ -1,19 +1,9 @@
 namespace DRANOZA.Alvirex.Office
 {
-    using DRANOZA.Alvirex.Data;
     using DRANOZA.Alvirex.Library;
     using DRANOZA.Alvirex.Library.Controls;
-    using DRANOZA.Alvirex.Library.Controls.PersianCalendar;
     using DRANOZA.Alvirex.Office.Helpers;
     using DRANOZA.Alvirex.Saga;
-    using DRANOZA.Alvirex.Services.Calendar;
-    using DRANOZA.Alvirex.Services.Calendar.Calendars;
-    using DRANOZA.Alvirex.Services.Development;
-    using DRANOZA.Alvirex.Services.Development.Imp;
-    using DRANOZA.Alvirex.Services.Localization;
-    using DRANOZA.Alvirex.Services.Localization.Culture;
-    using DRANOZA.Alvirex.Services.TimeScheduling;
-    using DRANOZA.Alvirex.View;
     using System.Windows.Forms;
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace DRANOZA.Alvirex.Office
         public static SettingPageController Instance = new SettingPageController();
 
         #region creator
-        protected static ILogger log = ParnianModuleExtensions.GetParnianLogger(typeof(SettingPageController));
+        protected static DRANOZA.Alvirex.Library.ILogger log = ParnianModuleExtensions.GetParnianLogger(typeof(SettingPageController));
         public ViewControls Controls { get; private set; }
         private WebBrowserControl _browserControl;
         private OfficeHelper _OfficeHelper;
@@ -103,13 +103,13 @@ namespace DRANOZA.Alvirex.Office
         {
 
             // ShowDialog is modal, so the settings page waits until the log viewer closes.
-            var form = new Parnian.Controls.LogViewerForm();
+            var form = new Alvirex.Controls.LogViewerForm();
             form.ShowDialog();
         }
 
         private void OpenConsole_OnClick(object sender, HtmlElementEventArgs e)
         {
-            var form = new Parnian.Controls.ConsoleForm();
+            var form = new Alvirex.Controls.ConsoleForm();
             form.ShowDialog();
 
         }

@@ -5,7 +5,6 @@ using DRANOZA.Alvirex.Library.Extensions;
 using DRANOZA.Alvirex.Library.Test;
 using DRANOZA.Alvirex.Logging;
 using DRANOZA.Alvirex.Net20;
-using DRANOZA.Alvirex.Notification.Controls;
 using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
@@ -166,7 +165,7 @@ namespace DRANOZA.Alvirex.SharePoint.Console
                 {
                     // Entries below Warn are swallowed. Returning true for them too keeps them
                     // from being printed anywhere else by the console.
-                    if (log.Level < LogLevel.Warn)
+                    if (log.Level < LogLevel.WARN)
                         return true;
                     // Logs from other processes are indented and tagged with process name and id,
                     // so the output from this process stays readable.

@@ -1,9 +1,6 @@
 using System;
 
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.Data;
-using DRANOZA.Alvirex.Enums;
-using DRANOZA.Alvirex.P6EPPM.Data;
 
 using DRANOZA.Alvirex.LicenseGenerating;
 using DRANOZA.Alvirex.P6EPPM.Internals;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 
-using DRANOZA.Alvirex.Data;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.P6EPPM.Internals;
 
@@ -44,6 +43,11 @@ namespace DRANOZA.Alvirex.P6EPPM {
 
         public string MutexName { get { return Constants.MUTEX_NAME; } }
 
+        /// <summary>
+        /// The folder the overrides are written to; empty means Constants.WorkingFolder.
+        /// </summary>
+        public string WorkingFolder { get; set; }
+
         // the js file for p6 environment override
         public string PrimUtilsFileName => Constants.AppSpyFileName;
 
@@ -75,7 +79,7 @@ namespace DRANOZA.Alvirex.P6EPPM {
         }
 
         public string GetWorkingFolderFullPath() {
-            string path = Constants.WorkingFolder;
+            string path = string.IsNullOrEmpty(this.WorkingFolder) ? Constants.WorkingFolder : this.WorkingFolder;
 
             // CommonApplicationData is usually C:\ProgramData, which gives
             // C:\ProgramData\Alvirex\P6EPPM.

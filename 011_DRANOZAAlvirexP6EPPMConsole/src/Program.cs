@@ -3,6 +3,9 @@ using DRANOZA.Alvirex.CommandParser;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Extensions;
 using DRANOZA.Alvirex.Library.Test;
+using DRANOZA.Alvirex.LicenseGenerating;
+using DRANOZA.Alvirex.Net20;
+using DRANOZA.Alvirex.IPCExchange;
 using DRANOZA.Alvirex.ServiceContext;
 using System;
 using System.Collections.Generic;
@@ -52,7 +55,8 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
 
             }
 
-            bool isService = !Environment.UserInteractive;
+            // Mono reports every process as non-interactive; there a service is one run by mono-service.
+            bool isService = !Environment.UserInteractive && (Type.GetType("Mono.Runtime") == null || Environment.GetCommandLineArgs()[0].EndsWith("mono-service.exe"));
 
 
             // Library configuration must happen before StartUp.Start, which reads it. The later
@@ -90,7 +94,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
 
                 // ServiceBase.Run blocks until the service stops. It only works when the process
                 // is started by the service control manager.
-                if (!Environment.UserInteractive)
+                if (isService)
                 {
                     var servicesToRun = new List<System.ServiceProcess.ServiceBase>();
                     servicesToRun.Add(new P6EPPMWindowsService() );
@@ -157,7 +161,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
                 {
                     // Only entries at Fatal level or above are printed. Entries from other
                     // processes are indented and tagged with the process name and id.
-                    if (log.Level < Logging.LogLevel.Fatal) return true;
+                    if (log.Level < Logging.LogLevel.FATAL) return true;
                     if (log.ProcessId != currentProcess.Id) System.Console.WriteLine("\t{0} {1}({2}): {3} ", log.Level.ToString(), log.Process, log.ProcessId, log.Message);
                     else System.Console.WriteLine("{0} {1}", log.Level.ToString(), log.Message);
 
@@ -187,7 +191,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
             var service = P6EPPMExtensions.GetP6EPPMServices(GlobalContext.Current.Extensions);
             service.Start();
 
-            var module = service.ParnianModule as P6EPPMParnianModule;
+            var module = service.AlvirexModule as P6EPPMAlvirexModule;
             // This method exits the process once Launch returns, so the desktop front end controls
             // the process lifetime.
             module.Launch("");

@@ -15,8 +15,8 @@ namespace DRANOZA
         void Informantion(string MethodName, string fmt, params object[] Params);
         void Talk(string MethodName, string fmt, params object[] Params);
         void Start(string MethodName, string fmt = null, params object[] Params);
-        void ReturnsOk(string MethodName, string fmt, params object[] Params);
-        void ReturnsFail(string MethodName, string fmt, params object[] Params);
+        void ReturnsOk(string MethodName, string fmt = null, params object[] Params);
+        void ReturnsFail(string MethodName, string fmt = null, params object[] Params);
         void ReturnsWithError(string MethodName, string fmt, params object[] Params);
         void Returns(string MethodName, string fmt, string Message);
         void Returns(bool result, string MethodName, string fmt = null, params object[] Params);

@@ -10,6 +10,11 @@ namespace DRANOZA.Alvirex.Attributes
     {
         public bool IsDefault { get; private set; }
 
+        /// <summary>
+        /// A command whose required argument is not given is refused with its usage text.
+        /// </summary>
+        public bool Required { get; set; }
+
         public CommandArgumentAttribute(bool IsDefault = false)
         {
             this.IsDefault = IsDefault;

@@ -13,7 +13,7 @@ namespace DRANOZA.Alvirex.Library
     public class AlvirexLogger : NullLogger
     {
         NativeLoggerClass m_NativeLogger = null;
-        ILogger _libLogger = null;
+        DRANOZA.ILogger _libLogger = null;
         Type m_Type = null;
         string m_TraceSource;
         object _lock = new object();
@@ -54,7 +54,7 @@ namespace DRANOZA.Alvirex.Library
              _libLogger = GNLibInstance<GNLib20, IGNLibInstance>.GetLogger(type);
             // Assumes GetLogger never returns null; a null here throws before the constructor
             // finishes.
-            _libLogger.Internal = null;
+            ((DRANOZA.Alvirex.Logging.EVLogger)_libLogger).Internal = null;
         }
 
 
@@ -65,7 +65,7 @@ namespace DRANOZA.Alvirex.Library
         /// </summary>
         void SendLog(LogLevels level, string methodName, string fmt, params object[] args)
         {
-            string message = string.Format(fmt, args);
+            string message = string.Format(fmt ?? "", args);
            Action<string, string> mtd = null;
             lock (_lock)
             {

@@ -2,7 +2,6 @@ using DRANOZA.Alvirex.ServiceContext;
 using Microsoft.Win32;
 using DRANOZA.Alvirex.Services.Platform;
 using DRANOZA.Alvirex.Net20;
-using DRANOZA.Alvirex.Controllers;
 using DRANOZA.Alvirex.Library.Extensions;
 using DRANOZA.Alvirex.Logging;
 

@@ -1,3 +1,4 @@
+using System;
 namespace DRANOZA.Alvirex.Misc
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using System;
 namespace DRANOZA.Alvirex.Misc
 {
     public class LazyNet20<T>

@@ -38,5 +38,10 @@ namespace DRANOZA.Alvirex.Saga
         /// Percentage is expected in 0 to 100.
         /// </summary>
         void ReportProgress(string lable, int percentage);
+
+        /// <summary>
+        /// Replaces the body text shown under the captions.
+        /// </summary>
+        void SetContent(string content);
     }
 }

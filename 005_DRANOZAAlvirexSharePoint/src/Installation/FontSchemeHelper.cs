@@ -1,4 +1,3 @@
-using DRANOZA.Alvirex.SharePoint.PropertyGrid;
 using System.Collections.Generic;
 using System.Drawing.Text;
 using System.Xml.Serialization;

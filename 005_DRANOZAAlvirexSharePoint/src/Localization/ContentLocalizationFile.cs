@@ -2,7 +2,6 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
 {
     using System;
     using System.IO;
-    using DRANOZA.Alvirex.Library.Localization;
     using DRANOZA.Alvirex.ServiceContext;
     using DRANOZA.Alvirex.SharePoint.Installation;
     using DRANOZA.Alvirex.SharePoint.Resources;
@@ -82,7 +81,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
 
 
 
-        protected override void FillResourceTable(Library.Localization.ILocaliztionTable table)
+        protected override void FillResourceTable(ILocaliztionTable table)
         {
             // do nothing
         }

@@ -1,6 +1,5 @@
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.SharePoint.Localization.Helpers;
-using Microsoft.Ajax.Utilities;
 using System;
 using System.IO;
 using System.Linq;
@@ -148,7 +147,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                 var src = GetOutputPath(LocalizationByService.LANG_DEFAULT_FARSI, options);
                 // Removing " (x86)" makes a 32-bit process still target the 64-bit Program Files
                 // folder.
-                var destFolder = Methods.CaseInsensitiveReplace(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), " (x86)", "");
+                var destFolder = SharePointModuleUtility.Instance.GetProgramFilesFolder64();
                 // Maps the build output onto the live install folder by cutting the output path at
                 // its last "program files" and appending the rest to the local Program Files
                 // folder. For example, "D:\out\Program Files\X\fa-ir\a.js" becomes "C:\Program
@@ -163,12 +162,12 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                 // below. Only the primary destination is compared.
                 if (dest.ToLower().Contains("odspnext"))
                 {
-                    File.Copy(src, dest.ToLower().Replace("\\fa-ir\\", "\\fa\\"), true);
+                    File.Copy(src, Methods.CaseInsensitiveReplace(dest, "\\fa-ir\\", "\\fa\\"), true);
                 }
 
                 if (dest.ToLower().Contains("spclient"))
                 {
-                    File.Copy(src, dest.ToLower().Replace("\\fa-ir\\", "\\default\\"), true);
+                    File.Copy(src, Methods.CaseInsensitiveReplace(dest, "\\fa-ir\\", "\\default\\"), true);
                 }
 
 

@@ -1,14 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using DRANOZA.Alvirex.Email;
-using DRANOZA.Alvirex.SharePoint.Components;
-using DRANOZA.Alvirex.SharePoint.DAL;
-using DRANOZA.Alvirex.Constants;
-using DRANOZA.Alvirex.Configuration;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.Wizards;
-using DRANOZA.Alvirex.Data.SQLite;
 
 namespace DRANOZA.Alvirex.SharePoint.Localization
 {

@@ -2,7 +2,6 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
 {
     using DRANOZA.Alvirex.ServiceContext;
     using DRANOZA.Alvirex.SharePoint.Localization.Helpers;
-    using Microsoft.Ajax.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -14,7 +13,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
     public class LocalizationUtils : ContextUtility<LocalizationUtils, ILocalzationServiceContext>
     {
 
-        public string GetProgramFilesFolder() => "C:\\Program Files";
+        public string GetProgramFilesFolder() => SharePointModuleUtility.Instance.GetProgramFilesFolder64();
         public string GetLayoutsFolder() => GetProgramFilesFolder() + "\\Common Files\\microsoft shared\\Web Server Extensions\\16\\TEMPLATE\\LAYOUTS";
 
         public string GetTemplateFolder() => GetProgramFilesFolder() + "\\Common Files\\microsoft shared\\Web Server Extensions\\16\\TEMPLATE";

@@ -1,8 +1,4 @@
-using DRANOZA.Alvirex.Messages;
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.Managers;
-using DRANOZA.Alvirex.Utilities;
-using DRANOZA.Library.Utilities;
 using System.Xml.Xsl;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
 

@@ -1,12 +1,7 @@
-using DRANOZA.Alvirex.Messages;
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.Managers;
-using DRANOZA.Alvirex.Utilities;
-using DRANOZA.Library.Utilities;
 using System.Xml.Xsl;
 using DRANOZA.Alvirex.SharePoint.Localization;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
-using DRANOZA.Alvirex.Messages.Trans;
 
 namespace DRANOZA.Alvirex.SharePoint.Messages
 {

@@ -1,6 +1,4 @@
-using DRANOZA.Alvirex.Controls.Dialogs;
 using DRANOZA.Alvirex.Library.Controls;
-using DRANOZA.Alvirex.Library.Localization;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
 using DRANOZA.Alvirex.SharePoint.Installation;
@@ -28,7 +26,7 @@ namespace DRANOZA.Alvirex.SharePoint.UI
     /// Controller for the settings page shown in a browser control. It binds page elements by id
     /// and runs installation sagas from their click handlers.
     /// </summary>
-    class SettingsPageController : BrowserControllerBase
+    class SettingsPageController : BrowserControllerBase, IObject
     {
         /// <summary>
         /// Typed accessors for page elements. Each property looks its element up by id on every
@@ -128,7 +126,7 @@ namespace DRANOZA.Alvirex.SharePoint.UI
         /// <summary>
         /// Runs a saga with a new SagaDialogue attached.
         /// </summary>
-        private void ExecuteSaga(Parnian.Saga.ISagaAction saga)
+        private void ExecuteSaga(ISagaAction saga)
         {
             saga.Execute(
                 x =>

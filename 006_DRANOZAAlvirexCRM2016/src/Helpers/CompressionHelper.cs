@@ -127,7 +127,7 @@ namespace DRANOZA.Alvirex.CRM2016.Helpers
             }
         }
 
-        public static void DecompressToDirectory(string sCompressedFile, string sDir, ProgressDelegate progress)
+        public static void DecompressToDirectory(string sCompressedFile, string sDir, ProgressDelegate progress = null)
         {
             using (FileStream inFile = new FileStream(sCompressedFile, FileMode.Open, FileAccess.Read, FileShare.None))
             {

@@ -15,7 +15,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
         /// <summary>
         /// A null selector selects every web resource.
         /// </summary>
-        public Func<XrmWebResourceEx, bool> WebResourceSelector { get; set; }
+        public Func<Translation.XrmWebResource, bool> WebResourceSelector { get; set; }
 
         #endregion Public Properties
 
@@ -25,7 +25,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
             // The default split size is 500 unless a caller changes it.
             SplitSize = 500;
         }
-        public bool IsWebResourceSelected(XrmWebResourceEx webResource)
+        public bool IsWebResourceSelected(Translation.XrmWebResource webResource)
         {
             return WebResourceSelector == null || WebResourceSelector(webResource);
         }

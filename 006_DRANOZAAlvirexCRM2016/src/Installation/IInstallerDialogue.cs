@@ -5,7 +5,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
 {
     public interface IInstallerDialogue
     {
-        void SetContent(string header, string message, string detail, string item);
+        void SetContent(string header, string message = "", string detail = "", string item = "");
         void SetHeader(string header);
         void SetMessage(string message);
         void SetDetail(string detail);

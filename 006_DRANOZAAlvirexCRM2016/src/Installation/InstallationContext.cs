@@ -56,6 +56,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
             // Unnamed registrations are found only through ResolveAll, matched on each saga's own
             // Operation value.
             registrar.Register<IInstallerSaga, PostDeployWebResourcesSaga>();
+            registrar.Register<IWebResourceSaga, PostDeployWebResourcesSaga>();
             //AppJsFixup
             registrar.Register<IAppJsFixupSaga, AppJsFixupSaga>();
             registrar.Register<IHealthCheckSaga, AppJsFixupSaga>();
@@ -100,6 +101,14 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
         public  InstallationOptions Options { get { return InstallationOptions.Current; } }
 
         /// <summary>
+        /// Runs the installer's connection test with the current options.
+        /// </summary>
+        public void Test()
+        {
+            InstallationHelper.Instance.Execute(x => x.Operation = KnownOperations.TestConnection);
+        }
+
+        /// <summary>
         /// The context itself serves as the installation services.
         /// </summary>
         public  IInstallationServices ApplicationServices { get { return this; } }
@@ -119,7 +128,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
         {
             get
             {
-                return Alvirex.Modules.AlvirexModule.Instance;
+                return DRANOZA.Alvirex.Modules.AlvirexModule.Instance;
             }
         }
 

@@ -1,6 +1,5 @@
 namespace DRANOZA.Alvirex.CRM2016.Installation
 {
-    using LangPackDataType = DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks.LangPackDataType;
     using Microsoft.Crm.Sdk.Messages;
     using Microsoft.Xrm.Sdk;
     

@@ -1,7 +1,6 @@
 namespace DRANOZA.Alvirex.CRM2016.Installation
 {
     using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-    using DRANOZA.Alvirex.Data.Xrm;
 
 
     /// <summary>

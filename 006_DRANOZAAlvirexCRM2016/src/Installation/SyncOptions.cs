@@ -61,7 +61,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
         /// i-th change on that page, so the list must not be longer than the page. With PageLength
         /// 100 and PageNumber 2, that page is changes 200 to 299. PageNumber never goes below 0.
         /// </summary>
-        public string SkipPage(int pages, List<bool> selection)
+        public string SkipPage(int pages, List<bool> selection = null)
         {
             int skip = PageNumber * PageLength;
             var ss =

@@ -1,6 +1,5 @@
 using DRANOZA.Alvirex;
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.Helpers;
 
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;

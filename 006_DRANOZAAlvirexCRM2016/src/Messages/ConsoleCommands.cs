@@ -1,7 +1,5 @@
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.CLI.Implementation;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-using DRANOZA.Alvirex.Message.Implementation;
 using DRANOZA.Alvirex.Saga;
 
 namespace DRANOZA.Alvirex.CRM2016.Messages

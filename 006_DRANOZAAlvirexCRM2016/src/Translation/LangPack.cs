@@ -1,11 +1,8 @@
 using DRANOZA.Alvirex.CRM2016.Installation;
-using DRANOZA.Alvirex.CRM2016.Translation.Extensions;
 using DRANOZA.Alvirex.CRM2016.Translation.Helpers;
 using DRANOZA.Alvirex.CRM2016.Translation.XMLLangPacks;
-using DRANOZA.Alvirex.library;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.Utility;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,12 +20,12 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
         public const string InvariantLanguage = "1033";
         public const string LangPackFolderName = "LangPacks";
         public const string CrmTranslationFileName = "CrmTranslations.xml";
-        protected static ILogger log = typeof(LangPack).GetAlvirexLogger();
+        protected static ILogger log = typeof(LangPack).GetLogger();
         /// <summary>
         /// Resolved when the type is first initialised, so the service context must already exist
         /// before anything touches LangPack.
         /// </summary>
-        private static ICrmModuleUtils m_Utils = ((IServiceContext<ICrmModuleContext, ICrmModuleConfiguration, ICrmModuleUtils>)ServiceContextBase<CrmModuleContext, ICrmModuleContext>.Instance).Utils;
+        private static ICrmModuleUtils m_Utils = CrmModuleUtils.Instance;
         private static LangPack _invariant;
         private string m_RootPath;
         private string m_languageId;

@@ -16,7 +16,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
     /// </summary>
     public class LangPackOrganizationServices :  OrganizationServiceEx
     {
-        protected readonly static Alvirex.Library.ILogger log = typeof(LangPackOrganizationServices).GetAlvirexLogger();
+        protected readonly static DRANOZA.Alvirex.Library.ILogger log = DRANOZA.Alvirex.Library.ParnianModuleExtensions.GetParnianLogger(typeof(LangPackOrganizationServices));
         private IOrganizationService _organizationService;
         private IDiscoveryService _discoveryService;
 

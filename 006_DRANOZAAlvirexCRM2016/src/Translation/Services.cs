@@ -2,6 +2,7 @@ using System;
 using DRANOZA.Alvirex.CRM2016.Installation;
 using DRANOZA.Alvirex.CRM2016.Translation;
 using DRANOZA.Alvirex.DI;
+using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.ServiceContext;
 
 namespace DRANOZA.Alvirex.CRM2016.Translation
@@ -117,7 +118,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
                 options.DeployOptions.DoNotImportTranslation = true; // We do NOT need to import translaion as we are supposed to have translation from CRM
 
 
-                var translationzip = options.BuildTranslationZip();
+                var translationzip = ExportTranslationSaga.BuildTranslationZip(options, null);
 
                 //Save it
                 translationzip.SaveAs(filename);
@@ -157,7 +158,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
                 // configure keeps the defaults.
                 configure?.Invoke(options);
                 
-                var translationzip = options.BuildTranslationZip();
+                var translationzip = ExportTranslationSaga.BuildTranslationZip(options, null);
 
                 //Save it
                 translationzip.SaveAs(filename);

@@ -1,6 +1,5 @@
 using DRANOZA.Alvirex.CRM2016.Translation.XMLLangPacks;
 using DRANOZA.Alvirex.Library;
-using Microsoft.Xrm.Sdk.Deployment;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ using DRANOZA.Alvirex.Net20;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.Services.Platform;
 using Microsoft.Win32;
-using static DRANOZA.Alvirex.Office.AlvirexOfficeExtensions;
+using static DRANOZA.Alvirex.Office.ParnianOfficeExtensions;
 namespace DRANOZA.Alvirex.Office.Helpers
 {
     /// <summary>
@@ -253,7 +253,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
             try
             {
                 using (IRegistryKey regKey = GNLibInstance<GNLib20, IGNLibInstance>.Context.ApplicationServices.Platform
-                            .OpenRegistryKey(path, tryFix, false, Microsoft.Win32.RegistryHive.CurrentUser))
+                            .OpenRegistryKey(path, tryFix, false, Microsoft.Win32.RegistryHive.CurrentUser, RegistryViewNet20.Default))
                 {
                     // A zero handle means the key could not be opened. The throw is caught below
                     // and logged, and the result stays false for this pass.
@@ -312,7 +312,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
                 // With trySet, the key may be created and opened for writing. Otherwise it is
                 // opened read-only, and regKey may be null, which the ?. calls below allow for.
                 using (IRegistryKey regKey = GNLibInstance<GNLib20, IGNLibInstance>.Context.ApplicationServices.Platform
-                                                .OpenRegistryKey(path, trySet, trySet, Microsoft.Win32.RegistryHive.CurrentUser))
+                                                .OpenRegistryKey(path, trySet, trySet, Microsoft.Win32.RegistryHive.CurrentUser, RegistryViewNet20.Default))
                 {
                     object val = regKey?.GetValue("alvirex.connect");
                     // Only an int value of exactly 1 counts as set. A string "1" or any other type
@@ -351,8 +351,8 @@ namespace DRANOZA.Alvirex.Office.Helpers
             // ForceLoadBehavior is automatic, unless the HKLM branch sets it.
             ResultWIthStatus<HealthStatus> temp = new ResultWIthStatus<HealthStatus>(HealthStatus.NotDetermined);
 
-            var UT = ServiceContextBase<AlvirexOfficeContext, IAlvirexOfficeContext>.Instance.Utils;
-            var LIB = ServiceContextBase<AlvirexOfficeContext, IAlvirexOfficeContext>.Instance.GetAlvirexContext();
+            var UT = ServiceContextBase<ParnianOfficeContext, IParnianOfficeContext>.Instance.Utils;
+            var LIB = ServiceContextBase<ParnianOfficeContext, IParnianOfficeContext>.Instance.GetParnianContext();
 
             bool returnonsuccess = false;
             try
@@ -375,14 +375,14 @@ namespace DRANOZA.Alvirex.Office.Helpers
                         // Any failure throws and ends as Broken.
                         if (LocalMachine.ForceLoadBehavior == AddinLoadBehaviour.LoadAtStartUpAutomatically)
                         {
-                            if (!UT.IsAlvirexComAddinRegistered(false))
+                            if (!UT.IsParnianComAddinRegistered(false))
                             {
-                                UT.RegisterAlvirexCommAddin(false);
+                                UT.RegisterParnianCommAddin(false);
                             }
 
-                            if (!UT.IsAlvirexComAddinRegistered(false))
+                            if (!UT.IsParnianComAddinRegistered(false))
                             {
-                                throw ExceptionBase.Create(AlvirexOfficeResources.Constants.Exceptions.ERR_ALVIREX_ADDIN_REGISTERATION_FAILED,
+                                throw ExceptionBase.Create(ParnianOfficeResources.Constants.Exceptions.ERR_PARNIAN_ADDIN_REGISTERATION_FAILED,
                                                  $"Failed to register 'Alvirex Addin Com Server' in LocalMachine. " +
                                                  $"This is crucial to register this, otherwise the target Application cannot correctly load 'Alvirex Addin' " +
                                                  $"This may be due to lack of sufficient privilidges for current process. " +
@@ -392,7 +392,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
                             {
                                 if (!LocalMachine.TrySetLoadBehaviour(LocalMachine.ForceLoadBehavior))
                                 {
-                                    throw ExceptionBase.Create(AlvirexOfficeResources.Constants.Exceptions.ERR_LOADBEHAVIOUR,
+                                    throw ExceptionBase.Create(ParnianOfficeResources.Constants.Exceptions.ERR_LOADBEHAVIOUR,
                                        "Failed to update 'LoadBehavior' registry value in LocalMachine. " +
                                        "This is crucial to set this value, otherwise the target Application will not load 'Alvirex Addin'. " +
                                        "This usually happens when the current process does not have sufficient privilidges. " +
@@ -406,7 +406,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
 
                             // The result is NotBroken only if registration holds and the two HKLM
                             // values match after the repair.
-                            temp = UT.IsAlvirexComAddinRegistered(false) && LocalMachine.LoadBehavior == LocalMachine.ForceLoadBehavior ?
+                            temp = UT.IsParnianComAddinRegistered(false) && LocalMachine.LoadBehavior == LocalMachine.ForceLoadBehavior ?
                                 new ResultWIthStatus<HealthStatus>(HealthStatus.NotBroken) : new ResultWIthStatus<HealthStatus>(HealthStatus.Broken);
 
                             returnonsuccess = true;
@@ -428,15 +428,15 @@ namespace DRANOZA.Alvirex.Office.Helpers
                         if (CurrentUser.ForceLoadBehavior == AddinLoadBehaviour.LoadAtStartUpAutomatically)
                         {
                             //Just in case it is nor registered, register it
-                            if (!UT.IsAlvirexComAddinRegistered(true))
+                            if (!UT.IsParnianComAddinRegistered(true))
                             {
-                                UT.RegisterAlvirexCommAddin(true);
+                                UT.RegisterParnianCommAddin(true);
                             }
 
                             //Check if was successful
-                            if (!UT.IsAlvirexComAddinRegistered(true))
+                            if (!UT.IsParnianComAddinRegistered(true))
                             {
-                                throw ExceptionBase.Create(AlvirexOfficeResources.Constants.Exceptions.ERR_ALVIREX_ADDIN_REGISTERATION_FAILED,
+                                throw ExceptionBase.Create(ParnianOfficeResources.Constants.Exceptions.ERR_PARNIAN_ADDIN_REGISTERATION_FAILED,
                                                  $"Failed to register 'Alvirex Addin Com Server' in CurrentUser. " +
                                                  $"This is crucial to register this, otherwise " +
                                                  $"the target Application cannot correctly load 'Alvirex Addin' " +
@@ -451,7 +451,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
                                 // one.
                                 if (!CurrentUser.TrySetLoadBehaviour(LocalMachine.ForceLoadBehavior))
                                 {
-                                    throw ExceptionBase.Create(AlvirexOfficeResources.Constants.Exceptions.ERR_LOADBEHAVIOUR,
+                                    throw ExceptionBase.Create(ParnianOfficeResources.Constants.Exceptions.ERR_LOADBEHAVIOUR,
                                        "Failed to update 'LoadBehavior' registry value in LocalMachine. " +
                                        "This is crucial to set this value, otherwise the target Application will not load 'Alvirex Addin'. " +
                                        "This usually happens when the current process does not have sufficient privilidges. " +

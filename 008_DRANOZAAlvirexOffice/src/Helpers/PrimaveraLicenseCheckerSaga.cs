@@ -24,7 +24,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
 
             this._NativeLibrary = _nativeLbraray ?? this.GetContext().Resolve<INativeLibraryService>();
             
-			this.Action = this.Execute;
+			this.Action = this.ExecuteSaga;
 	    }
 
         public IPrimaveraLicenseCheckerSaga _Init(INativeLibraryService _nativeLbraray = null)
@@ -35,7 +35,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
 
             this._NativeLibrary = _nativeLbraray ?? this.GetContext().Resolve<INativeLibraryService>();
 
-			this.Action = this.Execute;
+			this.Action = this.ExecuteSaga;
             return this;
         }
 
@@ -43,7 +43,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
 
         public static string SagaName = Guid.NewGuid().ToString();
         private INativeLibraryService _NativeLibrary;
-        public SagaStatus Execute(SagaExecutionContext ctx)
+        public SagaStatus ExecuteSaga(SagaExecutionContext ctx)
         {
 			SagaStatus status = SagaStatus.Failed;
 			var pctx = ctx.ContextObject as PrimaveraDiagnosticContext;

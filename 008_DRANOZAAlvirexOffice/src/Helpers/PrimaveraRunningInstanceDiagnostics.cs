@@ -4,11 +4,9 @@ using System.Diagnostics;
 
 using DRANOZA;
 using DRANOZA.Alvirex;
-using DRANOZA.Alvirex.Data;
 using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Services;
-using DRANOZA.Alvirex.Automation.MicrosoftProject;
 
 namespace DRANOZA.Alvirex.Office.Helpers
 {
@@ -41,6 +39,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
             _Helper = helper;
             _NativeService = nativeServices;
             _ProcessMonitor = processMinitor;
+            Action = _Execute;
         }
         #endregion class constructor
 

@@ -5,7 +5,6 @@ using DRANOZA;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Saga;
 
-using DRANOZA.Alvirex.Enums;
 using DRANOZA.Alvirex.Attributes;
 using DRANOZA.Alvirex.ServiceContext;
 
@@ -13,8 +12,6 @@ using DRANOZA.Alvirex.Library.Services;
 
 using DRANOZA.Alvirex.Library.Controls;
 
-using DRANOZA.Alvirex.P6EPPM.Data;
-using DRANOZA.Alvirex.Data;
 
 using DRANOZA.Alvirex.P6EPPM.Internals;
 
@@ -22,7 +19,6 @@ using DRANOZA.Alvirex;
 
 using DRANOZA.Alvirex.StatusReporting;
 using Interop.AlvirexNativeLibrary;
-using DRANOZA.Alvirex.Saga.SagaActions;
 
 namespace DRANOZA.Alvirex.P6EPPM.Internals {
     /// <summary>

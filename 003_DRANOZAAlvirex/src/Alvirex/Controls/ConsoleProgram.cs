@@ -6,7 +6,7 @@ using DRANOZA.Alvirex.Net20;
 using DRANOZA.Alvirex.Logging;
 using DRANOZA.Alvirex.Asynch;
 
-namespace DRANOZA.Alvirex.Alvirex.Controls
+namespace DRANOZA.Alvirex.Controls
 {
     public class ConsoleProgram
     {
@@ -17,6 +17,14 @@ namespace DRANOZA.Alvirex.Alvirex.Controls
 
             public Action<string> CallBack { get; set; }
             public bool ConsoleLogging { get; set; }
+            /// <summary>
+            /// Sees each line first; true means handled, false leaves it to ExecuteCommandLine.
+            /// </summary>
+            public Func<string, bool> HandleCommand { get; set; }
+            /// <summary>
+            /// Sees each log entry first; true means consumed, false prints it as usual.
+            /// </summary>
+            public Func<ILogEntry, bool> HandleLog { get; set; }
             public ConsoleProgramConfig()
             {
                 this.ConsoleLogging = true;
@@ -49,6 +57,8 @@ namespace DRANOZA.Alvirex.Alvirex.Controls
 
         void Pool_OnLog(ILogEntry log)
         {
+            if (config.HandleLog != null && config.HandleLog(log))
+                return;
             Console.WriteLine("{0} ({1}): \r\n {2}", log.Process, log.ProcessId, log.Message);
         }
 
@@ -65,9 +75,9 @@ namespace DRANOZA.Alvirex.Alvirex.Controls
         /// Queues the action.
         /// </summary>
         /// <param name="action">The action.</param>
-        void QueueAction(System.Action action, int after = 0)
+        IAsyncResultEx QueueAction(System.Action action, int after = 0)
         {
-            SyncInvoke.BeginInvoke(action);
+            return SyncInvoke.BeginInvoke(action);
         }
         bool stop = false;
 
@@ -82,13 +92,19 @@ namespace DRANOZA.Alvirex.Alvirex.Controls
                 {
                     
                     string str = Console.ReadLine();
-                    // With a CallBack set, every line goes to it, including null and "quit", and
+                    // End of input ends the loop as "quit" does; ReadLine keeps returning null.
+                    if (str == null)
+                    {
+                        stop = true;
+                        break;
+                    }
+                    // With a CallBack set, every line goes to it, including "quit", and
                     // the built-in handling is skipped.
                     if (config.CallBack != null)
                     {
                         config.CallBack(str);
                     }
-                    else
+                    else if (config.HandleCommand == null || !config.HandleCommand(str))
                     {
                         if (!String.IsNullOrEmpty(str))
                         {
@@ -97,10 +113,11 @@ namespace DRANOZA.Alvirex.Alvirex.Controls
                             stop=( str !=null ? str.ToLowerInvariant() == "quit" : false);
                             if (!stop)
                             {
+                                // The next line is read once this command has finished.
                                 QueueAction(() =>
                                 {
                                     DRANOZA.Alvirex.Net20.GN_Library_Net20.GetLibraryNet20(GlobalContext.Current.Extensions).ApplicationServices.ExecuteCommandLine(str);
-                                });
+                                }).Wait<object>(-1);
                             }
                         }
                     }

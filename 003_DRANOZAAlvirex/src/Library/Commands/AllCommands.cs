@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace DRANOZA.Alvirex.Library.Commands
 {
-    using Command = DRANOZA.Alvirex.Library.Commands.Command;
 
     public class AllCommands
     {

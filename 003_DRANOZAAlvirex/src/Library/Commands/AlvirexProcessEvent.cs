@@ -2,7 +2,7 @@ using DRANOZA.Alvirex.Library.Services;
 
 namespace DRANOZA.Alvirex.Library.Commands
 {
-    public class AlvirexProcessEvent
+    public class ParnianProcessEvent
     {
         /// <summary>
         /// Gets or sets the process.

@@ -3,7 +3,7 @@ namespace DRANOZA.Alvirex.Library.Commands
     /// <summary>
     /// Until set, CommandName is null and FromProcessId is 0.
     /// </summary>
-    public class AlvirexServiceControlCommand 
+    public class ParnianServiceControlCommand 
     {
         /// <summary>
         /// Gets or sets the name of the command.

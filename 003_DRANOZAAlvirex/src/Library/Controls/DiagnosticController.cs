@@ -9,7 +9,7 @@ namespace DRANOZA.Alvirex.Library.Controls
     /// <summary>
     /// Stores the view and module only; items are loaded by Initialize.
     /// </summary>
-    public DiagnosticController(IDiagnosticView View, IAlvirexModule Module)
+    public DiagnosticController(IDiagnosticView View, IParnianModule Module)
     {
       m_View = View;
       m_Module = Module;
@@ -21,7 +21,7 @@ namespace DRANOZA.Alvirex.Library.Controls
     /// Picks the item list by mode. Any mode other than Install or Uninstall uses DiagnosticItems.
     /// Always returns true.
     /// </summary>
-    public bool Initialize(IDiagnosticView View, IAlvirexModule Module, DiagnosticModes Mode)
+    public bool Initialize(IDiagnosticView View, IParnianModule Module, DiagnosticModes Mode)
     {
       this.View = View;
       m_Module = Module;
@@ -91,7 +91,7 @@ namespace DRANOZA.Alvirex.Library.Controls
     #endregion
 
     private IDiagnosticView m_View;
-    private IAlvirexModule m_Module;
+    private IParnianModule m_Module;
 
     private DiagnosticModes m_Mode;
     private DiagnosticsItems m_Items;

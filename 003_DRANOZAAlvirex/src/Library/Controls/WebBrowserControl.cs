@@ -30,7 +30,7 @@ namespace DRANOZA.Alvirex.Library.Controls
 
         #region Intance Members
         private IHTMLResourceManager m_HTMLResourceManager;
-        ILogger logger = DRANOZA.Core.Logging.Logger.GetLogger(typeof(WebBrowserForm));
+        ILogger logger = Logger.GetLogger(typeof(WebBrowserForm));
         private bool m_bDocumentComplete;
         private string m_HTMLRootPath;
         private string m_HTMLModulePath;
@@ -185,9 +185,10 @@ namespace DRANOZA.Alvirex.Library.Controls
             bool Succes = false;
             // The scope passed in limits only the component scan. The resource, id and click
             // passes below always walk the whole document.
-            HtmlElementCollection all = element==null?Browser.Document.All:element.All;
+            HtmlElementCollection all;
             try
             {
+                all = element==null?Browser.Document.All:element.All;
                 // A full refresh drops every component and detaches each WebControl from its old
                 // element. The WebControl objects themselves stay, so callers holding them get the
                 // new element once ids are matched again.

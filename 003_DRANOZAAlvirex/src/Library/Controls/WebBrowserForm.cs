@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using DRANOZA.Alvirex;
-using Library;
-using DRANOZA.Alvirex.HTMLHelper;
 
 namespace DRANOZA.Alvirex.Library.Controls
 {

@@ -95,9 +95,8 @@ namespace DRANOZA.Alvirex.Library.GAC
             enm.Reset();
 
             IntPtr wtf = IntPtr.Zero;
-            IAssemblyName assemblyName;
-            
-            enm.GetNextAssembly(wtf, out assemblyName, 0);
+            IAssemblyName assemblyName = null;
+
             StringBuilder name = new StringBuilder(5000);
             do
             {

@@ -9,7 +9,6 @@ using System.Drawing;
 
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using WelveVex.GN.Parnian.Modules;
 
 namespace DRANOZA.Alvirex.Library.Services
 {

@@ -79,6 +79,16 @@ namespace DRANOZA.Alvirex.Services.Platform
         PlatformServiceConfiguration, PlatformServiceUtility, PlatformServiceResources,
         IPlatformApplicationServices, IPlatformDomainServices>, IPlatformServiceContext
     {
+        IContextConfiguration<IPlatformServiceContext> IServiceContext<IPlatformServiceContext, IContextConfiguration<IPlatformServiceContext>>.Configuration
+        {
+            get { return Configuration; }
+        }
+
+        IContextResources<IPlatformServiceContext> IServiceContext<IPlatformServiceContext, IContextConfiguration<IPlatformServiceContext>, PlatformServiceUtility, IContextResources<IPlatformServiceContext>>.Resources
+        {
+            get { return Resources; }
+        }
+
         #region Overrides
         public override bool InitializeContext(IDependencyRegistrar registrar)
         {

@@ -1,5 +1,4 @@
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.Security;
 
 namespace DRANOZA.Alvirex.SharePoint.Installation.Saga
 {

@@ -1,9 +1,6 @@
-using DRANOZA.Alvirex.Interface;
 using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
-using DRANOZA.Alvirex.SharePoint.ProjectServer;
-using Microsoft.SharePoint.ApplicationRuntime;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using DRANOZA.Alvirex.Saga;
 using DRANOZA.Alvirex.SharePoint.Localization;
-using Microsoft.Ajax.Utilities;
 using DRANOZA.Alvirex.SharePoint.Localization.Helpers;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.Security;
 
 namespace DRANOZA.Alvirex.SharePoint.Installation.Saga
 {

@@ -1,5 +1,4 @@
 using System;
-using DRANOZA.Library;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Saga;
 using System.IO.Compression;

@@ -1,13 +1,11 @@
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.SharePoint.Localization;
-using DRANOZA.Alvirex.SharePoint.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Permissions;
 using DRANOZA.Alvirex.Saga;
 using System.IO;
-using DRANOZA.Alvirex.Security;
 using DRANOZA.Alvirex.SharePoint.Localization.Helpers;
 using DRANOZA.Alvirex.ServiceContext;
 

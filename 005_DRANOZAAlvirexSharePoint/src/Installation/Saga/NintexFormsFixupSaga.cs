@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.Security;
 
 namespace DRANOZA.Alvirex.SharePoint.Installation.Saga
 {

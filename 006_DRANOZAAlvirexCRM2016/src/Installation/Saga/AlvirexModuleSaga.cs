@@ -3,15 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.Web;
-using DRANOZA.Alvirex.Activities;
 using DRANOZA.Alvirex.ServiceContext;
 using DRANOZA.Alvirex.Asynch;
 using DRANOZA.Alvirex.Library.Services;
 using DRANOZA.Alvirex.Modules;
 using System.Reflection;
 using System.Data;
-using DRANOZA.Alvirex.Library.Recovery;
 
 namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
 {
@@ -124,7 +121,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         {
             var module = (options.Module ?? context.AlvirexModule) as AlvirexModule;
              // The status is read with refresh before IsActive is checked.
-             module.ReadStatus(refresh: true);
+             module.ReadStatus(true);
             var result = module.IsActive;
             if (result)
             {
@@ -170,9 +167,9 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             return W3PProcess;
         }
      
-        AlvirexProcessRemoteInfo GetW3PRemoteInfo(bool refresh = false)
+        ParnianProcessRemoteInfo GetW3PRemoteInfo(bool refresh = false)
         {
-            AlvirexProcessRemoteInfo result = null;
+            ParnianProcessRemoteInfo result = null;
             // The lookup runs on a worker thread, so the loop below can wait with a time limit.
             var t = Task.Run(() =>
             {
@@ -209,7 +206,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         public bool IsActive()
         {
             var module = (this.InstallationContext.AlvirexModule) as AlvirexModule;
-            module.ReadStatus(refresh: true);
+            module.ReadStatus(true);
             return module.IsActive;
         }
     }
@@ -279,7 +276,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                 // but the latest serviceability packages are not extracted.
                                 // Otherwise a failure leaves isOk false. An exception from the
                                 // retry is not caught in this delegate.
-                                isOk = DRANOZA.Alvirex.CRM.TSQL.GN_Alvirex_Crm2016.ProvisionLanguage(service.TryGetService(), 1065, log);
+                                isOk = DRANOZA.Alvirex.CRM2016.GN_Alvirex_Crm2016.ProvisionLanguage(service.TryGetService(), 1065, log);
                             }
                             catch (Exception e)
                             {
@@ -295,7 +292,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                 {
                                     ProvisionPersianLanguageInstallerTask.log.NoticeFormat("'Provisioning for Persian Language' Failed. We detected that some of serviceablity packages are not exracted in the package cache folder. Sometimes this is the cause for language provisioning failures. We will try to extract these packages.");
                                     packageCacheService.TryExtractLatestServiceablityPackages();
-                                    isOk = CRM.TSQL.GN_Alvirex_Crm2016.ProvisionLanguage(service.TryGetService(), 1065, log);
+                                    isOk = CRM2016.GN_Alvirex_Crm2016.ProvisionLanguage(service.TryGetService(), 1065, log);
                                 }
                             }
 
@@ -360,7 +357,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                 log.Debug(methodName, "Trying to install 'Sql Clr Components. SqlInstance:{0}", context.SqlInstanceName);
                 // This may prompt the user. A blank name means no instance was obtained, and the
                 // step then reports failure instead of throwing.
-                var instanceName = context.GetSqlInstance(allowInteraction: true, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: context.AskForOrganizationDataByDefault);
+                var instanceName = context.GetSqlInstance(refresh: true, ask: true, foraceAsk: context.AskForOrganizationDataByDefault);
                 if (!string.IsNullOrWhiteSpace(instanceName))
                 {
                     // The check after this call reads result, which is set inside the delegate. It
@@ -380,7 +377,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                         {
                             // Interaction is turned off here so that logging the instance name
                             // does not prompt the user a second time.
-                            log.Error(methodName, "Failed to create SQLConnection. SqlInstance: '{0}'", context.GetSqlInstance(allowInteraction: false, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: false));
+                            log.Error(methodName, "Failed to create SQLConnection. SqlInstance: '{0}'", context.GetSqlInstance(refresh: false, ask: true, foraceAsk: false));
                         }
 
                         result = xresult;
@@ -409,7 +406,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             }
             else
             {
-                log.WarnFormat("Failed to install 'Sql Functions'. Usually this happens when the curret user does not have the required privildges. 'Sql Functions' can be fized later using the interface. The SQL server tried was: '{0}'", context.GetSqlInstance(allowInteraction: false, askAofUserIfNecessary: false, askForOrgDataIfNeccessary: false));
+                log.WarnFormat("Failed to install 'Sql Functions'. Usually this happens when the curret user does not have the required privildges. 'Sql Functions' can be fized later using the interface. The SQL server tried was: '{0}'", context.GetSqlInstance(refresh: false, ask: false, foraceAsk: false));
             }
             // This uses the same success and failure messages as the module-enable step.
             context.Dialogue.SetMessage(result ? ResourceStrings.OPERATION_ENABLE_PERSIAN_DATE_SUCCESS.fmt(1, 2, 3) : ResourceStrings.OPERATION_ENABLE_PERSIAN_DATE_FAILED.fmt(1, 2, 3));
@@ -420,7 +417,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         public bool VerifySqlComponents(InstallationOptions options)
         {
             bool result = false;
-            var instanceName = options.GetSqlInstance(allowInteraction: true, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: options.AskForOrganizationDataByDefault);
+            var instanceName = options.GetSqlInstance(refresh: true, ask: true, foraceAsk: options.AskForOrganizationDataByDefault);
             if (!string.IsNullOrWhiteSpace(instanceName))
             {
                 options.ImpersonatedInvoke(() =>
@@ -436,7 +433,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                     }
                     else
                     {
-                        log.ErrorFormat("Failed to create SQLConnection. SqlInstance: '{0}'", options.GetSqlInstance(allowInteraction: false, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: false));
+                        log.ErrorFormat("Failed to create SQLConnection. SqlInstance: '{0}'", options.GetSqlInstance(refresh: false, ask: true, foraceAsk: false));
                     }
 
                     result = status;
@@ -481,7 +478,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         public bool Uninstall(InstallationOptions options)
         {
             bool result = false;
-            var instanceName = options.GetSqlInstance(allowInteraction: true, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: options.AskForOrganizationDataByDefault);
+            var instanceName = options.GetSqlInstance(refresh: true, ask: true, foraceAsk: options.AskForOrganizationDataByDefault);
             if (!string.IsNullOrWhiteSpace(instanceName))
             {
                 options.ImpersonatedInvoke(() =>
@@ -498,7 +495,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                     }
                     else
                     {
-                        log.ErrorFormat("Failed to create SQLConnection. SqlInstance: '{0}'", options.GetSqlInstance(allowInteraction: false, askAofUserIfNecessary: true, askForOrgDataIfNeccessary: false));
+                        log.ErrorFormat("Failed to create SQLConnection. SqlInstance: '{0}'", options.GetSqlInstance(refresh: false, ask: true, foraceAsk: false));
                     }
 
                     result = status;

@@ -7,11 +7,8 @@ using Microsoft.Xrm.Sdk.Query;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRANOZA.Alvirex.Utilities;
 using DRANOZA.Alvirex.Serialization;
 using DRANOZA.Alvirex.CRM2016.Installation;
-using DRANOZA.Alvirex.CRM2016.Xrm;
-using DRANOZA.Alvirex.CRM.Utilities;
 using DRANOZA.Alvirex.CRM2016.Translation;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
 using DRANOZA.Alvirex.Saga;
@@ -194,7 +191,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065_dep.ResourceId;
-                                    options.GetOrganizationServiceHelper().TryGetService(sudo: true, ignoreError: true).Create(crel1065.Entity);
+                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: true).Create(crel1065.Entity);
                                 }
                                 else
                                 {
@@ -202,7 +199,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065_dep.ResourceId;
-                                    options.GetOrganizationServiceHelper().TryGetService(sudo: true, ignoreError: true).Update(crel1065.Entity);
+                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: true).Update(crel1065.Entity);
                                 }
                                 count3++;
                                 log.InfoFormat("CustomControlResource Successfully Updated. Name: {0}", crel1065.Name);
@@ -253,7 +250,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         /// a renamed copy of the English resource to W1025 in place. When the English resource is
         /// missing too, nothing is added for that name.
         /// </summary>
-        private void FixMissing1025WebResources(List<XrmWebResourceEx> W1025,List<XrmWebResourceEx> W1033)
+        private void FixMissing1025WebResources(List<XrmWebResource> W1025,List<XrmWebResource> W1033)
         {
             var mustBeDefault1025 = new string[]
             {
@@ -304,7 +301,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                 }
                 // The connection is made without asking for organization details but with a login.
                 // A null or disconnected service stops the step before anything is read.
-                organizationServices = GN_Alvirex_Crm2016.TryGetValidOrganizationService(options, askForOrgDetails: false, loginToCrm: true);
+                organizationServices = GN_Alvirex_Crm2016.TryGetValidOrganizationService(options, refresh: false, ask: true);
                 if (organizationServices == null || !organizationServices.IsConnected())
                 {
                     throw new InvalidOperationException("Invalid Organization Connection. We need a valid Organization Connection to deploy WebResources."); 
@@ -444,14 +441,14 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                             // A record whose entity id is empty counts as new. It gets a fresh
                             // ResourceId before Create, so the custom control lookup below has an
                             // id to query. Any other record is updated in place.
-                            if(WR1065.Entity.Id == Guid.Empty)
+                            if(WR1065.CrmEntity.Id == Guid.Empty)
                             {
-                                WR1065.ResourceId = Guid.NewGuid();
-                                organizationServices.TryGetService(sudo: false, ignoreError: false).Create(WR1065.Entity); 
+                                WR1065.CrmEntity["webresourceid"] = Guid.NewGuid();
+                                organizationServices.TryGetService(refresh: false, throwException: false).Create(WR1065.CrmEntity); 
                             }
                             else
                             {
-                                organizationServices.TryGetService(sudo: false, ignoreError: false).Update(WR1065.Entity);
+                                organizationServices.TryGetService(refresh: false, throwException: false).Update(WR1065.CrmEntity);
                             }
                             log.NoticeFormat("Web Resource Successfuly Updated. Name: {0}", webResourceName1065);
                             count4++;
@@ -466,14 +463,14 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                 if (crel1065 == null)
                                 {
                                     log.DebugFormat("This is a 'CustomControlResource' but the CostumControlResource entity was not found. We will try to add it.");
-                                    crel1065 = new XrmCustomControlResourceEx();
+                                    crel1065 = new XrmCustomControlResource();
                                     crel1065.Version = crel.Version;
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     // The name comes from the English link, so "X.1033" becomes
                                     // "X.1065". Every "1033" in the name is replaced.
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065.ResourceId;
-                                    organizationServices.TryGetService(sudo: true, ignoreError: true).Create(crel1065.Entity);
+                                    organizationServices.TryGetService(refresh: true, throwException: true).Create(crel1065.Entity);
                                 }
                                 else
                                 {
@@ -481,7 +478,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065.ResourceId;
-                                    organizationServices.TryGetService(sudo: true, ignoreError: true).Update(crel1065.Entity);
+                                    organizationServices.TryGetService(refresh: true, throwException: true).Update(crel1065.Entity);
                                 }
                                 count3++;
                                 log.InfoFormat("CustomControlResource Successfully Updated. Name: {0}", crel1065.Name);
@@ -523,7 +520,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             return res;
         }
 
-        protected static ILogger logger = typeof(PostDeployWebResourcesSaga).GetLogger();
+        protected static ILogger logger = typeof(PostDeployWebResourcesSaga).GetLogger(), log = logger;
         /// <summary>
         /// This deletes the selected Persian web resources. Each one's custom control resource is
         /// removed first, so none is left pointing at a deleted web resource.
@@ -547,8 +544,8 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                         // Progress uses the success count, so failed items do not advance it.
                         options.RaiseProgress(item.Name, (i * 100) /  deployedWebResources.Count );
                         var cccr = GN_Alvirex_Crm2016.GetCustomControlResourceForWebResource(organizationServices, item.ResourceId.Value);
-                        if(cccr!=null)  organizationServices.TryGetService(sudo: false, ignoreError: false).Delete(cccr.Entity.LogicalName, cccr.CustomControlResourceId.Value);
-                        organizationServices.TryGetService(sudo: false, ignoreError: false).Delete(item.Entity.LogicalName, item.ResourceId.Value);
+                        if(cccr!=null)  organizationServices.TryGetService(refresh: false, throwException: false).Delete(cccr.Entity.LogicalName, cccr.CustomControlResourceId.Value);
+                        organizationServices.TryGetService(refresh: false, throwException: false).Delete(item.CrmEntity.LogicalName, item.ResourceId.Value);
                         log.InfoFormat("'Web Resource' succssfully deleted. Name: '{0}'", item.Name);
                         // Only successful deletions are counted, so the step reports success only
                         // when every selected resource was removed. A failed item is logged and

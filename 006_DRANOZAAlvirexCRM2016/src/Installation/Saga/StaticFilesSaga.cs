@@ -6,7 +6,6 @@ using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Query;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-using DRANOZA.Alvirex.Saga.Implementation;
 using ML = Microsoft.Xrm.Sdk.Messages;
 
 
@@ -18,7 +17,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
     /// </summary>
     internal class StaticFilesSaga : InstallationSagaBase, IStaticFilesSaga
     {
-        protected static ILogger logger = typeof(StaticFilesSaga).GetLogger();
+        protected static ILogger log = typeof(StaticFilesSaga).GetLogger();
 
         public StaticFilesSaga(IInstallationContext context) : base(context)
         {
@@ -124,7 +123,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
 
                         // A false result is logged as a failed directory create and the file is
                         // skipped. Skipped files are left out of cnt.
-                        if (!utils.DirectoryExists(Path.GetDirectoryName(fileName), useAlvirex: true))
+                        if (!utils.DirectoryExists(Path.GetDirectoryName(fileName), create: true))
                         {
                             log.ErrorFormat("Failed to create directory: '{0}'",
                                             Path.GetDirectoryName(fileName));

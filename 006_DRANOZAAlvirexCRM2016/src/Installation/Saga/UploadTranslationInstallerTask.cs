@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks.LocalizedLabelsXmlWorksheet;
+using static DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks.LocalizedLabelsXmlWorksheet;
 using DRANOZA.Alvirex.Saga;
-using DRANOZA.Alvirex.Sdk;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.CRM2016.Localization;
-using DRANOZA.Library;
 
 namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
 {
@@ -34,7 +31,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         /// </summary>
         public IUploadTranslationInstallerTask Initialize()
         {
-            _CrmModuleUtils = ServiceContext<CrmModuleContext, ICrmModuleContext, ICrmModuleConfiguration, ICrmModuleUtils>.Instance.Utils;
+            _CrmModuleUtils = CrmModuleContext.Instance.Utils;
             return this;
         }
 
@@ -129,7 +126,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                     parts = new List<ExcelXmlFile> { target };
                 }
                 return true;
-            }, (x, y) => { }, timeOutSeconds: 240);
+            }, (x, y) => { }, timeOut: 240);
 
             // A single part is expected for small sets. The warning is only raised when more than
             // 1000 labels are left unsplit.
@@ -187,7 +184,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                     }
 
                     return false;
-                }, (x, y) => context.RaiseProgress($"Uploading Translation Trial {_trial} Part {partNumber} of {parts.Count}", x), timeOutSeconds: 480);
+                }, (x, y) => context.RaiseProgress($"Uploading Translation Trial {_trial} Part {partNumber} of {parts.Count}", x), timeOut: 480);
 
                 if (uploaded)
                 {
@@ -250,7 +247,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                     }, log);
                     completed = true;
                     return true;
-                }, (x, y) => { }, () => completed, timeOutSeconds: 600);
+                }, (x, y) => { }, () => completed, timeOut: 600);
                 // From here any late progress callback returns false.
                 done = true;
 
@@ -495,7 +492,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                  log.ErrorFormat("An error occured while trying to 'Publish Customizations'. Error: {0}", exx.Message);
                              }
                              return false;
-                         }, (x, y) => context.RaiseProgress("Publishing Costumizations... ", x), timeOutSeconds: 360);
+                         }, (x, y) => context.RaiseProgress("Publishing Costumizations... ", x), timeOut: 360);
 
                         if (rt)
                             log.InfoFormat("Publish Customization Successfully Completed.");
@@ -527,7 +524,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
 
                         // Now we put an archive copy for logging/traceability purpose.
                         var archivePath = System.IO.Path.Combine(pp, "Archive");
-                        if (UtilsEx.DirectoryExists(archivePath, createIfNotExists: true))
+                        if (UtilsEx.DirectoryExists(archivePath, create: true))
                         {
                             // A second copy is kept under Archive, named by GetNowVersion, so
                             // earlier packs remain.

@@ -13,7 +13,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Helpers
 {
     public class ResourceAssemblyHelper
     {
-        public static byte[] PPPP = Resources.crm;
+        public static byte[] PPPP = Properties.Resources.crm;
         private string m_FileName;
         private Assembly m_Assembly;
         private Lazy<List<ResourceTable>> m_ResourceTables;

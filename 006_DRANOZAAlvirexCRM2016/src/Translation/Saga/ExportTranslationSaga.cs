@@ -1,10 +1,6 @@
-using DRANOZA.Alvirex.Crm2011WebService;
-using DRANOZA.Alvirex.Crm2011WebService.Directory;
 using DRANOZA.Alvirex.CRM2016.Installation;
 using DRANOZA.Alvirex.CRM2016.Translation.Helpers;
-using DRANOZA.Alvirex.CRM2016.Translation.Parser;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
-using DRANOZA.Alvirex.Data;
 using DRANOZA.Alvirex.Saga;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk;
@@ -16,21 +12,19 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using static DRANOZA.Alvirex.CRM2016.CrmDBUtil;
-using static DRANOZA.Alvirex.CRM2016.Translation.Parser.Helper;
-using static DRANOZA.Alvirex.CRM2016.Translation.Parser.ParseContext;
 
 namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
 {
     class ExportTranslationSaga : SagaAction
     {
         ICrmModuleContext _crmModuleContext;
+        protected static ILogger log = typeof(ExportTranslationSaga).GetLogger();
 
         public ExportTranslationSaga(ICrmModuleContext moduleContext)
         {
 
 
-            moduleContext
+            _crmModuleContext
                 = moduleContext
                 ?? GlobalContext.GetContext<ICrmModuleContext>(false);
             this.Name = "BuildTranslationZip";
@@ -70,9 +64,9 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
 
 
             }
-            // The status is IsCompleted on every path, including when building or saving the
+            // The status is Success on every path, including when building or saving the
             // archive failed.
-            return SagaStatus.IsCompleted;
+            return SagaStatus.Success;
 
         }
 
@@ -138,9 +132,9 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
                 version20Archive = exportOptions.GetOriginalTranslationArchive(false);
                 defaultTranslation = version20Archive == null ? null : version20Archive.GetExcelXmlFile();
                 // If no custom archive was loaded, the base is the default archive when
-                // BaseTranslation is DefaultTranslation, and the latest archive otherwise.
+                // BaseTranslation is Original, and the latest archive otherwise.
                 customSourceArchive = customSourceArchive ??
-                    (exportOptions.BaseTranslation == TranslationBaseType.DefaultTranslation ? version20Archive : exportOptions.GetLatestTranslationArchive(false));
+                    (exportOptions.BaseTranslation == BaseTranslationOptions.Original ? version20Archive : exportOptions.GetLatestTranslationArchive(false));
 
                 sourceTranslation = 
                     customSourceArchive == null ? 
@@ -149,7 +143,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
 
 
                 context.Dialogue.SetHeader(ResourceStrings.STEP_DOWNLOAD_TRANSLATION);
-                ctx.Dialogue.PrimaryCaption = ResourceStrings.OPERATION_EXPORT_TRANSLATION;
+                if (ctx != null) ctx.Dialogue.PrimaryCaption = ResourceStrings.OPERATION_EXPORT_TRANSLATION;
                 string organzationTranslationFile = string.Empty;
                 // The organisation's labels are downloaded only when the option is set and the
                 // organisation checks pass. Otherwise the target comes from the archives.
@@ -171,7 +165,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
 
 
                     context.Dialogue.SetMessage(ResourceStrings.STEP_DOWNLOAD_TRANSLATION);
-                    ctx.Dialogue.PrimaryDescription = ResourceStrings.STEP_DOWNLOAD_TRANSLATION;
+                    if (ctx != null) ctx.Dialogue.PrimaryDescription = ResourceStrings.STEP_DOWNLOAD_TRANSLATION;
 
                     log.InfoFormat("Downloading 'Crm Translation File'. It may take a few minutes. Organiztion Name:{0} ", context.OrganizationName);
 
@@ -591,15 +585,15 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
                 finalArchive.AddFile("CrmTranslations.xml", targetTranslation.XmlDocument.OuterXml);
 
                 log.Informantion(stepId, "Tring to retrieve web resources.");
-               // Both lists are retrieved with 1025. allWebResources supplies the originals, and
-               // allResourceWebResources is searched for their "1065" counterparts.
+               // allWebResources (1025) supplies the originals, and allResourceWebResources (1065)
+               // is searched for their "1065" counterparts.
                var allWebResources = context.GetOrganizationServiceHelper().RetrieveWebResources(1025);
 
                 /**
                  * Trying to retrieve resx resources
                  */
                 var allResourceWebResources =
-                    context.GetOrganizationServiceHelper().RetrieveWebResources(1025);
+                    context.GetOrganizationServiceHelper().RetrieveWebResources(1065);
 
                 log.Informantion(stepId, "#{0} WebResources Successfully Retrived.", allResourceWebResources.Count);
                 string entryFileName;

@@ -22,7 +22,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Xrm
     class XrmDataAdaptor : Data.IDataAdaptor<Data.LocalizedLableRow>
     {
         public IOrganizationService Service { get; set; }
-        protected readonly Library.ILogger log = typeof(XrmDataAdaptor).GetAlvirexLogger();
+        protected readonly Library.ILogger log = typeof(XrmDataAdaptor).GetParnianLogger();
 
         public XrmDataAdaptor(IOrganizationService service)
         {

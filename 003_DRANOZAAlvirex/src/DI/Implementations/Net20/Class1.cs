@@ -599,8 +599,8 @@ using System;
         public IList<IDependencyObjectInstance> GetInstances(FuncNet20<IDependencyObjectInstance, bool> predicate)
         {
             var lst = new List<IDependencyObjectInstance>();
-            lst.AddRange(this._singleton.GetIInstances(predicate));
-            lst.AddRange(this._threadInstances.GetIInstances(predicate));
+            lst.AddRange(_singleton.GetIInstances(predicate));
+            lst.AddRange(_threadInstances.GetIInstances(predicate));
             lst.AddRange(_instances.GetIInstances(predicate));
             return lst;
         }
@@ -645,6 +645,9 @@ using System;
             // Each registration is resolved with its own lifetime, so cached instances are reused.
             // Registrations that fail to build are left out rather than thrown.
             var registrations = exact ? _registrar.Get(type, key) : _registrar.GetAny(type, key);
+            // One instance per implementation: a class registered under several contracts is
+            // still one handler, job or reporter.
+            registrations = registrations.GroupBy(x => x.ToType).Select(x => x.Last()).ToList();
             var options = new DependencyResolvingOptions();
             foreach (var registration in registrations)
             {

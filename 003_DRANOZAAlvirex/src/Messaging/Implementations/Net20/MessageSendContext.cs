@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace DRANOZA.Alvirex.Messaging.Implementations.Net20
 {

@@ -2,7 +2,6 @@ using DRANOZA.Alvirex.CRM2016;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Controls;
 using DRANOZA.Alvirex.CRM2016.Installation;
-using DRANOZA.Alvirex.Package;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using DRANOZA.Alvirex.CRM2016.Properties;
-using DRANOZA.AlvirexConfiguration;
 using System.Reflection;
 using DRANOZA.Alvirex.BeldeTo.CRM2016;
 using DRANOZA.Alvirex.CRM2016.Translation;
@@ -153,12 +151,12 @@ namespace DRANOZA.Alvirex.Modules
             {
                 // A new list is built on each access, so callers never share diagnostic objects.
                 DiagnosticsItems result = new DiagnosticsItems();
-                result.Add(new IsMicrosoftCRMInstalled());
-                result.Add(new IsCRMModuleInstalledInGac());
-                result.Add(new Is_faDate_JS_Installed());
-                result.Add(new IsAlvirexLibraryInstalledInGac());
-                result.Add(new CoreLibrary_AvailabilityCheck());
-                result.Add(new IsCRMLicenseValid(this));
+                result.Add(new IsMicrosoftCRMInstalled(mLogger));
+                result.Add(new IsCRMModuleInstalledInGac(mLogger));
+                result.Add(new Is_faDate_JS_Installed(mLogger));
+                result.Add(new IsParnianLibraryInstalledInGac(mLogger));
+                result.Add(new CoreLibrary_AvailabilityCheck(mLogger));
+                result.Add(new IsCRMLicenseValid(this, mLogger));
                 return result;
             }
         }
@@ -167,12 +165,12 @@ namespace DRANOZA.Alvirex.Modules
             get
             {
                 DiagnosticsItems result = new DiagnosticsItems();
-                result.Add(new IsMicrosoftCRMInstalled());
-                result.Add(new IsCRMModuleInstalledInGac());
-                result.Add(new Is_faDate_JS_Installed());
-                result.Add(new IsAlvirexLibraryInstalledInGac());
-                result.Add(new CoreLibrary_AvailabilityCheck());
-                result.Add(new IsCRMLicenseValid(this));
+                result.Add(new IsMicrosoftCRMInstalled(mLogger));
+                result.Add(new IsCRMModuleInstalledInGac(mLogger));
+                result.Add(new Is_faDate_JS_Installed(mLogger));
+                result.Add(new IsParnianLibraryInstalledInGac(mLogger));
+                result.Add(new CoreLibrary_AvailabilityCheck(mLogger));
+                result.Add(new IsCRMLicenseValid(this, mLogger));
                 return result;
             }
         }
@@ -219,8 +217,8 @@ namespace DRANOZA.Alvirex.Modules
             string result = defaultValue == null ? key : defaultValue;
             try
             {
-                result = string.IsNullOrWhiteSpace(Resources.ResourceManager.GetString(key)) ? result
-                       : Resources.ResourceManager.GetString(key);
+                result = string.IsNullOrWhiteSpace(CRM2016.Properties.Resources.ResourceManager.GetString(key)) ? result
+                       : CRM2016.Properties.Resources.ResourceManager.GetString(key);
             }
             catch
             {
@@ -235,7 +233,7 @@ namespace DRANOZA.Alvirex.Modules
             if (log != null) { log.SetAttribute("value", ""); }
             if (m_TraceWriter == null)
             {
-                m_TraceWriter = new WriterTraceListener("Debug");
+                m_TraceWriter = new WriterTraceListener("Debug", (int)LogLevels.Debug);
                 m_TraceWriter.Writer = (a, b, c, d) =>
                 {
                     if (log != null)
@@ -296,7 +294,7 @@ namespace DRANOZA.Alvirex.Modules
             { log.InnerHtml = ""; }
             if (m_TraceWriter == null)
             {
-                m_TraceWriter = new WriterTraceListener("Debug");
+                m_TraceWriter = new WriterTraceListener("Debug", (int)LogLevels.Debug);
                 m_TraceWriter.Writer = (a, b, c, d) =>
                 {
                     if (log != null)
@@ -383,12 +381,12 @@ namespace DRANOZA.Alvirex.Modules
                // UseOriginal checked wins. Otherwise an existing file in the field selects
                // FromFile2, and anything else falls back to FromServer1. Example: unchecked, with
                // the path of a missing file, gives FromServer1.
-               x.ExportTranslationOptions.BaseTranslation = this.Controls.UseOriginal.Value == "True" ? BaseTranslationOptions.BaseOrginal0 :
+               x.ExportTranslationOptions.BaseTranslation = this.Controls.UseOriginal.Value == "True" ? BaseTranslationOptions.Original :
                                                             (!String.IsNullOrEmpty(this.TranslationFileNameValue) &&
-                                                            File.Exists(this.TranslationFileNameValue)) ? BaseTranslationOptions.FromFile2 :
-                                                            BaseTranslationOptions.FromServer1;
+                                                            File.Exists(this.TranslationFileNameValue)) ? BaseTranslationOptions.Custom :
+                                                            BaseTranslationOptions.Latest;
 
-               x.ExportTranslationOptions.ReplaceOption = this.Controls.ForceReplaceCheckBox.Value == "True" ? ReplaceOptions.ForceReplace0 : ReplaceOptions.Ignore2;
+               x.ExportTranslationOptions.ReplaceOption = this.Controls.ForceReplaceCheckBox.Value == "True" ? ReplaceOptions.Always : ReplaceOptions.Auto;
                x.ExportTranslationOptions.TranslationFileName = this.TranslationFileNameValue;
                x.LangPackInstallOptions.TranslationFileName = this.TranslationFileNameValue;
                x.OrganizationName = this.GetSelectedOrganizationName();
@@ -689,7 +687,7 @@ namespace DRANOZA.Alvirex.Modules
                         && GlobalInsance.Default.LibraryServices.IsUserAdministrator()
                         && Uri.IsWellFormedUriString(service_internal.GetServerUrl(), UriKind.Absolute));
 
-                    var service = _requirementsResult.Value ? new LangPackOrganizationServices(service_internal.GetServerUrl()) : null;
+                    var service = _requirementsResult.Value ? new LangPackOrganizationServices(service_internal.GetServerUrl(), "", "", "") : null;
                     // The organisation list below is filled whenever the first three checks pass,
                     // even if the discovery lookup then returns null. A throw from
                     // GetOrganizationNames lands in the catch and caches false.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DRANOZA.Alvirex.Asynch;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Controls;
-using DRANOZA.Alvirex.Library.Modules;
 using DRANOZA.Alvirex.Library.Services;
 using DRANOZA.Alvirex.Office;
 
@@ -169,10 +168,10 @@ namespace DRANOZA.Alvirex.Modules
                 else
                     logger.Warning(MethodName, "Cannot find AllUsers control.");
 
-                // The loop covers every enum value from Word up to MicroProject but not
-                // MicroProject itself, so the enum order decides which programs are handled. Each
+                // The loop covers every enum value from Word up to All but not
+                // All itself, so the enum order decides which programs are handled. Each
                 // element id must match the enum name exactly.
-                for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.MicroProject; app++)
+                for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.All; app++)
                 {
                     element = browser.GetElementByID(app.ToString());
                     System.Diagnostics.Debug.Assert(element != null);
@@ -427,7 +426,7 @@ namespace DRANOZA.Alvirex.Modules
                 GlobalInsance.Default.NativeLibraryServices.ForceRegisterNativeLibraryInFolder(Environment.CurrentDirectory);
                 result = GlobalInsance.Default.NativeLibraryServices.IsNativeLibraryOk(logIfNotOk: true, DeepCheck: false);
 
-                string commonAppDatapath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Parnian7");                
+                string commonAppDatapath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Parnian7");                
                 result = GlobalInsance.Default.LibraryServices.GetUtility().SetFullControlFolderPermissionForAllBuiltinUsers(commonAppDatapath, true);                
                 if (!result)
                     logger.Warning(MethodName, "Cannot set secturity permission for Parnian.cfg");
@@ -436,7 +435,7 @@ namespace DRANOZA.Alvirex.Modules
                 if (SilentMode)
                 {
                     OfficeHelper helper = new OfficeHelper();
-                    for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.MicroProject; app++)
+                    for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.All; app++)
                     {
                         logger.Debug(MethodName, "Registering Addin for Office Application:{0}", app.ToString());
                         // AllUsers is inverted because RegisterParnianAddin takes a
@@ -478,7 +477,7 @@ namespace DRANOZA.Alvirex.Modules
                 logger.Start(MethodName);
 
                 OfficeHelper helper = new OfficeHelper();
-                for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.MicroProject; app++)
+                for (OfficeApplicationNames app = OfficeApplicationNames.Word; app < OfficeApplicationNames.All; app++)
                 {
                     logger.Talk(MethodName, "Unregistering Addin for Office Application:{0}", app.ToString());
                     if (helper.UnregisterParnianAddin(app, false))
@@ -712,7 +711,7 @@ namespace DRANOZA.Alvirex.Modules
                 string dir = hrm.GetDefaultRootPath(this.GetType().Assembly);
                 // string.Format is called with no arguments here, so any brace in the path would
                 // make it throw.
-                string modulesConfigFilePath = string.Format(Path.Combine(dir, "Modules.xml"));
+                string modulesConfigFilePath = string.Format(System.IO.Path.Combine(dir, "Modules.xml"));
                 this.explorer.DownloadLatestVersion();
                 this.explorer.Load(modulesConfigFilePath);
                 return this.explorer;
@@ -726,7 +725,7 @@ namespace DRANOZA.Alvirex.Modules
             IBrowserController ctrl = null;
             // A URL with no file name gives an empty string, which matches no case and falls back
             // to the base controller.
-            string fileName = string.IsNullOrEmpty(Path.GetFileName(url)) ? "" : Path.GetFileName(url);
+            string fileName = string.IsNullOrEmpty(System.IO.Path.GetFileName(url)) ? "" : System.IO.Path.GetFileName(url);
 
             switch (fileName.ToLowerInvariant())
             {

@@ -1,5 +1,4 @@
 using DRANOZA.Alvirex.Attributes;
-using DRANOZA.Alvirex.Managers;
 
 namespace DRANOZA.Alvirex.Library.Saga
 {

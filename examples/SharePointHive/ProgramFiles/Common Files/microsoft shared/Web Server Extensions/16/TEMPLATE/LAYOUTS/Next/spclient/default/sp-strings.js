@@ -1,0 +1,1 @@
+define("sp-strings", [], function () { return { newItem: "New item", upload: "Upload" }; });

@@ -1,0 +1,1 @@
+var hijri = { name: "Hijri-AR" };

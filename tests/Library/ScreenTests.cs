@@ -1,0 +1,93 @@
+using System;
+using System.Windows.Forms;
+using DRANOZA.Alvirex;
+using DRANOZA.Alvirex.Controls;
+using DRANOZA.Alvirex.Library;
+using DRANOZA.Alvirex.Library.Controls;
+using Xunit;
+
+namespace DRANOZA.Parnian.Tests.Library
+{
+    /// <summary>Each screen the library opens constructs and shows (under Xvfb, without a browser engine).</summary>
+    public class ScreenTests
+    {
+        static void ShowAndClose(Form form)
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.True(form.Visible);
+            form.Close();
+            form.Dispose();
+        }
+
+        [Fact]
+        public void ModuleWindowOpensFromGlobalInstance()
+        {
+            var form = GlobalInsance.Default.WebBrowserForm;
+            Assert.Same(form, GlobalInsance.Default.WebBrowserForm);
+            Assert.NotNull(form.Browser);
+            form.Show();
+            Application.DoEvents();
+            Assert.True(form.Visible);
+            form.Hide();
+        }
+
+        [Fact]
+        public void LicenseManagementFormOpens()
+        {
+            ShowAndClose(new LicenseManagementForm(new TestModule()));
+        }
+
+        [Fact]
+        public void ModuleBaseFormOpens()
+        {
+            var form = new ModuleBaseForm(new TestModule());
+            form.Run(ModuleBaseForm.FormMode.Diagnostics, false);
+            Assert.Equal(ModuleBaseForm.FormMode.FM_DIAGONIZE, form.Mode);
+            Assert.NotNull(form.Diagnostics.Items);
+            form.Close();
+        }
+
+        [Fact]
+        public void OptionsDialogueOpens()
+        {
+            var dialogue = new OptionsDialogue();
+            var options = new OptionGridOptions().AddItem(x => { x.DisplayName = "Fonts"; x.OptionType = OptionGridItemType.Boolean; x.Value = true; });
+            dialogue.Bind(options);
+            ShowAndClose(dialogue);
+        }
+
+        [Fact]
+        public void NotificationFormOpens()
+        {
+            var form = new NotificationForm();
+            form.Display(new DisplayNotificationOptions { Message = "hello", TopicName = "t" });
+            Application.DoEvents();
+            Assert.True(form.Visible);
+            Assert.Equal("hello", form.Message);
+            form.Close();
+        }
+
+        [Fact]
+        public void GenericAskFormOpens()
+        {
+            ShowAndClose(new GenericAskForm());
+        }
+
+        [Fact]
+        public void LogViewerFormOpens()
+        {
+            ShowAndClose(new LogViewerForm());
+        }
+
+        [Fact]
+        public void ConsoleFormOpensAndRunsCommands()
+        {
+            var form = new ConsoleForm();
+            form.Show();
+            form.Execute("help");
+            Assert.Contains("ExecuteMethod", form.Output);
+            form.Close();
+        }
+    }
+}

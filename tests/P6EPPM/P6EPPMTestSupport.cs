@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using DRANOZA.Alvirex;
+using DRANOZA.Alvirex.P6EPPM;
+using DRANOZA.Alvirex.ServiceContext;
+using OpenSource;
+using Xunit;
+
+namespace DRANOZA.Parnian.Tests.P6EPPM
+{
+    /// <summary>
+    /// Starts the library as the P6EPPM console does, with the working folder and the service table
+    /// in a folder of the test's.
+    /// </summary>
+    public class P6EPPMFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "p6eppm-" + Guid.NewGuid().ToString("N"));
+
+        public P6EPPMFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            ServiceInstaller.StateFolder = Path.Combine(Folder, "scm");
+            DRANOZA.Alvirex.Net20.GN_Library_Net20.Initialize(false, x => x.ApplicationName = "P6EPPM");
+            Configuration.WorkingFolder = WorkingFolder;
+        }
+
+        public string WorkingFolder { get { return Path.Combine(Folder, "work"); } }
+
+        public P6EPPMConfiguration Configuration { get { return SimpleConfiguration<P6EPPMConfiguration>.Current; } }
+
+        public IP6EPPMServices Services { get { return GlobalContext.Current.Extensions.GetP6EPPMServices(); } }
+
+        public void Dispose()
+        {
+            Configuration.WorkingFolder = null;
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+    }
+
+    [CollectionDefinition("P6EPPM")]
+    public class P6EPPMCollection : ICollectionFixture<P6EPPMFixture> { }
+}
