@@ -220,7 +220,8 @@ namespace DRANOZA.Alvirex.CRM2016
 
         public void Handle(IMessageContext<SagaCommand> context)
         {
-            RunSaga("Run", context.GetMessage().Args, SagaOperations.Commit, true);
+            var command = context.GetMessage();
+            RunSaga("Run", string.IsNullOrWhiteSpace(command.O) ? command.Args : command.Args + " /o " + command.O, SagaOperations.Commit, true);
         }
 
         public void Handle(IMessageContext<SagaCommitCommand> context)
@@ -240,8 +241,8 @@ namespace DRANOZA.Alvirex.CRM2016
 
         /// <summary>
         /// args is "[operation] [/o organization]". No operation lists the registered installer
-        /// sagas. Run goes through the installation helper (all known operations); Commit, Verify
-        /// and RollBack call the registered saga of the operation.
+        /// sagas. Each verb calls the registered saga of the operation; Run also reaches the
+        /// installation helper's other operations (TestConnection, BuildLangPack, IISRESET...).
         /// </summary>
         void RunSaga(string verb, string args, SagaOperations operation, bool useHelper)
         {
@@ -270,11 +271,11 @@ namespace DRANOZA.Alvirex.CRM2016
                 return;
             }
             bool result;
-            if (useHelper)
+            var task = InstallationContext.GetInstallerTask(known);
+            if (task == null && useHelper)
                 result = InstallationHelper.Instance.Execute(x => x.Operation = known).Success;
             else
             {
-                var task = InstallationContext.GetInstallerTask(known);
                 if (task == null)
                 {
                     System.Console.WriteLine("Operation Not Found: {0}. Probably it is not correctly registered.", known);

@@ -161,14 +161,23 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
         [Fact]
         public void LaunchOpensTheModuleWindowOnTheSettingsPage()
         {
+            // the window is shared: a fresh one for this test, and a fresh one after it
+            GlobalInsance.Default.Reset();
             var form = GlobalInsance.Default.WebBrowserForm;
             var timer = new Timer { Interval = 500 };
             var shown = false;
             timer.Tick += (a, b) => { timer.Stop(); shown = form.Visible; form.Close(); };
             timer.Start();
-            P6EPPMAlvirexModule.Instance.Launch("");
-            Assert.True(shown);
-            Assert.Same(P6EPPMAlvirexModule.Instance, form.Browser.Module);
+            try
+            {
+                P6EPPMAlvirexModule.Instance.Launch("");
+                Assert.True(shown);
+                Assert.Same(P6EPPMAlvirexModule.Instance, form.Browser.Module);
+            }
+            finally
+            {
+                GlobalInsance.Default.Reset();
+            }
         }
     }
 }

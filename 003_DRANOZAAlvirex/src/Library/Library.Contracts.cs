@@ -269,8 +269,10 @@ namespace DRANOZA.Alvirex.Library
 
     #region Messages
 
+    [DRANOZA.Alvirex.Attributes.Command("checklicense", "Check the licence of a module", "checklicense <ModuleName>")]
     public class CheckLicenseCommand
     {
+        [DRANOZA.Alvirex.Attributes.CommandArgument(true)]
         public string ModuleName { get; set; }
 
         public override string ToString()

@@ -46,6 +46,9 @@ To get a list of valid operations enter 'Run ' without arguments.
         [CommandArgument(true)]
         public string Args { get; set; }
 
+        /// <summary>The organization given with /o.</summary>
+        public string O { get; set; }
+
         /// <summary>
         /// This is an instance method here, while StatusCommmand.GetHelp is static.
         /// </summary>
