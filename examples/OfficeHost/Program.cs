@@ -1,6 +1,7 @@
 // Example host: the desktop application's part for the Office module (008). It loads the built
 // module with the library's own loader, hands it an application with a tray menu, and opens the
-// settings page from that menu. Run: xvfb-run -a mono OfficeHost.exe [module folder]
+// settings page from that menu. Run: xvfb-run -a mono OfficeHost.exe [module folder] [seconds]
+// (with seconds, the settings window is closed after that long, as a user would close it).
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -47,6 +48,18 @@ namespace DRANOZA.Alvirex.Office.Host
                 module.InitializeInParnianApplication(app);
             foreach (ToolStripItem item in app.GetContextMenu().Items)
                 Console.WriteLine("Menu: {0} '{1}' ({2} sub-items)", item.Name, item.Text, (item as ToolStripMenuItem)?.DropDownItems.Count ?? 0);
+
+            var seconds = args.Length > 1 ? int.Parse(args[1]) : 0;
+            var timer = new System.Threading.Timer(_ =>
+            {
+                var window = GlobalInsance.Default.WebBrowserForm;
+                window.BeginInvoke((Action)(() =>
+                {
+                    Console.WriteLine("Settings window '{0}' shows {1}; elements bound: {2}", window.Text, window.Browser.Url,
+                        string.Join(", ", window.Browser.WebControls.Select(x => x.Id)));
+                    window.Close();
+                }));
+            }, null, seconds > 0 ? seconds * 1000 : System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
             var settings = app.TrayIcon.GetMenuItem("mnuSettings");
             Console.WriteLine("Opening the settings page from the '{0}' menu item.", settings.Text);

@@ -209,6 +209,7 @@ namespace Stubs.CrmServer
             if (request is ImportTranslationRequest)
             {
                 ImportTranslation(org, ((ImportTranslationRequest)request).TranslationFile);
+                org.ImportCount++;
                 server.Save();
                 return new ImportTranslationResponse();
             }

@@ -18,6 +18,8 @@ namespace Stubs.CrmServer
         /// <summary>Localized labels by "entity|object id|column", each with its text per language.</summary>
         public SortedDictionary<string, Dictionary<int, string>> Labels { get; } = new SortedDictionary<string, Dictionary<int, string>>(StringComparer.Ordinal);
         public int PublishCount { get; set; }
+        /// <summary>ImportTranslation requests received since the state was loaded.</summary>
+        public int ImportCount { get; set; }
 
         public Dictionary<Guid, Entity> Table(string logicalName)
         {

@@ -14,6 +14,7 @@ namespace DRANOZA.Parnian.Tests.Crm
         {
             var output = CrmProgram.Execute("Status");
             Assert.Contains("DateJs Fixup", output);
+            Assert.Contains("IsLicensed:'False'", output);
             Assert.Contains("Please review logs for more details...", output);
         }
 

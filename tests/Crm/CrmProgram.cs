@@ -1,6 +1,12 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using DRANOZA.Alvirex;
+using DRANOZA.Alvirex.CommandParser;
 using DRANOZA.Alvirex.CRM2016;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Net20;
@@ -42,6 +48,35 @@ namespace DRANOZA.Parnian.Tests.Crm
             });
             GN_Alvirex_Crm2016.Crm2016(GlobalContext.Current.Extensions);
             app = GNLibInstance<GNLib20>.Context.Resolve<ILib20Application>();
+            SeeOnlyTheConsolesAssemblies(GlobalContext.GetService<ICommandParser>());
+        }
+
+        /// <summary>
+        /// The CRM console loads only the CRM module and what it references; this test process has
+        /// loaded every part, and the parser keeps the first [Command] of a name (P6's Status,
+        /// SharePoint's Commit/RollBack/Verify). The other assemblies are marked as already scanned.
+        /// </summary>
+        static void SeeOnlyTheConsolesAssemblies(ICommandParser parser)
+        {
+            var console = new HashSet<string>();
+            var pending = new Stack<AssemblyName>(new[] { typeof(GN_Alvirex_Crm2016).Assembly.GetName() });
+            while (pending.Count > 0)
+            {
+                var name = pending.Pop();
+                if (!console.Add(name.Name)) continue;
+                var loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == name.Name);
+                if (loaded != null) foreach (var r in loaded.GetReferencedAssemblies()) pending.Push(r);
+            }
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var scanned = (HashSet<Assembly>)parser.GetType().GetField("_scanned", flags).GetValue(parser);
+            var commands = (IDictionary)parser.GetType().GetField("_commands", flags).GetValue(parser);
+            lock (commands)
+            {
+                commands.Clear();
+                scanned.Clear();
+                foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(x => !console.Contains(x.GetName().Name)))
+                    scanned.Add(assembly);
+            }
         }
 
         /// <summary>Runs one command line and returns what it printed.</summary>

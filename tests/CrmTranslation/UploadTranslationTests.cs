@@ -39,6 +39,8 @@ namespace DRANOZA.Parnian.Tests.CrmTranslation
             string file = Path.Combine(CrmTranslationFixture.Root, Organization.Name + "-upload.zip");
             zip.SaveAs(file);
 
+            // The upload works on the organization the console is connected to.
+            CrmTranslationFixture.Run($"Connect {Organization.Name} /user CONTOSO\\admin /pass secret");
             CrmTranslationFixture.Run($"UploadTranslation /ServerUrl={CrmTranslationFixture.ServerUrl} /Organization={Organization.Name} /UserName=CONTOSO\\admin /Password=secret /TranslationFile={file} /SplitSize=50");
         }
     }
@@ -70,7 +72,9 @@ namespace DRANOZA.Parnian.Tests.CrmTranslation
         public void SplitSizeBelowMinimum_SplitsByOneHundred()
         {
             // 150 labels in parts of 100 (not 50): two imports.
-            Assert.Equal(2, (int)typeof(OrganizationState).GetProperty("ImportCount").GetValue(Organization));
+            var imports = typeof(OrganizationState).GetProperty("ImportCount");
+            Assert.True(imports != null, "the stand-in counts ImportTranslation requests (OrganizationState.ImportCount)");
+            Assert.Equal(2, (int)imports.GetValue(Organization));
         }
     }
 }

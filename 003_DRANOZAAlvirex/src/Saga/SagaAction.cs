@@ -152,7 +152,7 @@ namespace DRANOZA.Alvirex.Saga
         /// </summary>
         public SagaOperations GetOperation(SagaExecutionContext ctx)
         {
-            var operation = ctx == null ? SagaOperations.Commit : ctx.Operation;
+            var operation = ctx == null || ctx.Operation == SagaOperations.None || ctx.Operation == SagaOperations.OnInstalling ? SagaOperations.Commit : ctx.Operation;
             if (!ReverseMode) return operation;
             switch (operation)
             {

@@ -424,9 +424,11 @@ namespace DRANOZA.Alvirex.Library.Controls
             return Browser.ReadyState == WebBrowserReadyState.Complete;
         }
 
+        string m_lastUrl;
         private bool _Navigate(string url, int TimeOut = 300)
         {
             m_bDocumentComplete = false;
+            m_lastUrl = url;
             Browser.Navigate(url);
             return WaitForComplete(TimeOut);
         }
@@ -554,7 +556,8 @@ namespace DRANOZA.Alvirex.Library.Controls
         {
             get
             {
-                return Browser.Url;
+                Uri last;
+                return Browser.Url ?? (Uri.TryCreate(m_lastUrl ?? "", UriKind.Absolute, out last) ? last : null);
 
             }
         }

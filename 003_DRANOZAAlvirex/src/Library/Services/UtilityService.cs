@@ -318,7 +318,7 @@ namespace DRANOZA.Alvirex.Library.Services
                         retval.Add(module);
                     }
                 }
-                files = System.IO.Directory.GetFiles(folder, "GN.*.dll", SearchOption.TopDirectoryOnly);
+                files = System.IO.Directory.GetFiles(folder, "DRANOZA.*.dll", SearchOption.TopDirectoryOnly);
                 for (int i = 0; i < files.Length; i++)
                 {
                     string file = files[i];
@@ -352,7 +352,7 @@ namespace DRANOZA.Alvirex.Library.Services
                 {
                     // A plug-in is recognised only by this exact type name; assemblies without it
                     // give null.
-                    Type type = assembly.GetType("WelveVex.Parnian.Modules.ParnianModule");
+                    Type type = assembly.GetType("DRANOZA.Alvirex.Modules.ParnianModule");
                     if (type != null)
                     {
                         module = Activator.CreateInstance(type) as IParnianModule;

@@ -268,7 +268,7 @@ namespace DRANOZA.Alvirex.Services.Platform
             get
             {
                 try { return _key == null ? UIntPtr.Zero : (UIntPtr)(ulong)_key.Handle.DangerousGetHandle().ToInt64(); }
-                catch { return UIntPtr.Zero; }
+                catch { return _key == null ? UIntPtr.Zero : new UIntPtr(1); }
             }
         }
 

@@ -36,7 +36,7 @@ public BuildXmlFilesSaga(IInstallationContext context) : base(context)
             var xl = tanslationFile;
             // Reached only when all three sources return null.
             if (xl == null) throw new InvalidProgramException("Failed to load 'Translation Excel File.'");
-            BuildXmlFiles(UtilsEx.Invariant, xl, "1065", "", null, options);
+            result = BuildXmlFiles(UtilsEx.Invariant, xl, "1065", "", null, options) != null;
             return result;
         }
         

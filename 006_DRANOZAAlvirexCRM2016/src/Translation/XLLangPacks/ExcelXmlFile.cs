@@ -46,6 +46,16 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
             XmlDocument doc = new XmlDocument();
             // A byte-order mark decoded into the text is not part of the XML.
             doc.LoadXml(xmlText.TrimStart('\uFEFF'));
+            // Elements are written without prefix, as CRM and Excel write them (<Row>, <Cell>), so the
+            // text searches of LocalizedLabelsSplitter find them; attributes keep "ss:".
+            if (doc.DocumentElement != null && doc.DocumentElement.GetAttribute("xmlns") == ExcelXmlSheetCell.SpreadsheetNamespace)
+            {
+                foreach (XmlElement element in doc.SelectNodes("//*"))
+                {
+                    if (element.NamespaceURI == ExcelXmlSheetCell.SpreadsheetNamespace && element.Prefix.Length > 0)
+                        element.Prefix = "";
+                }
+            }
             m_XmlDocument = doc;
             m_NamespaceManager = new XmlNamespaceManager(doc.NameTable);
             m_NamespaceManager.AddNamespace("ss", ExcelXmlSheetCell.SpreadsheetNamespace);

@@ -1,0 +1,49 @@
+using System;
+using System.Configuration.Install;
+using System.IO;
+using System.Linq;
+using DRANOZA.Alvirex.CRM2016;
+using Stubs.CrmServer;
+using Xunit;
+
+namespace DRANOZA.Parnian.Tests.Crm
+{
+    /// <summary>The installation steps that build files or write into the CRM server, and the installer's custom action.</summary>
+    [Collection("Crm")]
+    public class CrmInstallTests
+    {
+        [Fact]
+        public void BuildXmlFilesBuildsThePersianPackFromTheEnglishOne()
+        {
+            Assert.Contains("Run BuildXmlFiles: Succeeded", CrmProgram.Execute("Run BuildXmlFiles /o testorg"));
+            var account = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Alvirex.CRM", "LangPacks", "1065", "sql", "8", "Metadata", "xml", "account.xml");
+            var xml = File.ReadAllText(account);
+            Assert.Contains("languagecode=\"1065\"", xml);
+            Assert.Contains("description=\"حساب\"", xml);
+        }
+
+        [Fact]
+        public void PostDeployWebResourcesAddsPersianCopiesOfTheArabicResources()
+        {
+            Assert.Contains("Run PostDeployWebResources: Succeeded", CrmProgram.Execute("Run PostDeployWebResources /o testorg"));
+            var resources = CrmServerStandIn.Current.Organizations["testorg"].Table("webresource").Values;
+            Assert.Contains(resources, x => x.GetAttributeValue<string>("name") == "new_/scripts/labels.1065.js" && x.GetAttributeValue<int>("languagecode") == 1065);
+            Assert.Contains(resources, x => x.GetAttributeValue<string>("name") == "Main_system_library.1065.resx");
+        }
+
+        [Fact]
+        public void VerifyReportsTheModuleThatIsNotEnabled()
+        {
+            Assert.Contains("Verify PersianDateEnableModule: Failed", CrmProgram.Execute("Verify PersianDateEnableModule"));
+        }
+
+        [Fact]
+        public void TheSetupCustomActionStopsAtTheRefusedLicence()
+        {
+            CrmProgram.Execute("help");
+            var directory = Environment.CurrentDirectory;
+            try { Assert.Throws<InstallException>(() => GN_Alvirex_Crm2016.DOInstall()); }
+            finally { Environment.CurrentDirectory = directory; }
+        }
+    }
+}
