@@ -71,6 +71,7 @@ namespace DRANOZA.Alvirex.P6EPPM {
         public void Stop() {
             if (!this.started) return;
             GlobalContext.GetService<IStatusReportService>().Stop();
+            GlobalContext.Current.Resolve<DRANOZA.Alvirex.Misc.IJobScheduler>().Stop();
             this.mutex.Close();
             this.mutex = null;
             this.started = false;

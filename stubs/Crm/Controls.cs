@@ -102,11 +102,5 @@ namespace Microsoft.Crm.Setup.Database
     public static class DatabaseUtility
     {
         static SupportedCollationDictionary collationMap = new SupportedCollationDictionary();
-
-        public static string GetCollation(int lcid)
-        {
-            string collation;
-            return collationMap.TryGetValue(lcid, out collation) ? collation : null;
-        }
     }
 }

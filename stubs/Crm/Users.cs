@@ -48,48 +48,33 @@ namespace Microsoft.Crm.Caching
         CultureInfo OrgCultureInfo { get; }
     }
 
-    public class UserDataCache
+    /// <summary>The entries of one server cache by id, filled by the host.</summary>
+    public class EntryCache<T> where T : class
     {
-        static readonly UserDataCache instance = new UserDataCache();
-        readonly Dictionary<Guid, IUser> entries = new Dictionary<Guid, IUser>();
+        readonly Dictionary<Guid, T> entries = new Dictionary<Guid, T>();
 
-        public static UserDataCache Instance()
+        public void AddEntry(Guid id, T entry)
         {
-            return instance;
+            lock (entries) entries[id] = entry;
         }
 
-        public void AddEntry(Guid userId, IUser user)
+        public T LookupEntry(Guid id, IOrganizationContext context)
         {
-            lock (entries) entries[userId] = user;
-        }
-
-        public IUser LookupEntry(Guid userId, IOrganizationContext context)
-        {
-            IUser user;
-            lock (entries) return entries.TryGetValue(userId, out user) ? user : null;
+            T entry;
+            lock (entries) return entries.TryGetValue(id, out entry) ? entry : null;
         }
     }
 
-    public class OrganizationCache
+    public class UserDataCache : EntryCache<IUser>
+    {
+        static readonly UserDataCache instance = new UserDataCache();
+        public static UserDataCache Instance() { return instance; }
+    }
+
+    public class OrganizationCache : EntryCache<IOrganizationSettings>
     {
         static readonly OrganizationCache instance = new OrganizationCache();
-        readonly Dictionary<Guid, IOrganizationSettings> entries = new Dictionary<Guid, IOrganizationSettings>();
-
-        public static OrganizationCache Instance()
-        {
-            return instance;
-        }
-
-        public void AddEntry(Guid organizationId, IOrganizationSettings settings)
-        {
-            lock (entries) entries[organizationId] = settings;
-        }
-
-        public IOrganizationSettings LookupEntry(Guid organizationId, IOrganizationContext context)
-        {
-            IOrganizationSettings settings;
-            lock (entries) return entries.TryGetValue(organizationId, out settings) ? settings : null;
-        }
+        public static OrganizationCache Instance() { return instance; }
     }
 }
 

@@ -51,12 +51,6 @@ namespace Interop.AlvirexNativeLibrary
         internal static readonly Dictionary<string, string> Config = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         internal static bool BeldeToActive;
 
-        /// <summary>Level a trace source was configured with, or -1.</summary>
-        public static int GetTraceLevel(string traceSource)
-        {
-            lock (Lock) { int l; return TraceSources.TryGetValue(traceSource, out l) ? l : -1; }
-        }
-
         /// <summary>Root configuration values (the native "root config" section).</summary>
         public static string GetConfig(string name)
         {

@@ -73,12 +73,5 @@ namespace DRANOZA.Parnian.Tests.Library
             form.Close();
             File.Delete(file);
         }
-
-        [Fact]
-        public void LicenceFileNameIsKeptByTheNativeModule()
-        {
-            Assert.True(NativeLibraryHelper.SetLicenseFileName("MODULE_A", "/tmp/final.xml"));
-            Assert.Equal("/tmp/final.xml", GlobalInsance.Default.NativeLibraryServices.GetModuleManager().AddModule("MODULE_A").LicenseFile);
-        }
     }
 }

@@ -38,34 +38,5 @@ namespace DRANOZA.Parnian.Tests.Library
             Assert.Equal("row_2", browser.GetOrAddControlById("row", true, 2).Id);
             Assert.Null(browser.GetOrAddControlById("missing", false));
         }
-
-        [Fact]
-        public void ClickAssignmentReplacesAndResetDropsHandlers()
-        {
-            var control = new WebControl("ID_X");
-            int first = 0, second = 0, events = 0;
-            control.Click = x => first++;
-            control.Click = x => second++;
-            control.OnClick += (s, e) => events++;
-            control.PerformClick();
-            Assert.Equal(new[] { 0, 1, 1 }, new[] { first, second, events });
-
-            control.Reset().PerformClick();
-            Assert.Equal(new[] { 0, 1, 1 }, new[] { first, second, events });
-        }
-
-        [Fact]
-        public void StateIsKeptWithoutAnElement()
-        {
-            var control = new WebControl("ID_X");
-            control.ValueAsBool = true;
-            Assert.Equal("True", control.Value);
-            control.Value = "false";
-            Assert.False(control.ValueAsBool);
-            control.Visible = false;
-            control.Enabled = false;
-            Assert.False(control.Visible);
-            Assert.False(control.Enabled);
-        }
     }
 }

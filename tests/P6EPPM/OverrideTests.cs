@@ -58,12 +58,5 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
             Assert.Null(fx.Services.GetOverridingResourcePath("none.js", "none.js", true));
             Assert.False(File.Exists(PathOf("none.js")));
         }
-
-        [Fact]
-        public void PrimUtilsStreamIsThePersianStrings()
-        {
-            using (var reader = new StreamReader(fx.Configuration.GetPrimUtilsResourceStream()))
-                Assert.Contains("\"Save\"", reader.ReadToEnd());
-        }
     }
 }

@@ -169,23 +169,12 @@ namespace DRANOZA.Alvirex.ServiceContext
     /// A configuration block with one shared current instance, read from the configuration store
     /// (user store first, then machine store) or built and reset to its defaults.
     /// </summary>
-    public class SimpleConfiguration<T> : IContextConfiguration
+    public class SimpleConfiguration<T> : ContextConfiguration
         where T : class, IContextConfiguration
     {
         static T _current;
         static FuncNet20<ConfigurationInstanceProvider<T>> _getProvider;
         static readonly object _lock = new object();
-        ObjectCollection _properties = new ObjectCollection();
-
-        protected static DependencyResolver _Resolver
-        {
-            get { return DependencyScope.GetCurrentScope(); }
-        }
-
-        protected static DependencyRegistrar _Registrar
-        {
-            get { return DependencyScope.GetRegistrar(); }
-        }
 
         public SimpleConfiguration()
         {
@@ -232,43 +221,16 @@ namespace DRANOZA.Alvirex.ServiceContext
         public ConfigurationPersistancyOptions Persistancy { get; set; }
 
         [JsonIgnore]
-        public virtual string Name
+        public override string Name
         {
             get { return typeof(T).Name; }
-        }
-
-        [JsonIgnore]
-        public IPropertyBag MachineConfig
-        {
-            get { return ContextConfiguration.Instance.MachineConfig; }
-        }
-
-        [JsonIgnore]
-        public IPropertyBag UserConfig
-        {
-            get { return ContextConfiguration.Instance.UserConfig; }
-        }
-
-        [JsonIgnore]
-        public IPropertyBag Properties
-        {
-            get { return _properties; }
-        }
-
-        public virtual void ResetToDefaults() { }
-
-        public virtual void Recalculate() { }
-
-        IContextConfiguration IContextConfiguration.Clone()
-        {
-            return MemberwiseClone() as IContextConfiguration;
         }
 
         /// <summary>
         /// Stores this block in the store its Persistancy names and writes that store; with None it
         /// stays in memory.
         /// </summary>
-        public virtual void Save()
+        public override void Save()
         {
             if (Persistancy == ConfigurationPersistancyOptions.None)
                 return;

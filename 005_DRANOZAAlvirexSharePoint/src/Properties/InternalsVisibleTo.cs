@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
 // The tests reach the module's handlers and contexts, which are internal.
-[assembly: InternalsVisibleTo("DRANOZA.Parnian.Tests")]
+[assembly: InternalsVisibleTo("DRANOZA.Parnian.Tests, PublicKey=00240000048000009400000006020000002400005253413100040000010001002346249b7ce97c2e524c728e43c8a94d85bc396133015090b82d453ab7d716ee5f7a9fff24e821fa45b8cab5e758d7675ca0f785eae1734b9dba09ebd7bac72921eff101cd15e8021dc3ebb7e2fd10ca1d2000e96a3d67860726b788d14e13b24816a688741412748c4b0fccf3794b5ed6eac2522382faae4b617e90f3efe98d")]

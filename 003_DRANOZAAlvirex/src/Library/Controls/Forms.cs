@@ -326,11 +326,6 @@ namespace DRANOZA.Alvirex.Controls
             Load += (x, y) => m_Grid.Start();
             FormClosed += (x, y) => m_Grid.Stop();
         }
-
-        public LogGrid Grid
-        {
-            get { return m_Grid; }
-        }
     }
 
     /// <summary>The library console (help, BeldeToTest, ExecuteMethod) in a window: commands typed below, output above.</summary>

@@ -438,13 +438,6 @@ namespace DRANOZA.Alvirex.Library.Services
                 return index >= 0 && index < _ipcProcesses.Count ? _ipcProcesses[index] : 0;
         }
 
-        /// <summary>Adds a process that joined the IPC channel.</summary>
-        public void AddActiveProcess(int processId)
-        {
-            lock (_lock)
-                if (!_ipcProcesses.Contains(processId)) _ipcProcesses.Add(processId);
-        }
-
         static bool IsAlive(int id)
         {
             try { return !Process.GetProcessById(id).HasExited; }
