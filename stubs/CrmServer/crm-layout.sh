@@ -33,11 +33,18 @@ csharp -e "foreach (var a in new[] { \"Microsoft.Crm.Application.Components.Stri
 resx=$(printf '<?xml version="1.0" encoding="utf-8"?><root><data name="Save" xml:space="preserve"><value>Save</value></data></root>' | base64 -w0)
 js=$(printf 'var labels = { save: "Save" };' | base64 -w0)
 wr() { echo "<Entity Name=\"webresource\" Id=\"$1\"><Attribute Name=\"webresourceid\" Type=\"Guid\">$1</Attribute><Attribute Name=\"name\" Type=\"String\">$2</Attribute><Attribute Name=\"displayname\" Type=\"String\">$2</Attribute><Attribute Name=\"languagecode\" Type=\"Int32\">$3</Attribute><Attribute Name=\"webresourcetype\" Type=\"OptionSetValue\">$4</Attribute><Attribute Name=\"content\" Type=\"String\">$5</Attribute></Entity>"; }
+# The organization's labels in its base language (entity|object id|column), as ExportTranslation lists them.
+lb() { echo "<Label Key=\"$1|$2|$3\"><Text Lcid=\"1033\">$4</Text></Label>"; }
 cat > "$root/CrmServerStandIn.xml" <<XML
 <CrmServer><Organization Name="$org" Provisioned="1033">
 $(wr 5b1b6c1e-0d2a-4a53-9a61-1f0c33000001 Main_system_library.1033.resx 1033 12 "$resx")
 $(wr 5b1b6c1e-0d2a-4a53-9a61-1f0c33000002 new_/scripts/labels.1033.js 1033 3 "$js")
 $(wr 5b1b6c1e-0d2a-4a53-9a61-1f0c33000003 new_/scripts/labels.1025.js 1025 3 "$js")
+$(lb account 70816501-edb9-4740-a16c-6a5efbc05d84 DisplayName Account)
+$(lb account 70816501-edb9-4740-a16c-6a5efbc05d84 LocalizedCollectionName Accounts)
+$(lb attribute a1965545-44bc-4b7b-b1ae-93074d0e3f2a DisplayName "Account Name")
+$(lb contact 608861bc-50a4-4c5f-a02c-21fe1943e2cf DisplayName Contact)
+$(lb contact 608861bc-50a4-4c5f-a02c-21fe1943e2cf LocalizedCollectionName Contacts)
 </Organization></CrmServer>
 XML
 csharp -e "var k = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).CreateSubKey(@\"Software\\Microsoft\\MSCRM\");

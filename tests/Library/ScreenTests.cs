@@ -11,6 +11,15 @@ namespace DRANOZA.Parnian.Tests.Library
     /// <summary>Each screen the library opens constructs and shows (under Xvfb, without a browser engine).</summary>
     public class ScreenTests
     {
+        static void ShowAndClose(Form form)
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.True(form.Visible);
+            form.Close();
+            form.Dispose();
+        }
+
         [Fact]
         public void ModuleWindowOpensFromGlobalInstance()
         {
@@ -24,6 +33,12 @@ namespace DRANOZA.Parnian.Tests.Library
         }
 
         [Fact]
+        public void LicenseManagementFormOpens()
+        {
+            ShowAndClose(new LicenseManagementForm(new TestModule()));
+        }
+
+        [Fact]
         public void ModuleBaseFormOpens()
         {
             var form = new ModuleBaseForm(new TestModule());
@@ -31,6 +46,38 @@ namespace DRANOZA.Parnian.Tests.Library
             Assert.Equal(ModuleBaseForm.FormMode.FM_DIAGONIZE, form.Mode);
             Assert.NotNull(form.Diagnostics.Items);
             form.Close();
+        }
+
+        [Fact]
+        public void OptionsDialogueOpens()
+        {
+            var dialogue = new OptionsDialogue();
+            var options = new OptionGridOptions().AddItem(x => { x.DisplayName = "Fonts"; x.OptionType = OptionGridItemType.Boolean; x.Value = true; });
+            dialogue.Bind(options);
+            ShowAndClose(dialogue);
+        }
+
+        [Fact]
+        public void NotificationFormOpens()
+        {
+            var form = new NotificationForm();
+            form.Display(new DisplayNotificationOptions { Message = "hello", TopicName = "t" });
+            Application.DoEvents();
+            Assert.True(form.Visible);
+            Assert.Equal("hello", form.Message);
+            form.Close();
+        }
+
+        [Fact]
+        public void GenericAskFormOpens()
+        {
+            ShowAndClose(new GenericAskForm());
+        }
+
+        [Fact]
+        public void LogViewerFormOpens()
+        {
+            ShowAndClose(new LogViewerForm());
         }
 
         [Fact]

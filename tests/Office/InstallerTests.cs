@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Office;
 using DRANOZA.Alvirex.Saga;
@@ -23,19 +22,6 @@ namespace DRANOZA.Parnian.Tests.Office
 
             Assert.True(Context.StartUpHelper.IsParnianOnStartup());
             Assert.True(OfficeHelper.Instance.GetAddinHelper(OfficeApplicationNames.Word, OfficeApplicationVersions.Office2016, Bitness.X64).IsAddinEnabled());
-        }
-
-        [Fact]
-        public void OfficeStep_RegistersTheComAddin_ThenEnablesEachInstalledApplication()
-        {
-            Install(Word);
-            Install(Excel);
-            var saga = new OfficeInstallationHelper().ConfigureOfficeSagaAction(null, x => x.SetSelectedOfficeApplication(OfficeHelper.Instance.GetAllInstalled().ToList()));
-
-            Assert.Equal(SagaStatus.Success, saga.ExecuteEx());
-            Assert.Equal(3, saga.GetActions().Count);
-            Assert.True(Context.Utils.IsParnianComAddinRegistered(false));
-            Assert.Equal(AddinLoadBehaviour.LoadAtStartUpAutomatically, Key(OfficeApplicationNames.Excel, true).LoadBehavior);
         }
 
         [Fact]

@@ -158,8 +158,8 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                 File.Copy(src, dest, true);
 
 
-                // The extra copies use a lower-cased path and are not checked by the comparison
-                // below. Only the primary destination is compared.
+                // The extra copies are not checked by the comparison below. Only the primary
+                // destination is compared.
                 if (dest.ToLower().Contains("odspnext"))
                 {
                     File.Copy(src, Methods.CaseInsensitiveReplace(dest, "\\fa-ir\\", "\\fa\\"), true);

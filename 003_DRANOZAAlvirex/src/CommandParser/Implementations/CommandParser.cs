@@ -106,6 +106,9 @@ namespace DRANOZA.Alvirex.CommandParser.Implementations
                 return result;
             var line = commandLine.Trim();
             if (line.StartsWith("/")) line = line.Substring(1);
+            // A last word "quiet" is the consoles' own flag (their Program.cs looks for it in the
+            // whole line), not a value of the command.
+            if (line == "quiet" || line.EndsWith(" quiet")) line = line.Substring(0, line.Length - 5).TrimEnd();
             foreach (var part in line.Split(new[] { " /" }, StringSplitOptions.None))
             {
                 if (string.IsNullOrWhiteSpace(part))

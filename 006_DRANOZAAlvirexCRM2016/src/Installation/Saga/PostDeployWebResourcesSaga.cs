@@ -191,7 +191,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065_dep.ResourceId;
-                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: true).Create(crel1065.Entity);
+                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: false).Create(crel1065.Entity);
                                 }
                                 else
                                 {
@@ -199,7 +199,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065_dep.ResourceId;
-                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: true).Update(crel1065.Entity);
+                                    options.GetOrganizationServiceHelper().TryGetService(refresh: true, throwException: false).Update(crel1065.Entity);
                                 }
                                 count3++;
                                 log.InfoFormat("CustomControlResource Successfully Updated. Name: {0}", crel1065.Name);
@@ -444,11 +444,11 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                             if(WR1065.CrmEntity.Id == Guid.Empty)
                             {
                                 WR1065.CrmEntity["webresourceid"] = Guid.NewGuid();
-                                organizationServices.TryGetService(refresh: false, throwException: false).Create(WR1065.CrmEntity); 
+                                organizationServices.TryGetService(refresh: false, throwException: true).Create(WR1065.CrmEntity); 
                             }
                             else
                             {
-                                organizationServices.TryGetService(refresh: false, throwException: false).Update(WR1065.CrmEntity);
+                                organizationServices.TryGetService(refresh: false, throwException: true).Update(WR1065.CrmEntity);
                             }
                             log.NoticeFormat("Web Resource Successfuly Updated. Name: {0}", webResourceName1065);
                             count4++;
@@ -470,7 +470,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     // "X.1065". Every "1033" in the name is replaced.
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065.ResourceId;
-                                    organizationServices.TryGetService(refresh: true, throwException: true).Create(crel1065.Entity);
+                                    organizationServices.TryGetService(refresh: true, throwException: false).Create(crel1065.Entity);
                                 }
                                 else
                                 {
@@ -478,7 +478,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                     crel1065.CustomControlId = crel.CustomControlId;
                                     crel1065.Name = crel.Name.Replace("1033", "1065");
                                     crel1065.WebResourceId = WR1065.ResourceId;
-                                    organizationServices.TryGetService(refresh: true, throwException: true).Update(crel1065.Entity);
+                                    organizationServices.TryGetService(refresh: true, throwException: false).Update(crel1065.Entity);
                                 }
                                 count3++;
                                 log.InfoFormat("CustomControlResource Successfully Updated. Name: {0}", crel1065.Name);
@@ -544,8 +544,8 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                         // Progress uses the success count, so failed items do not advance it.
                         options.RaiseProgress(item.Name, (i * 100) /  deployedWebResources.Count );
                         var cccr = GN_Alvirex_Crm2016.GetCustomControlResourceForWebResource(organizationServices, item.ResourceId.Value);
-                        if(cccr!=null)  organizationServices.TryGetService(refresh: false, throwException: false).Delete(cccr.Entity.LogicalName, cccr.CustomControlResourceId.Value);
-                        organizationServices.TryGetService(refresh: false, throwException: false).Delete(item.CrmEntity.LogicalName, item.ResourceId.Value);
+                        if(cccr!=null)  organizationServices.TryGetService(refresh: false, throwException: true).Delete(cccr.Entity.LogicalName, cccr.CustomControlResourceId.Value);
+                        organizationServices.TryGetService(refresh: false, throwException: true).Delete(item.CrmEntity.LogicalName, item.ResourceId.Value);
                         log.InfoFormat("'Web Resource' succssfully deleted. Name: '{0}'", item.Name);
                         // Only successful deletions are counted, so the step reports success only
                         // when every selected resource was removed. A failed item is logged and
