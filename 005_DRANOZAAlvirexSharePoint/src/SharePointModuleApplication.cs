@@ -26,6 +26,9 @@ namespace DRANOZA.Alvirex.SharePoint
 
         ISharePointModuleContext Context { get { return SharePointModuleContext.Instance; } }
 
+        /// <summary>Resolving the application (as the console's start does) brings up the module's context and its registrations.</summary>
+        public SharePointModuleApplication() { GC.KeepAlive(SharePointModuleContext.Instance); }
+
         #region ISharePointModuleDomain
         public IInstallationServices InstallationHelper { get { return Context.Resolve<IInstallationServices>(); } }
         public IInstallationServices InstallationServices { get { return InstallationHelper; } }

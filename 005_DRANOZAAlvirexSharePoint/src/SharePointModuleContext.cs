@@ -27,7 +27,7 @@ namespace DRANOZA.Alvirex.SharePoint
 
             registrar.Register<IInstallationServices, InstallationServices>(DependencyLifetime.Singleton);
             registrar.Register<IInstallationContext, InstallationContext>(DependencyLifetime.Singleton);
-            registrar.Register<IAdvancedOperationsSaga, AdvancedOperationsSaga>(DependencyLifetime.Transient);
+            registrar.Register<IAdvancedOperationsSaga, AdvancedOperationsSaga>(DependencyLifetime.Transient, configure: cfg => cfg.Factory = ctx => new AdvancedOperationsSaga(InstallationOptions.Instance, Instance));
 
             // The localization service has its own context; its services are registered with it.
             registrar.Register<ILocalzationServiceContext, LocalizationServiceContext>(DependencyLifetime.Singleton);

@@ -273,7 +273,7 @@ namespace DRANOZA.Alvirex.CRM2016
             bool result;
             var task = InstallationContext.GetInstallerTask(known);
             if (task == null && useHelper)
-                result = InstallationHelper.Instance.Execute(x => x.Operation = known).Success;
+                result = InstallationHelper.Instance.Execute(x => { x.Operation = known; x.Module = Modules.AlvirexModule.Instance; }).Success;
             else
             {
                 if (task == null)
@@ -281,9 +281,8 @@ namespace DRANOZA.Alvirex.CRM2016
                     System.Console.WriteLine("Operation Not Found: {0}. Probably it is not correctly registered.", known);
                     return;
                 }
-                result = operation == SagaOperations.Verify ? task.Verify(options)
-                       : operation == SagaOperations.Rollback ? task.RollBack(options)
-                       : task.Execute(options);
+                // Through the saga engine, which gives the saga its execution context (Context).
+                result = task.ExecuteAsBoolean(ctx => { ctx.Operation = operation; ctx.UseDefaultInteractiveDialogue(); });
             }
             System.Console.WriteLine("{0} {1}: {2}", verb, known, result ? "Succeeded" : "Failed");
         }

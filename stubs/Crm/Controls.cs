@@ -28,7 +28,6 @@ namespace Microsoft.Crm.Controls
 
         public readonly Dictionary<string, string> Resources = new Dictionary<string, string>();
         public readonly Dictionary<string, string> ClientVars = new Dictionary<string, string>();
-        public static readonly Dictionary<string, string> InternalStrings = new Dictionary<string, string>();
 
         public bool HasRendered { get; set; }
 
@@ -77,10 +76,10 @@ namespace Microsoft.Crm.Controls
             _objectTags.Add(file.Path);
         }
 
+        /// <summary>The stand-in holds no page strings (null).</summary>
         string GetInternalString(string resourceId)
         {
-            string value;
-            return InternalStrings.TryGetValue(resourceId, out value) ? value : null;
+            return null;
         }
     }
 }

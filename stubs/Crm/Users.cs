@@ -90,16 +90,15 @@ namespace Microsoft.Crm.Security
         /// <summary>The user's formatting culture (one instance per user, as CRM caches it).</summary>
         public CultureInfo Culture { get; set; }
 
-        public readonly HashSet<string> WritableEntities = new HashSet<string>();
-
         public CultureInfo GetCulture(UserInformation userInformation)
         {
             return Culture;
         }
 
+        /// <summary>The stand-in keeps no privilege table: no user holds a privilege.</summary>
         public static bool HasPrivilege(string entityName, Microsoft.Crm.Sdk.AccessRights rights, UserInformation userInformation)
         {
-            return Current != null && (rights & Microsoft.Crm.Sdk.AccessRights.WriteAccess) != 0 && Current.WritableEntities.Contains(entityName);
+            return false;
         }
     }
 }
@@ -118,22 +117,13 @@ namespace Microsoft.Crm.Application.Security
 
 namespace Microsoft.Crm.Utility
 {
-    /// <summary>Localised application strings by name and language.</summary>
+    /// <summary>Localised application strings by name and language; the stand-in holds none (null).</summary>
     public class AppResourceManager
     {
         public static readonly AppResourceManager Default = new AppResourceManager();
-        readonly Dictionary<string, string> strings = new Dictionary<string, string>();
-
-        public void SetCultureString(string name, int lcid, string value)
-        {
-            strings[name + "_" + lcid] = value;
-        }
 
         public string GetCultureString(string name, CultureInfo culture, UserInformation userInformation)
         {
-            string value;
-            if (strings.TryGetValue(name + "_" + culture.LCID, out value) || strings.TryGetValue(name + "_1033", out value))
-                return value;
             return null;
         }
     }

@@ -13,6 +13,8 @@ echo 'var presenceEnabled = true;' > "$web/_static/_common/scripts/presence.js"
 echo 'var wallControl = {};' > "$web/_static/_common/scripts/wall.control.js"
 echo 'var gridActions = {};' > "$web/_static/_grid/action.js"
 for f in legacy.js app.js es5/app.js; do echo 'var rtlLanguages = [1037,1025];' > "$web/uclient/scripts/$f"; done
+mkdir -p "$root/LangPacks/1033/OfficeDocumentTemplates"   # the templates list DeployFiles renames for 1065
+echo '<DocumentTemplates><DocumentTemplate Name="Account Summary" FileName="Account Summary-1033-.xlsx" /></DocumentTemplates>' > "$root/LangPacks/1033/OfficeDocumentTemplates/DocumentTemplatesNames.xml"
 for lang in 1033 1065; do
   for e in account:70816501-edb9-4740-a16c-6a5efbc05d84:Account:Accounts contact:608861bc-50a4-4c5f-a02c-21fe1943e2cf:Contact:Contacts; do
     IFS=: read -r name id label plural <<<"$e"

@@ -100,6 +100,19 @@ namespace DRANOZA.Parnian.Tests.BeldeTo
             Assert.Throws<CrmArgumentOutOfRangeException>(() => hook.ValidateDateTime("on", new DateTime(900, 1, 1), Behavior.UserLocal));
         }
 
+        [Fact]
+        public void Crm2019HooksFormatAndParseInTheUserCalendar()
+        {
+            var engine = new HookEngine(typeof(DRANOZA.Alvirex.BeldeTo.CRM2019.CrmBeldeTo).Assembly);
+            var persian = SignIn(1065);
+            Assert.Equal("1402/01/01", engine.Call("Microsoft.Crm.Formatting.CrmFormatter.CrmFormatDateTime", null, new object[] { new DateTime(2023, 3, 21), persian.Caller, "yyyy/MM/dd", persian }));
+            var parse = new object[] { "1402/01/01", null };
+            Assert.True((bool)engine.Call("Microsoft.Crm.CalendarUtility.TryParseInputDate", null, parse));
+            Assert.Equal(new DateTime(2023, 3, 21), parse[1]);
+            var english = SignIn(1033);
+            Assert.Equal("2023/03/21", engine.Call("Microsoft.Crm.Formatting.CrmFormatter.CrmFormatDateTime", null, new object[] { new DateTime(2023, 3, 21), english.Caller, "yyyy/MM/dd", english }));
+        }
+
         [Theory]
         [InlineData("year", "Oct 26 2016 10:15PM", 1395)]
         [InlineData("MONTH", "Oct 26 2016 10:15PM", 8)]

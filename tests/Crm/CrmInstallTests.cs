@@ -15,8 +15,9 @@ namespace DRANOZA.Parnian.Tests.Crm
         [Fact]
         public void BuildXmlFilesBuildsThePersianPackFromTheEnglishOne()
         {
-            Assert.Contains("Run BuildXmlFiles: Succeeded", CrmProgram.Execute("Run BuildXmlFiles /o testorg"));
             var account = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Alvirex.CRM", "LangPacks", "1065", "sql", "8", "Metadata", "xml", "account.xml");
+            File.Delete(account);
+            Assert.Contains("Run BuildXmlFiles: Succeeded", CrmProgram.Execute("Run BuildXmlFiles /o testorg"));
             var xml = File.ReadAllText(account);
             Assert.Contains("languagecode=\"1065\"", xml);
             Assert.Contains("description=\"حساب\"", xml);

@@ -30,6 +30,18 @@ namespace DRANOZA.Parnian.Tests.SharePoint
         }
 
         [Fact]
+        public void TranslationExport_WritesTheHiveStringsToTheWorkbook()
+        {
+            using (var hive = new Hive())
+            {
+                var file = Path.Combine(hive.Root, "export.xml");
+                Assert.True(Localization.Build(o => { o.Deploy = false; o.BuildAssemblies = false; o.OutputTranslationFileName = file; }));
+                Assert.Contains("L_Close", File.ReadAllText(file));
+                Assert.Contains("Site Settings", File.ReadAllText(file));
+            }
+        }
+
+        [Fact]
         public void MalformedFarsiJs_FailsVerification_AndTryFixPutsTheInvariantBack()
         {
             using (var hive = new Hive())

@@ -56,8 +56,8 @@ namespace DRANOZA.Parnian.Tests.SharePoint
         {
             using (var hive = new Hive())
             {
-                Msg<BuildCommand>.Send(App, new BuildCommand { FileName = "core.js", SkipDeploy = true });
-                Assert.True(File.Exists(Path.Combine(hive.Root, "LangPack", "fa-IR", "Program Files", "Common Files", "microsoft shared", "Web Server Extensions", "16", "TEMPLATE", "LAYOUTS", "1065", "core.js")));
+                Assert.Equal(true, Msg<BuildCommand>.Send(App, new BuildCommand { FileName = "core.js", SkipDeploy = true, OutPutFolder = Path.Combine(hive.Root, "out") }));
+                Assert.True(File.Exists(Path.Combine(hive.Root, "out", "fa-IR", "Program Files", "Common Files", "microsoft shared", "Web Server Extensions", "16", "TEMPLATE", "LAYOUTS", "1065", "core.js")));
                 Assert.False(File.Exists(Path.Combine(hive.Layouts, "1065", "core.js")));
                 Assert.False(Directory.Exists(Path.Combine(hive.Layouts, "1065", "..", "Next", "spclient", "fa-IR", "sp-strings.js")));
             }
@@ -155,6 +155,9 @@ namespace DRANOZA.Parnian.Tests.SharePoint
                 Assert.Contains("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
                 browser.GetOrAddControlById("ID_DISABLE_MODULE").PerformClick();
                 Assert.DoesNotContain("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
+                browser.GetOrAddControlById("ID_ADVANCED_DATEUTILS").Value = "True";
+                browser.GetOrAddControlById("ID_ADVANCED_RUN").PerformClick();
+                Assert.Contains("ParnianPersianCalendar", hive.Read("SP.DateTimeUtil.js"));
             }
         }
 

@@ -20,7 +20,7 @@ namespace DRANOZA.Alvirex.Library
 {
     #region Context contracts
 
-    public interface IParnianModuleContext : IServiceContext<IParnianModuleContext>
+    public interface IParnianModuleContext : IModuleContext<IParnianModuleContext>
     {
         IParnianProcessMonitor ProcessMonitor { get; }
         new IParnianUtils Utils { get; }

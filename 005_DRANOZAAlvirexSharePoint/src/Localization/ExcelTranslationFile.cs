@@ -175,9 +175,8 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
 
             var xmldoc = XmlDocument.InnerXml;
             var i = xmldoc.IndexOf(g1);
-            // The search assumes the row's start tag begins no more than 120 characters before the
-            // GUID.
-            var s = xmldoc.IndexOf("<Row ", i - 120);
+            // The scratch row's start tag is the last one before the GUID.
+            var s = xmldoc.LastIndexOf("<Row", i);
             var e = xmldoc.IndexOf("</Row>", i) + "</Row>".Length;
             // The GUID becomes slot {0}. The scratch row itself is cut out, so only the formatted
             // entries remain.

@@ -647,7 +647,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
         public override string GetOutputPath(string langCode = null, LocalizationBuildOptions buildOpions = null)
         {
 
-            buildOpions = buildOpions ?? SimpleConfiguration<LocalizationBuildOptions>.Current;
+            buildOpions = buildOpions ?? Options;
 
             var result = base.GetOutputPath(langCode, buildOpions);
             return result;

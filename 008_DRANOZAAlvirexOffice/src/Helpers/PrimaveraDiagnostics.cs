@@ -40,6 +40,13 @@ namespace DRANOZA.Alvirex.Office.Helpers
                 AddAction(ctx.Resolve<IPrimaveraRunningInstanceDiagnostiocs>());
             return this;
         }
+
+        /// <summary>Run as resolved (the Primavera page's button), it runs the full diagnostics.</summary>
+        ISagaAction ISagaAction.Execute(Action<SagaExecutionContext> configure)
+        {
+            if (GetActions().Count == 0) Configure();
+            return Execute(configure);
+        }
     }
 
     internal class PrimaveraInstallationDiagnosticSaga : SagaAction, IPrimaveraInstallationDiagnosticSaga

@@ -84,6 +84,10 @@ namespace DRANOZA.Alvirex.Library.Services
     {
     }
 
+    public interface IParnianModulesFolder { }
+    public interface IParnianModuleFile { }
+    public interface IParnianModuleFileUtility { }
+
     /// <summary>The pre-INativeLibraryService facade; only its type is named.</summary>
     public class NativeLibraryService_Deprecated
     {

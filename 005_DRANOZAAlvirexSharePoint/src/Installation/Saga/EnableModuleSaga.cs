@@ -73,6 +73,9 @@ namespace DRANOZA.Alvirex.SharePoint.Installation.Saga
         {
             // MSIL assemblies of the .NET 4 Global Assembly Cache are located at %windir%\Microsoft.NET\assembly\GAC_MSIL
             string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Microsoft.NET\\assembly\\GAC_MSIL", assemblyName);
+            // Without %windir% (Mono), the cache gacutil keeps: <gacutil -root or Mono's lib>/mono/gac/<name>.
+            if (Environment.GetFolderPath(Environment.SpecialFolder.Windows).Length == 0)
+                path = System.IO.Path.Combine(DRANOZA.Alvirex.Library.GAC.AssemblyCache.GacRoot ?? System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(object).Assembly.Location), "..", "..")), "mono", "gac", assemblyName);
 
             // Note that there can be multiple versions of the given assembly in the GAC
             return System.IO.Directory.Exists(path) ? System.IO.Directory.GetFiles(path, "*.dll", System.IO.SearchOption.AllDirectories) : new string[0];

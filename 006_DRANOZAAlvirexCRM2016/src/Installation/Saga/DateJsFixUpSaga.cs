@@ -157,6 +157,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             catch (Exception ex)
             {
                 log.Error(methodName, "An error occured while trying to 'Fix Date.Js'. Error: '{0}'", ex.Message);
+                result = false;
             }
             log.Returns(result, methodName, "");
             return result;

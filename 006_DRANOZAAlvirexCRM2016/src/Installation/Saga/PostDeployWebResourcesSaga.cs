@@ -530,7 +530,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             var res = false;
             try
             {
-                var service = GN_Alvirex_Crm2016.TryGetValidOrganizationService(options, true, true);
+                organizationServices = GN_Alvirex_Crm2016.TryGetValidOrganizationService(options, true, true);
                 if (organizationServices == null || !organizationServices.IsConnected())
                 {
                     throw new InvalidOperationException("Invalid Organization Connection. We need a valid Organization Connection to deploy WebResources."); 

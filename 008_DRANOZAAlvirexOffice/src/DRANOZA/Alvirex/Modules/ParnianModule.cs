@@ -734,6 +734,9 @@ namespace DRANOZA.Alvirex.Modules
                     // here, while NavigateToSettings passes a new controller of its own.
                     ctrl = Office.SettingPageController.Instance;
                     break;
+                case ParnianOfficeResources.Constants.PrimaveraControlName:
+                    ctrl = ParnianOfficeContext.Instance.Resolve<IBrowserController>(ParnianOfficeResources.Constants.PrimaveraControlName);
+                    break;
             }
 
             return ctrl ?? base.GetController(url);

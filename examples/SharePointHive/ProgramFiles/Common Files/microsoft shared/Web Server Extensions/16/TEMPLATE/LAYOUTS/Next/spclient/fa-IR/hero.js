@@ -1,0 +1,1 @@
+x.style.transform="translate(-50%,-50%)";
