@@ -5,7 +5,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
+using Microsoft.Win32;
 
 namespace DRANOZA.Alvirex.Library.GAC
 {
@@ -58,6 +62,29 @@ namespace DRANOZA.Alvirex.Library.GAC
                 return p.ExitCode;
             }
         }
+
+        /// <summary>
+        /// Fusion takes a delay-signed assembly when strong-name verification is skipped for it
+        /// (HKLM\Software\Microsoft\StrongName\Verification\&lt;name or *&gt;,&lt;token&gt;); gacutil never
+        /// does, so such a file is put into the cache's folder layout here.
+        /// </summary>
+        internal static bool InstallSkippingVerification(string path)
+        {
+            var name = AssemblyName.GetAssemblyName(path);
+            var token = string.Concat((name.GetPublicKeyToken() ?? new byte[0]).Select(b => b.ToString("x2")));
+            var skipped = token.Length > 0 && new[] { RegistryView.Registry64, RegistryView.Registry32 }.Any(view =>
+            {
+                using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view).OpenSubKey(@"Software\Microsoft\StrongName\Verification"))
+                    return key != null && key.GetSubKeyNames().Any(k => k.Equals("*," + token, StringComparison.OrdinalIgnoreCase)
+                        || k.Equals(name.Name + "," + token, StringComparison.OrdinalIgnoreCase));
+            });
+            if (!skipped) return false;
+            var root = string.IsNullOrEmpty(GacRoot) ? Path.GetDirectoryName(Path.GetDirectoryName(typeof(object).Assembly.Location)) : Path.Combine(GacRoot, "mono");
+            var folder = Path.Combine(root, "gac", name.Name, string.Format("{0}_{1}_{2}", name.Version, name.CultureName, token));
+            Directory.CreateDirectory(folder);
+            File.Copy(path, Path.Combine(folder, Path.GetFileName(path)), true);
+            return true;
+        }
     }
 
     internal class GacUtilCache : IAssemblyCache
@@ -66,6 +93,8 @@ namespace DRANOZA.Alvirex.Library.GAC
         {
             string output;
             int code = AssemblyCache.Run(string.Format("-i \"{0}\"", pszManifestFilePath), out output);
+            if (output.IndexOf("delay-signed", StringComparison.OrdinalIgnoreCase) >= 0 && AssemblyCache.InstallSkippingVerification(pszManifestFilePath))
+                return 0;
             // gacutil returns 0 even for some refusals, so its message is checked as well.
             return code == 0 && output.IndexOf("Failure", StringComparison.OrdinalIgnoreCase) < 0 ? 0 : unchecked((int)0x80131044);
         }

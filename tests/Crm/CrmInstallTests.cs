@@ -33,6 +33,14 @@ namespace DRANOZA.Parnian.Tests.Crm
         }
 
         [Fact]
+        public void DeployAssembliesPutsTheDelaySignedSatellitesInTheGac()
+        {
+            Assert.Contains("Run BuildAssemblies: Succeeded", CrmProgram.Execute("Run BuildAssemblies /o testorg"));
+            Assert.Contains("Run DeployFiles: Succeeded", CrmProgram.Execute("Run DeployFiles /o testorg"));
+            Assert.Contains("Run DeployAssemblies: Succeeded", CrmProgram.Execute("Run DeployAssemblies /o testorg"));
+        }
+
+        [Fact]
         public void VerifyReportsTheModuleThatIsNotEnabled()
         {
             Assert.Contains("Verify PersianDateEnableModule: Failed", CrmProgram.Execute("Verify PersianDateEnableModule"));
