@@ -1,7 +1,8 @@
 // Stand-in for Windows fusion.dll (the Global Assembly Cache COM API: CreateAssemblyCache,
 // CreateAssemblyEnum, IAssemblyCache, IAssemblyEnum, IAssemblyName). It hands every call on to
-// Mono's gacutil (-i install, -u uninstall, -l list). GacUtilPath and GacRoot (gacutil -root) are
-// settings, so a run can point the cache at a private folder.
+// Mono's gacutil (-i install, -u uninstall, -l list); a delay-signed assembly whose strong-name
+// verification is skipped, which gacutil refuses and fusion takes, is put into the cache's folders.
+// GacUtilPath and GacRoot (gacutil -root) are settings, so a run can point the cache at a private folder.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
