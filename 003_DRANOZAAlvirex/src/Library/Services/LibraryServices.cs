@@ -325,18 +325,7 @@ namespace DRANOZA.Alvirex.Library.Services
             {
                 var file = Path.Combine(folder, name);
                 if (!System.IO.File.Exists(file)) continue;
-                try
-                {
-                    using (var p = Process.Start(new ProcessStartInfo("regsvr32", string.Format("/u /s \"{0}\"", file)) { UseShellExecute = false }))
-                    {
-                        p.WaitForExit();
-                        result = p.ExitCode == 0 || result;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    _lastError = ex.Message;
-                }
+                result = new ComRegisterationHelper().Unregister(file) || result;
             }
             return result;
         }
