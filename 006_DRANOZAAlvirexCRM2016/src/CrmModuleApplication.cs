@@ -303,16 +303,25 @@ namespace DRANOZA.Alvirex.CRM2016
         public void Handle(IMessageContext<UploadTranslationCommand> context)
         {
             var command = context.GetMessage();
-            var result = InstallationContext.GetInstallerTask(KnownOperations.UploadTranslation).Execute(x =>
+            var result = false;
+            try
             {
-                if (!string.IsNullOrWhiteSpace(command.ServerUrl)) x.ServerUrl = command.ServerUrl;
-                if (!string.IsNullOrWhiteSpace(command.Organization)) x.OrganizationName = command.Organization;
-                if (command.UserName != null) x.UserName = command.UserName;
-                if (command.Password != null) x.Password = command.Password;
-                if (!string.IsNullOrWhiteSpace(command.TranslationFile)) x.UserTranslationArchive = TranslationServices.OpenTranslationZipFile(command.TranslationFile);
-                if (command.SplitSize > 0) x.DeployOptions.SplitSize = command.SplitSize;
-                x.DeployOptions.SkipRibbonCustomization = command.SkipRibbonCustomization ? 1 : 0;
-            });
+                result = InstallationContext.GetInstallerTask(KnownOperations.UploadTranslation).Execute(x =>
+                {
+                    if (!string.IsNullOrWhiteSpace(command.ServerUrl)) x.ServerUrl = command.ServerUrl;
+                    if (!string.IsNullOrWhiteSpace(command.Organization)) x.OrganizationName = command.Organization;
+                    if (command.UserName != null) x.UserName = command.UserName;
+                    if (command.Password != null) x.Password = command.Password;
+                    if (!string.IsNullOrWhiteSpace(command.TranslationFile)) x.UserTranslationArchive = TranslationServices.OpenTranslationZipFile(command.TranslationFile);
+                    if (command.SplitSize > 0) x.DeployOptions.SplitSize = command.SplitSize;
+                    x.DeployOptions.SkipRibbonCustomization = command.SkipRibbonCustomization ? 1 : 0;
+                });
+            }
+            catch (Exception ex)
+            {
+                // A missing or invalid translation file ends as the saga's own failures do.
+                logger.ErrorFormat("An error occured while trying to 'UploadTranslation'. Error: '{0}'", ex.Message);
+            }
             System.Console.WriteLine("UploadTranslation: {0}", result ? "Succeeded" : "Failed");
         }
 

@@ -2006,7 +2006,7 @@ namespace DRANOZA.Alvirex.CRM2016
             catch (Exception)
             {
             }
-            return null;
+            return xl;
         }
 
         public static int LangCodeToLangId(string code)

@@ -76,5 +76,11 @@ namespace DRANOZA.Parnian.Tests.CrmTranslation
             Assert.True(imports != null, "the stand-in counts ImportTranslation requests (OrganizationState.ImportCount)");
             Assert.Equal(2, (int)imports.GetValue(Organization));
         }
+
+        [Fact]
+        public void MissingTranslationFile_FailsTheUpload()
+        {
+            Assert.Contains("UploadTranslation: Failed", CrmTranslationFixture.Run($"UploadTranslation /ServerUrl={CrmTranslationFixture.ServerUrl} /Organization={run.Organization.Name} /UserName=CONTOSO\\admin /Password=secret /TranslationFile=/nonexistent.zip"));
+        }
     }
 }

@@ -322,7 +322,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
 
         public bool Deploy(InstallationOptions context)
         {
-            return UtilsEx.Deploy(context, this.Language, this.m_RootPath);
+            return UtilsEx.Deploy(context, this.m_RootPath, this.Language);
 
         }
 

@@ -26,6 +26,15 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
         }
 
         /// <summary>
+        /// A translation archive (CrmTranslation.zip) holds the workbook as its CrmTranslations.xml entry.
+        /// </summary>
+        partial void ReadArchive(string fileName, ref string xml)
+        {
+            if (TranslationZipFile.IsZip(fileName))
+                xml = new TranslationZipFile(fileName).GetByName(UtilsEx.CrmTranslationFileName).GetContentString();
+        }
+
+        /// <summary>
         /// An empty CRM translation workbook; callers take a Clone() of it.
         /// </summary>
         public static ExcelXmlFile Template

@@ -66,7 +66,9 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
 
         public bool Open(string fileName)
         {
-            Load(File.ReadAllText(fileName));
+            string xml = null;
+            ReadArchive(fileName, ref xml);
+            Load(xml ?? File.ReadAllText(fileName));
             m_FileName = fileName;
             return true;
         }
@@ -121,5 +123,10 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
         }
 
         partial void OnLoaded();
+
+        /// <summary>
+        /// Gives the workbook that an archive holds, where the part knows one.
+        /// </summary>
+        partial void ReadArchive(string fileName, ref string xml);
     }
 }

@@ -83,7 +83,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
             return val;
         }
 
-        private static bool IsZip(string fileName)
+        internal static bool IsZip(string fileName)
         {
             var res = File.Exists(fileName);
             if (res)
