@@ -1,11 +1,18 @@
 // Stand-in for the native parnian32/64 COM library as tlbimp exposes it (Interop.AlvirexNativeLibrary):
 // the instance, its module manager and module definitions, the trace-listener and logger coclasses and
-// the configuration section. State is kept in memory. Every licence, licence-file and dongle check
-// refuses: no key, file, setting or date makes CheckLicense/CheckLicenseFile return true.
+// the configuration section. The root configuration and the record of the processes that started IPC
+// are kept for the machine, in one file of the folder PARNIAN_NATIVE_STATE names (default: a folder
+// under the temp path); the rest in memory. Every licence, licence-file and dongle check refuses: no
+// key, file, setting or date makes CheckLicense/CheckLicenseFile return true.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml.Linq;
 
 namespace Interop.AlvirexNativeLibrary
 {
@@ -41,25 +48,99 @@ namespace Interop.AlvirexNativeLibrary
         void RegisterCallback(string traceSource, bool register, IntPtr callback);
     }
 
-    /// <summary>The process-wide state the native library keeps (trace sources, modules, settings).</summary>
+    /// <summary>
+    /// The state the native library keeps: trace sources, modules and callbacks for the process; the
+    /// root configuration and the processes on the IPC channel (id, file, activation) for the machine.
+    /// </summary>
     public static class NativeState
     {
         internal static readonly object Lock = new object();
         internal static readonly Dictionary<string, int> TraceSources = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, ModuleDef> Modules = new Dictionary<string, ModuleDef>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, IntPtr> Callbacks = new Dictionary<string, IntPtr>(StringComparer.OrdinalIgnoreCase);
-        internal static readonly Dictionary<string, string> Config = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        internal static bool BeldeToActive;
+        static bool _beldeToActive;
+        static readonly int ProcessId = Process.GetCurrentProcess().Id;
+
+        static string StateFile
+        {
+            get { return Path.Combine(Environment.GetEnvironmentVariable("PARNIAN_NATIVE_STATE") ?? Path.Combine(Path.GetTempPath(), "parnian-native"), "state.xml"); }
+        }
+
+        static XElement Load()
+        {
+            try { return XElement.Load(StateFile); }
+            catch (Exception) { return new XElement("state"); }
+        }
+
+        static void Update(Action<XElement> change)
+        {
+            lock (Lock)
+            {
+                var state = Load();
+                change(state);
+                Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
+                state.Save(StateFile);
+            }
+        }
+
+        static XElement Find(XElement state, string element, string key, string value)
+        {
+            return state.Elements(element).FirstOrDefault(x => string.Equals((string)x.Attribute(key), value, StringComparison.OrdinalIgnoreCase));
+        }
 
         /// <summary>Root configuration values (the native "root config" section).</summary>
         public static string GetConfig(string name)
         {
-            lock (Lock) { string v; return Config.TryGetValue(name, out v) ? v : null; }
+            lock (Lock) { var e = Find(Load(), "config", "name", name); return e == null ? null : (string)e.Attribute("value"); }
         }
 
         public static void SetConfig(string name, string value)
         {
-            lock (Lock) { Config[name] = value; }
+            Update(x => { x.Elements("config").Where(e => (string)e.Attribute("name") == name).Remove(); x.Add(new XElement("config", new XAttribute("name", name), new XAttribute("value", value ?? ""))); });
+        }
+
+        internal static bool BeldeToActive
+        {
+            get { return _beldeToActive; }
+            set { _beldeToActive = value; Update(x => { var p = Find(x, "process", "id", ProcessId.ToString()); if (p != null) p.SetAttributeValue("active", value); }); }
+        }
+
+        /// <summary>Records this process on the IPC channel.</summary>
+        public static void StartIPC()
+        {
+            var file = Assembly.GetEntryAssembly() != null ? Assembly.GetEntryAssembly().Location : Process.GetCurrentProcess().MainModule.FileName;
+            Update(x => { x.Elements("process").Where(e => (int)e.Attribute("id") == ProcessId || !IsRunning((int)e.Attribute("id"))).Remove(); x.Add(new XElement("process", new XAttribute("id", ProcessId), new XAttribute("file", file), new XAttribute("active", _beldeToActive))); });
+        }
+
+        public static void StopIPC()
+        {
+            Update(x => x.Elements("process").Where(e => (string)e.Attribute("id") == ProcessId.ToString()).Remove());
+        }
+
+        /// <summary>The ids of the recorded processes that still run.</summary>
+        public static List<int> GetIPCProcesses()
+        {
+            lock (Lock)
+                return Load().Elements("process").Select(x => (int)x.Attribute("id")).Where(IsRunning).ToList();
+        }
+
+        static bool IsRunning(int id)
+        {
+            try { return !Process.GetProcessById(id).HasExited; }
+            catch (Exception) { return false; }
+        }
+
+        /// <summary>The "info" reply for a recorded process; null when it is not on the channel.</summary>
+        internal static string GetProcessInfo(int id)
+        {
+            lock (Lock)
+            {
+                var p = Find(Load(), "process", "id", id.ToString());
+                if (p == null || !IsRunning(id)) return null;
+                bool active = (bool)p.Attribute("active");
+                return string.Format("Process ID={0}\r\nProcess Name={1}\r\nProcess File={2}\r\nBeldeTo={3}\r\nActiveModule={4}\r\n",
+                    id, Path.GetFileNameWithoutExtension((string)p.Attribute("file")), (string)p.Attribute("file"), active, active ? "BeldeTo" : "");
+            }
         }
     }
 
@@ -135,6 +216,14 @@ namespace Interop.AlvirexNativeLibrary
         public bool ExecuteCommand(string command, out int replyCode, out string replyMessage, out string replyLog, int traceLevel)
         {
             replyLog = "";
+            // "info /PID=<id>" is answered for a process on the IPC channel.
+            var parts = (command ?? "").Split(' ');
+            int id;
+            if (parts.Length == 2 && parts[0] == "info" && parts[1].StartsWith("/PID=") && int.TryParse(parts[1].Substring(5), out id) && (replyMessage = NativeState.GetProcessInfo(id)) != null)
+            {
+                replyCode = 0;
+                return true;
+            }
             replyCode = -1;
             replyMessage = string.Format("Unknown command '{0}'.", command);
             _lastError = replyMessage;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace DRANOZA.Parnian.Tests.Crm
@@ -39,6 +40,26 @@ namespace DRANOZA.Parnian.Tests.Crm
             Assert.Contains("Valid operations:", output);
             Assert.Contains("The command 'checklicense' is disabled.", output);
             Assert.Equal(0, code);
+        }
+
+        [Fact]
+        public void ListActiveProcessesListsTheConsolesThatStartedTheLibraryWithIpc()
+        {
+            int code;
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.CRM2016.Console.exe");
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using (var beside = Process.Start(info))
+            {
+                Assert.Contains("Console Version", beside.StandardOutput.ReadLine());
+                var listed = Start("ListActiveProcesses quiet", "", out code);
+                Assert.Contains(string.Format("ProcessId: '{0}', FileName: DRANOZA.Parnian.CRM2016.Console.exe]", beside.Id), listed);
+                Assert.Equal(2, listed.Split('\n').Count(x => x.Contains("FileName: DRANOZA.Parnian.CRM2016.Console.exe")));
+                beside.StandardInput.WriteLine("quit");
+                Assert.True(beside.WaitForExit(60000));
+                listed = Start("ListActiveProcesses quiet", "", out code);
+                Assert.DoesNotContain(string.Format("ProcessId: '{0}'", beside.Id), listed);
+                Assert.Contains("FileName: DRANOZA.Parnian.CRM2016.Console.exe", listed);
+            }
         }
 
         [Fact]

@@ -99,6 +99,28 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
             ServiceInstaller.Uninstall(P6EPPMWindowsService.SERVICE_NAME);
         }
 
+        /// <summary>Activate in one console process is seen by the next (the native library keeps the setting for the machine).</summary>
+        [Fact]
+        public void ActivateIsSeenByTheNextConsole()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.P6EPPM.Console.exe");
+            Func<string, string> console = input =>
+            {
+                var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+                using (var process = System.Diagnostics.Process.Start(info))
+                {
+                    process.StandardInput.Write(input + "\nquit\n");
+                    var output = process.StandardOutput.ReadToEndAsync();
+                    Assert.True(process.WaitForExit(120000));
+                    return output.Result;
+                }
+            };
+            console("Deactivate");
+            Assert.Contains("Enabled: False", console("Status"));
+            console("Activate");
+            Assert.Contains("Enabled: True", console("Status"));
+        }
+
         [Fact]
         public void WindowsServiceStartsAndStopsTheContext()
         {

@@ -128,6 +128,30 @@ namespace DRANOZA.Parnian.Tests.SharePoint
             }
         }
 
+        /// <summary>The console prints the log entries of what it runs (here the error of an unknown operation).</summary>
+        [Fact]
+        public void Console_PrintsTheErrorThatACommandLogs()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.SharePoint.Console.exe");
+            var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            info.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(Path.GetTempPath(), "splog-" + Guid.NewGuid().ToString("N"));
+            var output = new System.Text.StringBuilder();
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                process.OutputDataReceived += (a, b) => { lock (output) output.AppendLine(b.Data); };
+                process.BeginOutputReadLine();
+                // The log is watched from the console's start; a command is typed until its error shows.
+                for (int i = 0; i < 30 && !output.ToString().Contains("Unknown operation 'Bogus'"); i++)
+                {
+                    process.StandardInput.WriteLine("Commit Bogus");
+                    System.Threading.Thread.Sleep(2000);
+                }
+                process.StandardInput.WriteLine("quit");
+                Assert.True(process.WaitForExit(60000));
+            }
+            Assert.Contains("ERROR An error occured: Unknown operation 'Bogus'. Valid operations: EnableSharePointModule", output.ToString());
+        }
+
         [Fact]
         public void Installer_RunsTheDefaultInstallationWithItsOptionsForm()
         {

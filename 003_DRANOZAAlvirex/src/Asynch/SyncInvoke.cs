@@ -179,7 +179,10 @@ namespace DRANOZA.Alvirex.Asynch
                 }
                 catch (System.Reflection.TargetInvocationException exc)
                 {
-                    result.Error = exc.InnerException ?? exc;
+                    // The error the called code threw, under every reflection call on the way (message handlers too).
+                    result.Error = exc;
+                    while (result.Error is System.Reflection.TargetInvocationException && result.Error.InnerException != null)
+                        result.Error = result.Error.InnerException;
                     GNExtensions.GetLogger(typeof(SyncInvoke)).ErrorFormat("Synchronized call failed: {0}", result.Error.Message);
                 }
                 catch (Exception exc)

@@ -74,6 +74,7 @@ namespace DRANOZA.Alvirex.Library
             registrar.Register<Messaging.IMessageHandler<Commands.ParnianProcessEvent>, ParnianContextApplication>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => ParnianContextApplication.Instance);
             registrar.Register<Messaging.IMessageHandler<Commands.ParnianServiceControlCommand>, ParnianContextApplication>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => ParnianContextApplication.Instance);
             registrar.Register<Messaging.IMessageHandler<CheckLicenseCommand>, ParnianContextApplication>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => ParnianContextApplication.Instance);
+            registrar.Register<Messaging.IMessageHandler<Commands.ListActiveProcessesCommand>, ParnianContextApplication>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => ParnianContextApplication.Instance);
             registrar.Register<IParnianDomainServices, ParnianDomainServices>(DependencyLifetime.Singleton);
             registrar.Register<INativeLibraryService, NativeLibraryService>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => NativeLibraryService.Default);
             registrar.Register<IParnianProcessMonitor, ParnianProcessMonitor>(DependencyLifetime.Singleton);
@@ -81,7 +82,13 @@ namespace DRANOZA.Alvirex.Library
             registrar.Register<IControllerFactory, ControllerFactory>(DependencyLifetime.Singleton);
             registrar.Register<IHTMLResourceManager, HTMLResourceManager>(DependencyLifetime.Singleton);
             registrar.Register<ILibraryServices, LibraryServices>(DependencyLifetime.Singleton, configure: cfg => cfg.Factory = ctx => GlobalInsance.Default.LibraryServices);
-            return base.InitializeContext(registrar);
+            var result = base.InitializeContext(registrar);
+            // The native library joins this process as the program's start configures it, on the IPC
+            // channel when the program takes a role there.
+            var config = SimpleConfiguration<ParnianModuleConfiguration>.Current;
+            if (config.NativeLibraryInitialization == ParnianModuleConfiguration.NativeLibraryInitializationOptions.None)
+                NativeServices.Initialize(config.IPCRole != IPCRole.None, false, NativeLogLevel.Debug, false, null);
+            return result;
         }
 
         public IParnianProcessMonitor ProcessMonitor

@@ -48,6 +48,7 @@ namespace DRANOZA.Alvirex.Controls
             this.stop = false;
             if (this.config.ConsoleLogging)
             {
+                DRANOZA.Alvirex.Net20.GNLib20.GetLogManager().Pool.Start();
                 DRANOZA.Alvirex.Net20.GNLib20.GetLogManager().Pool.OnLog += new OnLog(Pool_OnLog);
             }
             // This is a foreground thread, so it keeps the process alive while waiting for input.

@@ -236,8 +236,6 @@ namespace DRANOZA.Alvirex.Library.Services
         public static readonly NativeLibraryService Default = new NativeLibraryService();
 
         static readonly string[] NativeFiles = { "parnian32.dll", "parnian64.dll" };
-        readonly object _lock = new object();
-        readonly List<int> _ipcProcesses = new List<int>();
         bool _initialized;
         string _loadedFrom;
         string _lastError = "";
@@ -261,6 +259,8 @@ namespace DRANOZA.Alvirex.Library.Services
             _initialized = NativeLibraryHelper.IsAlvirexLibraryAvailable;
             if (_initialized && !string.IsNullOrEmpty(installPath))
                 _loadedFrom = installPath;
+            if (_initialized && startIPC)
+                Interop.AlvirexNativeLibrary.NativeState.StartIPC();
             return _initialized;
         }
 
@@ -416,25 +416,16 @@ namespace DRANOZA.Alvirex.Library.Services
             return NativeLibraryHelper.Instance == null ? null : NativeLibraryHelper.Instance.GetModuleManager();
         }
 
+        /// <summary>The processes on the native IPC channel, as the native library lists them.</summary>
         public int GetNumberOfActiveProcesses()
         {
-            lock (_lock)
-            {
-                _ipcProcesses.RemoveAll(id => !IsAlive(id));
-                return _ipcProcesses.Count;
-            }
+            return Interop.AlvirexNativeLibrary.NativeState.GetIPCProcesses().Count;
         }
 
         public int GetActiveProcessID(int index)
         {
-            lock (_lock)
-                return index >= 0 && index < _ipcProcesses.Count ? _ipcProcesses[index] : 0;
-        }
-
-        static bool IsAlive(int id)
-        {
-            try { return !Process.GetProcessById(id).HasExited; }
-            catch { return false; }
+            var processes = Interop.AlvirexNativeLibrary.NativeState.GetIPCProcesses();
+            return index >= 0 && index < processes.Count ? processes[index] : 0;
         }
 
         public RemoteCommandResult RemoteExecuteCommand(int processId, string command, int traceLevel)
@@ -454,7 +445,7 @@ namespace DRANOZA.Alvirex.Library.Services
 
         public void StopIPC()
         {
-            lock (_lock) _ipcProcesses.Clear();
+            Interop.AlvirexNativeLibrary.NativeState.StopIPC();
         }
 
         public T Invoke<T>(Func<INativeLibraryService, T> action)
