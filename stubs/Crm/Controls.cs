@@ -86,9 +86,15 @@ namespace Microsoft.Crm.Controls
 
 namespace Microsoft.Crm.Application.Controls
 {
+    /// <summary>A grid of a page (each page's grid derives from it), with the request's parameters.</summary>
     public class AppGrid
     {
-        NameValueCollection Parameters { get; set; } = new NameValueCollection();
+        public AppGrid(NameValueCollection parameters)
+        {
+            Parameters = parameters;
+        }
+
+        NameValueCollection Parameters { get; set; }
     }
 }
 
@@ -101,5 +107,12 @@ namespace Microsoft.Crm.Setup.Database
     public static class DatabaseUtility
     {
         static SupportedCollationDictionary collationMap = new SupportedCollationDictionary();
+
+        /// <summary>The collation an organisation of the language gets; null for a language the map lacks.</summary>
+        public static string GetCollation(int lcid)
+        {
+            string collation;
+            return collationMap.TryGetValue(lcid, out collation) ? collation : null;
+        }
     }
 }

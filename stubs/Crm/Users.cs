@@ -95,10 +95,16 @@ namespace Microsoft.Crm.Security
             return Culture;
         }
 
-        /// <summary>The stand-in keeps no privilege table: no user holds a privilege.</summary>
+        /// <summary>The access rights each signed-in user holds on each entity, filled by the host.</summary>
+        public static readonly Dictionary<UserInformation, Dictionary<string, Microsoft.Crm.Sdk.AccessRights>> Privileges = new Dictionary<UserInformation, Dictionary<string, Microsoft.Crm.Sdk.AccessRights>>();
+
+        /// <summary>True when the user holds every right asked for on the entity.</summary>
         public static bool HasPrivilege(string entityName, Microsoft.Crm.Sdk.AccessRights rights, UserInformation userInformation)
         {
-            return false;
+            Dictionary<string, Microsoft.Crm.Sdk.AccessRights> held;
+            Microsoft.Crm.Sdk.AccessRights onEntity;
+            return userInformation != null && Privileges.TryGetValue(userInformation, out held)
+                && held.TryGetValue(entityName, out onEntity) && (onEntity & rights) == rights;
         }
     }
 }
@@ -117,14 +123,19 @@ namespace Microsoft.Crm.Application.Security
 
 namespace Microsoft.Crm.Utility
 {
-    /// <summary>Localised application strings by name and language; the stand-in holds none (null).</summary>
+    /// <summary>Localised application strings by language (LCID) and name, filled by the host.</summary>
     public class AppResourceManager
     {
         public static readonly AppResourceManager Default = new AppResourceManager();
 
+        public readonly Dictionary<int, Dictionary<string, string>> Strings = new Dictionary<int, Dictionary<string, string>>();
+
+        /// <summary>The string given for the culture's language; null when that language has none by the name.</summary>
         public string GetCultureString(string name, CultureInfo culture, UserInformation userInformation)
         {
-            return null;
+            Dictionary<string, string> strings;
+            string value;
+            return Strings.TryGetValue(culture.LCID, out strings) && strings.TryGetValue(name, out value) ? value : null;
         }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using DRANOZA.Alvirex.BeldeTo.CRM2016;
 using Crm2016 = DRANOZA.Alvirex.BeldeTo.CRM2016.BeldeTo;
 using DRANOZA.Alvirex.BeldeTo.Host;
@@ -100,17 +103,27 @@ namespace DRANOZA.Parnian.Tests.BeldeTo
             Assert.Throws<CrmArgumentOutOfRangeException>(() => hook.ValidateDateTime("on", new DateTime(900, 1, 1), Behavior.UserLocal));
         }
 
-        [Fact]
-        public void Crm2019HooksFormatAndParseInTheUserCalendar()
+        [Theory]
+        [InlineData(false, 20, "2025-03-20", "1403/12/30", "True; parsed 2025-03-20 00:00:00")]
+        [InlineData(true, 28, "notadate", "1395/08/05", "False; parsed 0001-01-01 00:00:00")]
+        public void TheHostCallsEveryRiderMethodForEachUser(bool crm2019, int riders, string date, string persianDay, string persianParse)
         {
-            var engine = new HookEngine(typeof(DRANOZA.Alvirex.BeldeTo.CRM2019.CrmBeldeTo).Assembly);
-            var persian = SignIn(1065);
-            Assert.Equal("1402/01/01", engine.Call("Microsoft.Crm.Formatting.CrmFormatter.CrmFormatDateTime", null, new object[] { new DateTime(2023, 3, 21), persian.Caller, "yyyy/MM/dd", persian }));
-            var parse = new object[] { "1402/01/01", null };
-            Assert.True((bool)engine.Call("Microsoft.Crm.CalendarUtility.TryParseInputDate", null, parse));
-            Assert.Equal(new DateTime(2023, 3, 21), parse[1]);
-            var english = SignIn(1033);
-            Assert.Equal("2023/03/21", engine.Call("Microsoft.Crm.Formatting.CrmFormatter.CrmFormatDateTime", null, new object[] { new DateTime(2023, 3, 21), english.Caller, "yyyy/MM/dd", english }));
+            var engine = new HookEngine(crm2019 ? typeof(DRANOZA.Alvirex.BeldeTo.CRM2019.CrmBeldeTo).Assembly : typeof(Crm2016).Assembly);
+            var persian = Program.RunAs(engine, 1065, date);
+            var english = Program.RunAs(engine, 1033, date);
+            foreach (var results in new[] { persian, english })
+            {
+                Assert.Equal(riders, results.Count);
+                Assert.All(results.Where(r => !r.Key.Name.EndsWith("Assert")), r => Assert.DoesNotContain("throws", r.Value));
+            }
+            Func<Dictionary<MethodInfo, string>, string, int, string> of = (results, rider, arity) =>
+                results[engine.Methods.First(m => m.Key == rider && m.Value.GetParameters().Length == arity).Value];
+            Assert.Equal(persianDay, of(persian, "Microsoft.Crm.Formatting.CrmFormatter.CrmFormatDateTime", 3));
+            Assert.Equal(persianParse, of(persian, "Microsoft.Crm.CalendarUtility.TryParseInputDate", 2));
+            // Only the Persian user may write the user settings back.
+            Assert.EndsWith("en-US -> fa-IR", of(persian, "Microsoft.Crm.Application.Utility.CrmCultureInfo.get_CurrentUICulture", 0));
+            Assert.EndsWith("fa-IR -> fa-IR", of(english, "Microsoft.Crm.Application.Utility.CrmCultureInfo.get_CurrentUICulture", 0));
+            Assert.Contains("<TD filter=\"\u0628\">", of(persian, "Microsoft.Crm.Application.Controls.AppGrid.RenderJumpBarAlphabet", 1));
         }
 
         [Theory]
