@@ -395,6 +395,9 @@ namespace DRANOZA.Alvirex.Logging
                 {
                     GetEventLog().EnableRaisingEvents = true;
                     GetEventLog().EntryWritten += new EntryWrittenEventHandler(EvTraceSource_EntryWritten);
+                    // The watched log is closed before the process ends: left to its finalizer, Mono's
+                    // file log stops a watcher that may already be gone, and the process dies there.
+                    AppDomain.CurrentDomain.ProcessExit += (s, e) => GetEventLog().Dispose();
                 }
             }
             void EvTraceSource_EntryWritten(object sender, EntryWrittenEventArgs e)
