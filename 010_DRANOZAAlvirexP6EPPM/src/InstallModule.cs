@@ -18,7 +18,7 @@ namespace DRANOZA.Alvirex.P6EPPM {
     public class StartCommand {
     }
 
-    [Command(Description = "Installs, uninstalls, starts or stops the P6EPPM Windows service.")]
+    [Command(Description = "Stars Persian Services for Primavera P6 EPPM.")]
     public class WindowsServiceCommand {
         /// <summary>
         /// Required argument, so the command cannot run without an action.

@@ -43,11 +43,6 @@ namespace DRANOZA.Alvirex.P6EPPM {
 
         public string MutexName { get { return Constants.MUTEX_NAME; } }
 
-        /// <summary>
-        /// The folder the overrides are written to; empty means Constants.WorkingFolder.
-        /// </summary>
-        public string WorkingFolder { get; set; }
-
         // the js file for p6 environment override
         public string PrimUtilsFileName => Constants.AppSpyFileName;
 
@@ -79,7 +74,7 @@ namespace DRANOZA.Alvirex.P6EPPM {
         }
 
         public string GetWorkingFolderFullPath() {
-            string path = string.IsNullOrEmpty(this.WorkingFolder) ? Constants.WorkingFolder : this.WorkingFolder;
+            string path = Constants.WorkingFolder;
 
             // CommonApplicationData is usually C:\ProgramData, which gives
             // C:\ProgramData\Alvirex\P6EPPM.

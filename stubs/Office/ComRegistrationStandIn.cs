@@ -78,15 +78,5 @@ namespace DRANOZA.Alvirex.Office.StandIn
             string path;
             return IsComServerRegistered(ProgOrCLSID, CurrentUser, SysWow64, out path);
         }
-
-        public object Instantiate(string ProgOrCLSID)
-        {
-            throw new NotSupportedException("The native add-in is not available on this machine.");
-        }
-
-        public bool Regasm(string assemblyFile)
-        {
-            return false;
-        }
     }
 }

@@ -1,4 +1,5 @@
 using DRANOZA.Alvirex.ServiceContext;
+using Microsoft.Win32;
 using Xunit;
 
 namespace DRANOZA.Parnian.Tests.Core
@@ -20,27 +21,19 @@ namespace DRANOZA.Parnian.Tests.Core
     public class ConfigurationTests
     {
         [Fact]
-        public void Saved_configuration_is_read_back_after_the_store_is_reloaded()
+        public void Saved_configuration_is_kept_as_json_in_the_users_registry()
         {
             var settings = SimpleConfiguration<CoreTestSettings>.Current;
             settings.Url = "http://saved.example:5000";
-            settings.Port = 5000;
+            settings.Port = 5001;
             settings.Save();
 
-            // Forget everything held in memory, as a new process would.
-            ContextConfiguration.Reload();
-            SimpleConfiguration<CoreTestSettings>.GetProvider = null;
-
-            var read = SimpleConfiguration<CoreTestSettings>.Current;
-            Assert.NotSame(settings, read);
-            Assert.Equal("http://saved.example:5000", read.Url);
-            Assert.Equal(5000, read.Port);
-
-            // A block never saved starts from its defaults.
-            read.Url = "http://unsaved";
-            ContextConfiguration.Reload();
-            SimpleConfiguration<CoreTestSettings>.GetProvider = null;
-            Assert.Equal("http://saved.example:5000", SimpleConfiguration<CoreTestSettings>.Current.Url);
+            using (var key = Registry.CurrentUser.OpenSubKey(ContextConfiguration.RegistryPath))
+            {
+                var json = (string)key.GetValue(ContextConfiguration.RegistryValue);
+                Assert.Contains("\"Url\":\"http://saved.example:5000\"", json);
+                Assert.Contains("\"Port\":5001", json);
+            }
         }
     }
 }

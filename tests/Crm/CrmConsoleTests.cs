@@ -67,12 +67,6 @@ namespace DRANOZA.Parnian.Tests.Crm
         }
 
         [Fact]
-        public void SqlClrReportsTheFailedConnection()
-        {
-            Assert.Contains("Run PersianDateSqlClr: Failed", CrmProgram.Execute("Run PersianDateSqlClr /o testorg"));
-        }
-
-        [Fact]
         public void StaticFilesWritesTheArchiveStaticsIntoCrmWeb()
         {
             Assert.Contains("Succeeded", CrmProgram.Execute("Run PostDeployStaticFiles /o testorg"));

@@ -1,11 +1,11 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DRANOZA.Alvirex;
+using DRANOZA.Alvirex.Attributes;
+using DRANOZA.Alvirex.DI;
 using DRANOZA.Alvirex.CommandParser;
 using DRANOZA.Alvirex.CRM2016;
 using DRANOZA.Alvirex.Library;
@@ -47,36 +47,56 @@ namespace DRANOZA.Parnian.Tests.Crm
                 x.Parnian().EnableParnianNativeLog = false;
             });
             GN_Alvirex_Crm2016.Crm2016(GlobalContext.Current.Extensions);
+            var parser = new ConsoleParser(GlobalContext.GetService<ICommandParser>());
+            ((IServiceContext)GNLibInstance.Context).Registrar.Register<ICommandParser, ConsoleParser>(DependencyLifetime.Transient, configure: cfg => cfg.Factory = ctx => parser);
             app = GNLibInstance<GNLib20>.Context.Resolve<ILib20Application>();
-            SeeOnlyTheConsolesAssemblies(GlobalContext.GetService<ICommandParser>());
         }
 
         /// <summary>
-        /// The CRM console loads only the CRM module and what it references; this test process has
-        /// loaded every part, and the parser keeps the first [Command] of a name (P6's Status,
-        /// SharePoint's Commit/RollBack/Verify). The other assemblies are marked as already scanned.
+        /// The parser as the CRM console has it: the console loads only the CRM module, while this
+        /// test process has loaded every part, and the parser keeps the first [Command] of a name
+        /// (P6's Status, SharePoint's Commit/RollBack/Verify). A name that another module's class
+        /// holds is answered with the CRM module's class of that name.
         /// </summary>
-        static void SeeOnlyTheConsolesAssemblies(ICommandParser parser)
+        class ConsoleParser : ICommandParser
         {
-            var console = new HashSet<string>();
-            var pending = new Stack<AssemblyName>(new[] { typeof(GN_Alvirex_Crm2016).Assembly.GetName() });
-            while (pending.Count > 0)
+            readonly ICommandParser parser;
+            readonly Dictionary<string, Type> crm = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+            public ConsoleParser(ICommandParser parser)
             {
-                var name = pending.Pop();
-                if (!console.Add(name.Name)) continue;
-                var loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == name.Name);
-                if (loaded != null) foreach (var r in loaded.GetReferencedAssemblies()) pending.Push(r);
+                this.parser = parser;
+                foreach (var type in typeof(GN_Alvirex_Crm2016).Assembly.GetTypes())
+                {
+                    var command = type.GetCustomAttributes(typeof(CommandAttribute), false).OfType<CommandAttribute>().FirstOrDefault();
+                    if (command != null)
+                        crm[!string.IsNullOrEmpty(command.Type) ? command.Type : type.Name.Replace("Command", "")] = type;
+                }
             }
-            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            var scanned = (HashSet<Assembly>)parser.GetType().GetField("_scanned", flags).GetValue(parser);
-            var commands = (IDictionary)parser.GetType().GetField("_commands", flags).GetValue(parser);
-            lock (commands)
+
+            class Definition : ICommandDefinition
             {
-                commands.Clear();
-                scanned.Clear();
-                foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(x => !console.Contains(x.GetName().Name)))
-                    scanned.Add(assembly);
+                public string Name { get; set; }
+                public string ShortText { get; set; }
+                public string Help { get; set; }
+                public Type Type { get; set; }
+                public bool Disabled { get; set; }
             }
+
+            public ICommandDefinition GetCommand(string name)
+            {
+                var found = parser.GetCommand(name);
+                Type own;
+                return found != null && found.Type.Assembly != typeof(GN_Alvirex_Crm2016).Assembly && crm.TryGetValue(found.Name, out own)
+                    ? new Definition { Name = found.Name, ShortText = found.ShortText, Help = found.Help, Type = own }
+                    : found;
+            }
+
+            public IList<ICommandDefinition> GetCommands() { return parser.GetCommands(); }
+            public IParsedCommandLine Parse(string commandLine) { return parser.Parse(commandLine); }
+            public object CreateMessage(ICommandDefinition command, IParsedCommandLine commandLine, out string error) { return parser.CreateMessage(command, commandLine, out error); }
+            public string GetHelp() { return parser.GetHelp(); }
+            public string GetUsage(ICommandDefinition command) { return parser.GetUsage(command); }
         }
 
         /// <summary>Runs one command line and returns what it printed.</summary>

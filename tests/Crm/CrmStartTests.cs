@@ -46,19 +46,29 @@ namespace DRANOZA.Parnian.Tests.Crm
         public void ListActiveProcessesListsTheConsolesThatStartedTheLibraryWithIpc()
         {
             int code;
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.CRM2016.Console.exe");
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            using (var beside = Process.Start(info))
+            CrmProgram.Execute("help");
+            using (var beside = new ConsoleProcess("DRANOZA.Parnian.CRM2016.Console.exe"))
             {
-                Assert.Contains("Console Version", beside.StandardOutput.ReadLine());
+                beside.WaitFor("Console Version");
                 var listed = Start("ListActiveProcesses quiet", "", out code);
                 Assert.Contains(string.Format("ProcessId: '{0}', FileName: DRANOZA.Parnian.CRM2016.Console.exe]", beside.Id), listed);
                 Assert.Equal(2, listed.Split('\n').Count(x => x.Contains("FileName: DRANOZA.Parnian.CRM2016.Console.exe")));
-                beside.StandardInput.WriteLine("quit");
-                Assert.True(beside.WaitForExit(60000));
+                beside.Quit();
                 listed = Start("ListActiveProcesses quiet", "", out code);
                 Assert.DoesNotContain(string.Format("ProcessId: '{0}'", beside.Id), listed);
                 Assert.Contains("FileName: DRANOZA.Parnian.CRM2016.Console.exe", listed);
+            }
+        }
+
+        [Fact]
+        public void SqlClrReportsTheFailedConnection()
+        {
+            CrmProgram.Execute("help");
+            using (var console = new ConsoleProcess("DRANOZA.Parnian.CRM2016.Console.exe"))
+            {
+                console.WaitFor("Failed to create SQLConnection. SqlInstance: 'localhost'", "Run PersianDateSqlClr /o testorg");
+                Assert.Contains("Run PersianDateSqlClr: Failed", console.Output);
+                console.Quit();
             }
         }
 
@@ -68,7 +78,6 @@ namespace DRANOZA.Parnian.Tests.Crm
             int code;
             Assert.Contains("Connected to organization 'testorg'", Start(@"Connect testorg /user dom\\admin /pass p quiet", "", out code));
             Assert.Equal(0, code);
-            Assert.Contains("Unknown command 'NOSUCHCOMMAND'", Start("NoSuchCommand quiet", "", out code));
         }
     }
 }

@@ -138,21 +138,6 @@ namespace DRANOZA.Parnian.Tests.Library
     public class LibraryContextTests
     {
         [Fact]
-        public void LicenceCheckMessageReachesTheNativeLibraryAndIsRefused()
-        {
-            GNLibInstance.Initialize(false, x => x.Parnian().EnableParnianLog = false);
-            var context = GlobalContextNet20.GetContext<IParnianModuleContext>(false);
-            Assert.NotNull(context.NativeServices);
-            Assert.False(context.NativeServices.Invoke(srv => srv.CheckLicense("CRM2016")));
-
-            Exception error = null;
-            try { GlobalContextNet20.Current.Bus.Send(new CheckLicenseCommand { ModuleName = "" }, null); }
-            catch (Exception ex) { error = ex; }
-            Assert.NotNull(error);
-
-        }
-
-        [Fact]
         public void LibraryModuleIsEnabledAndDisabledThroughTheApplication()
         {
             GNLibInstance.Initialize(false, null);

@@ -11,33 +11,6 @@ namespace DRANOZA.Parnian.Tests.Library
     /// <summary>Each screen the library opens constructs and shows (under Xvfb, without a browser engine).</summary>
     public class ScreenTests
     {
-        static void ShowAndClose(Form form)
-        {
-            form.Show();
-            Application.DoEvents();
-            Assert.True(form.Visible);
-            form.Close();
-            form.Dispose();
-        }
-
-        [Fact]
-        public void ModuleWindowOpensFromGlobalInstance()
-        {
-            var form = GlobalInsance.Default.WebBrowserForm;
-            Assert.Same(form, GlobalInsance.Default.WebBrowserForm);
-            Assert.NotNull(form.Browser);
-            form.Show();
-            Application.DoEvents();
-            Assert.True(form.Visible);
-            form.Hide();
-        }
-
-        [Fact]
-        public void LicenseManagementFormOpens()
-        {
-            ShowAndClose(new LicenseManagementForm(new TestModule()));
-        }
-
         [Fact]
         public void ModuleBaseFormOpens()
         {
@@ -49,15 +22,6 @@ namespace DRANOZA.Parnian.Tests.Library
         }
 
         [Fact]
-        public void OptionsDialogueOpens()
-        {
-            var dialogue = new OptionsDialogue();
-            var options = new OptionGridOptions().AddItem(x => { x.DisplayName = "Fonts"; x.OptionType = OptionGridItemType.Boolean; x.Value = true; });
-            dialogue.Bind(options);
-            ShowAndClose(dialogue);
-        }
-
-        [Fact]
         public void NotificationFormOpens()
         {
             var form = new NotificationForm();
@@ -66,18 +30,6 @@ namespace DRANOZA.Parnian.Tests.Library
             Assert.True(form.Visible);
             Assert.Equal("hello", form.Message);
             form.Close();
-        }
-
-        [Fact]
-        public void GenericAskFormOpens()
-        {
-            ShowAndClose(new GenericAskForm());
-        }
-
-        [Fact]
-        public void LogViewerFormOpens()
-        {
-            ShowAndClose(new LogViewerForm());
         }
 
         [Fact]

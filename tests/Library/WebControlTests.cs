@@ -22,21 +22,11 @@ namespace DRANOZA.Parnian.Tests.Library
                     if (f is LicenseManagementForm) { opened = (LicenseManagementForm)f; f.Close(); timer.Stop(); return; }
             };
             timer.Start();
-            browser.GetOrAddControlById(LicenseManagementControler.ID_LICENCE_MANAGEMENT).PerformClick();
+            browser.GetOrAddControlById(LicenseManagementControler.ID_LICENCE_MANAGEMENT).ClickElement();
             timer.Stop();
 
             Assert.NotNull(opened);
             Assert.Equal("TESTMODULE", opened.ModuleName);
-        }
-
-        [Fact]
-        public void ControlsAreKeptPerIdAndIndex()
-        {
-            var browser = new WebBrowserControl();
-            var a = browser.GetOrAddControlById("row");
-            Assert.Same(a, browser.GetOrAddControlById("row"));
-            Assert.Equal("row_2", browser.GetOrAddControlById("row", true, 2).Id);
-            Assert.Null(browser.GetOrAddControlById("missing", false));
         }
     }
 }

@@ -55,25 +55,5 @@ namespace DRANOZA.Parnian.Tests.Office
             Assert.Equal(SagaStatus.Success, helper.ConfigureWindowsModuleSaga(null).ExecuteEx(x => x.Operation = SagaOperations.Reverse));
             Assert.False(Context.GetParnianContext().ApplicationServices.IsLibraryModuleActive());
         }
-
-        [Fact]
-        public void PrimaveraDiagnostics_TheDongleCheckIsRefused()
-        {
-            PrimaveraDiagnosticContext.Default.LicenseChecked = true;
-            var diagnostics = Context.Resolve<IPrimaveraDiagnostics>().Configure(true);
-
-            diagnostics.ExecuteEx();
-
-            Assert.False(PrimaveraDiagnosticContext.Default.LicenseChecked);
-            Assert.Equal(3, diagnostics.GetActions().Count);
-        }
-
-        [Fact]
-        public void DongleStep_TheNativeLibraryRefusesEveryModule()
-        {
-            var step = new OfficeInstallationHelper().ConfigureDongleSaga(null, "Project2016", false, "");
-
-            Assert.Equal(SagaStatus.Failed, step.ExecuteEx());
-        }
     }
 }

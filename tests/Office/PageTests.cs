@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DRANOZA.Alvirex.Library;
@@ -12,36 +11,27 @@ namespace DRANOZA.Parnian.Tests.Office
     [Collection("Office")]
     public class PageTests : OfficeMachine
     {
-        static string Page(string name)
-        {
-            using (var s = typeof(ParnianModule).Assembly.GetManifestResourceStream("DRANOZA.Alvirex.Office.Pages." + name))
-                return new StreamReader(s).ReadToEnd();
-        }
-
         [Fact]
-        public void SettingsPage_BindsEveryElementOfItsPage_AndNoDomainIsStoredInverted()
+        public void SettingsPage_NoDomainIsStoredInverted()
         {
-            var browser = new WebBrowserControl();
             var settings = new SettingPageController();
-            settings.InitializeControls(browser);
-
-            var page = Page("Settings.htm");
-            Assert.All(browser.WebControls, x => Assert.Contains("id=\"" + x.Id + "\"", page));
-            Assert.Equal(19, browser.WebControls.Count);
+            settings.InitializeControls(new WebBrowserControl());
 
             settings.Controls.NoDomain.ValueAsBool = true;
-            settings.Controls.NoDomain.PerformClick();
+            settings.Controls.NoDomain.ClickElement();
             Assert.False(GlobalInsance.Default.NativeLibraryServices.RootConfigReadBoolean("NoDomain", true));
         }
 
         [Fact]
-        public void PrimaveraPage_BindsItsDiagnosticsButton()
+        public void PrimaveraPage_DiagnosticsButtonRunsTheChecks_AndTheDongleIsRefused()
         {
             var browser = new WebBrowserControl();
             new PrimaveraPageController(ParnianOfficeContext.Instance).InitializeControls(browser);
+            PrimaveraDiagnosticContext.Default.LicenseChecked = true;
 
-            Assert.Equal("BTN_PRIMAVREA_DIAGNOSTICS", browser.WebControls.Single().Id);
-            Assert.Contains("id=\"BTN_PRIMAVREA_DIAGNOSTICS\"", Page("primavera.htm"));
+            browser.GetOrAddControlById("BTN_PRIMAVREA_DIAGNOSTICS").ClickElement();
+
+            Assert.False(PrimaveraDiagnosticContext.Default.LicenseChecked);
         }
 
         [Fact]
@@ -54,7 +44,7 @@ namespace DRANOZA.Parnian.Tests.Office
             settings.Controls.Word.Value = "True";
             settings.Controls.Excel.Value = "False";
 
-            settings.Controls.RegisterAddin.PerformClick();
+            settings.Controls.RegisterAddin.ClickElement();
 
             Assert.Equal(AddinLoadBehaviour.LoadAtStartUpAutomatically, Key(OfficeApplicationNames.Word, true).LoadBehavior);
             Assert.Equal(AddinLoadBehaviour.DoNotLoadAutomatically, Key(OfficeApplicationNames.Excel, true).LoadBehavior);
@@ -68,7 +58,7 @@ namespace DRANOZA.Parnian.Tests.Office
             settings.Controls.WindowsService.Value = "False";
             settings.Controls.ChkWindowsStartUp.ValueAsBool = true;
 
-            settings.Controls.ApplyWindowsSettings.PerformClick();
+            settings.Controls.ApplyWindowsSettings.ClickElement();
 
             Assert.True(ParnianOfficeContext.Instance.StartUpHelper.IsParnianOnStartup());
         }

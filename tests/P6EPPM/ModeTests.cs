@@ -103,22 +103,21 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
         [Fact]
         public void ActivateIsSeenByTheNextConsole()
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.P6EPPM.Console.exe");
-            Func<string, string> console = input =>
+            foreach (var enabled in new[] { false, true })
             {
-                var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-                using (var process = System.Diagnostics.Process.Start(info))
+                using (var console = new ConsoleProcess("DRANOZA.Parnian.P6EPPM.Console.exe"))
                 {
-                    process.StandardInput.Write(input + "\nquit\n");
-                    var output = process.StandardOutput.ReadToEndAsync();
-                    Assert.True(process.WaitForExit(120000));
-                    return output.Result;
+                    console.Type(enabled ? "Activate" : "Deactivate");
+                    console.WaitFor("enabled: " + enabled);
+                    console.Quit();
                 }
-            };
-            console("Deactivate");
-            Assert.Contains("Enabled: False", console("Status"));
-            console("Activate");
-            Assert.Contains("Enabled: True", console("Status"));
+                using (var console = new ConsoleProcess("DRANOZA.Parnian.P6EPPM.Console.exe"))
+                {
+                    console.Type("Status");
+                    console.WaitFor("Enabled: " + enabled);
+                    console.Quit();
+                }
+            }
         }
 
         [Fact]
@@ -158,7 +157,7 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
         }
 
         [Fact]
-        public void SettingsPageBindsItsIdsAndTheStatusReport()
+        public void SettingsPageShowsTheServiceAndTheStatusReport()
         {
             var controller = P6EPPMAlvirexModule.Instance.GetController("/tmp/p6/settings.htm");
             Assert.IsType<SettingsPageController>(controller);
@@ -169,7 +168,7 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
             Assert.False(browser.GetOrAddControlById("Windows_Service_Is_Okay").Visible);
 
             ServiceInstaller.InstallAndStart(P6EPPMWindowsService.SERVICE_NAME, P6EPPMWindowsService.SERVICE_DISPLAY_NAME, "/tmp/P6EPPM.exe");
-            browser.GetOrAddControlById("BtnRefreshWindowsServiceStatus").PerformClick();
+            browser.GetOrAddControlById("BtnRefreshWindowsServiceStatus").ClickElement();
             Assert.True(browser.GetOrAddControlById("Windows_Service_Is_Okay").Visible);
             P6EPPMWindowsService.UnInstallStartWindowsService();
 

@@ -9,8 +9,7 @@ using Xunit;
 namespace DRANOZA.Parnian.Tests.P6EPPM
 {
     /// <summary>
-    /// Starts the library as the P6EPPM console does, with the working folder and the service table
-    /// in a folder of the test's.
+    /// Starts the library as the P6EPPM console does, with the service table in a folder of the test's.
     /// </summary>
     public class P6EPPMFixture : IDisposable
     {
@@ -21,10 +20,10 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
             Directory.CreateDirectory(Folder);
             ServiceInstaller.StateFolder = Path.Combine(Folder, "scm");
             DRANOZA.Alvirex.Net20.GN_Library_Net20.Initialize(false, x => x.ApplicationName = "P6EPPM");
-            Configuration.WorkingFolder = WorkingFolder;
+            Assert.NotNull(Services); // the module's context, as the console's start creates it
         }
 
-        public string WorkingFolder { get { return Path.Combine(Folder, "work"); } }
+        public string WorkingFolder { get { return Configuration.GetWorkingFolderFullPath(); } }
 
         public P6EPPMConfiguration Configuration { get { return SimpleConfiguration<P6EPPMConfiguration>.Current; } }
 
@@ -32,8 +31,7 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
 
         public void Dispose()
         {
-            Configuration.WorkingFolder = null;
-            try { Directory.Delete(Folder, true); } catch { }
+            try { Directory.Delete(Folder, true); Directory.Delete(WorkingFolder, true); } catch { }
         }
     }
 

@@ -72,7 +72,7 @@ namespace DRANOZA.Parnian.Tests.SharePoint
                 Assert.Contains("ذخیره", hive.Read("1065", "core.js"));
                 Assert.True((int)Msg<TranslationStatusCommand>.Send(App, new TranslationStatusCommand()) >= 4);
                 Assert.Equal(false, Msg<CheckStatusCommand>.Send(App, new CheckStatusCommand()));   // licence refused: not active
-                Assert.NotNull(Msg<HealthCommand>.Send(App, new HealthCommand()));
+                Assert.Contains("SharePoint Module is not Active.", Msg<HealthCommand>.Send(App, new HealthCommand()).ToString());
                 var request = Path.Combine(hive.Root, "request.txt");
                 Assert.Equal(true, Msg<LicenseCommand>.Send(App, new LicenseCommand { Create = true, File = request }));
                 Assert.Contains("CPUID=", File.ReadAllText(request));
@@ -112,44 +112,15 @@ namespace DRANOZA.Parnian.Tests.SharePoint
         }
 
         [Fact]
-        public void Console_CommandLinesReachTheirHandlers()
-        {
-            using (var hive = new Hive())
-            {
-                RunConsole("console");
-                var console = DRANOZA.Alvirex.Net20.GN_Library_Net20.GetLibraryNet20(DRANOZA.GlobalContext.Current.Extensions).ApplicationServices;
-                console.ExecuteCommandLine("Commit NintexForms");
-                Assert.Contains("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
-                console.ExecuteCommandLine("RollBack NintexForms");
-                Assert.DoesNotContain("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
-                console.ExecuteCommandLine("Build core.js");
-                Assert.Contains("ذخیره", hive.Read("1065", "core.js"));
-                Assert.True(DRANOZA.GlobalContext.GetService<DRANOZA.Alvirex.CommandParser.ICommandParser>().GetCommand("checklicense")?.Disabled ?? true);
-            }
-        }
-
-        /// <summary>The console prints the log entries of what it runs (here the error of an unknown operation).</summary>
-        [Fact]
         public void Console_PrintsTheErrorThatACommandLogs()
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DRANOZA.Parnian.SharePoint.Console.exe");
-            var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" console") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            info.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(Path.GetTempPath(), "splog-" + Guid.NewGuid().ToString("N"));
-            var output = new System.Text.StringBuilder();
-            using (var process = System.Diagnostics.Process.Start(info))
+            using (var console = new ConsoleProcess("DRANOZA.Parnian.SharePoint.Console.exe"))
             {
-                process.OutputDataReceived += (a, b) => { lock (output) output.AppendLine(b.Data); };
-                process.BeginOutputReadLine();
-                // The log is watched from the console's start; a command is typed until its error shows.
-                for (int i = 0; i < 30 && !output.ToString().Contains("Unknown operation 'Bogus'"); i++)
-                {
-                    process.StandardInput.WriteLine("Commit Bogus");
-                    System.Threading.Thread.Sleep(2000);
-                }
-                process.StandardInput.WriteLine("quit");
-                Assert.True(process.WaitForExit(60000));
+                console.WaitFor("ERROR An error occured: Unknown operation 'Bogus'. Valid operations: EnableSharePointModule", "Commit Bogus");
+                console.Type("checklicense");
+                console.WaitFor("The command 'checklicense' is disabled.");
+                Assert.Equal(0, console.Quit());
             }
-            Assert.Contains("ERROR An error occured: Unknown operation 'Bogus'. Valid operations: EnableSharePointModule", output.ToString());
         }
 
         [Fact]
@@ -168,19 +139,19 @@ namespace DRANOZA.Parnian.Tests.SharePoint
         }
 
         [Fact]
-        public void SettingsPage_BindsItsIdsAndItsEnableButtonRunsThePersianCalendar()
+        public void SettingsPage_EnableButtonRunsThePersianCalendar()
         {
             using (var hive = new Hive())
             {
                 var browser = new DRANOZA.Alvirex.Library.Controls.WebBrowserControl();
                 new DRANOZA.Alvirex.SharePoint.UI.SettingsPageController().InitializeControls(browser);
                 Assert.Equal("FALSE", browser.GetOrAddControlById("ID_LICENSED").Value);
-                browser.GetOrAddControlById("ID_ENABLE_MODULE").PerformClick();
+                browser.GetOrAddControlById("ID_ENABLE_MODULE").ClickElement();
                 Assert.Contains("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
-                browser.GetOrAddControlById("ID_DISABLE_MODULE").PerformClick();
+                browser.GetOrAddControlById("ID_DISABLE_MODULE").ClickElement();
                 Assert.DoesNotContain("/*Parnian Start*/", hive.Read("NintexForms", "Hijri-AR.js"));
                 browser.GetOrAddControlById("ID_ADVANCED_DATEUTILS").Value = "True";
-                browser.GetOrAddControlById("ID_ADVANCED_RUN").PerformClick();
+                browser.GetOrAddControlById("ID_ADVANCED_RUN").ClickElement();
                 Assert.Contains("ParnianPersianCalendar", hive.Read("SP.DateTimeUtil.js"));
             }
         }

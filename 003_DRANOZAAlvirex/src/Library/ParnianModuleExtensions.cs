@@ -71,6 +71,13 @@ namespace DRANOZA.Alvirex.Library
             return Logger.GetLogger(This);
         }
 
+        /// <summary>A process of the product itself (its native hosts and programs), not one it serves.</summary>
+        public static bool IsAlvirexComponent(this IAlvirexProcess This)
+        {
+            var file = System.IO.Path.GetFileName(This.GetProcessFileName(false) ?? "").ToLowerInvariant();
+            return file.StartsWith("parnian") || file.StartsWith("alvirex") || file.StartsWith("dranoza.");
+        }
+
 
 
         public static IParnianUtils Parnian(this IUtilityExtension Utils)

@@ -44,21 +44,6 @@ namespace DRANOZA.Alvirex.ServiceContext
             }
         }
 
-        /// <summary>
-        /// Drops the stores held in memory, so the next read loads them again from the registry.
-        /// </summary>
-        public static void Reload()
-        {
-            lock (_lock)
-            {
-                if (_root != null)
-                {
-                    _root._machine = null;
-                    _root._user = null;
-                }
-            }
-        }
-
         [JsonIgnore]
         public virtual string Name
         {

@@ -1,4 +1,3 @@
-using DRANOZA.Library;
 using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Library.Health;
 using DRANOZA.Alvirex.Saga;
@@ -13,6 +12,11 @@ namespace DRANOZA.Alvirex.SharePoint.Installation
     interface ISharePointInstallationSaga: ISagaActionEx<InstallationOptions>,ISharePointHealthCheckEx
     {
         bool Hidden { get; }
+    }
+
+    /// <summary>The health check an installation saga also is (its members are the saga's own).</summary>
+    interface ISharePointHealthCheckEx
+    {
     }
 
 }

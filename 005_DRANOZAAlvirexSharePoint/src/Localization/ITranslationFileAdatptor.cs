@@ -1,5 +1,4 @@
 using DRANOZA.Alvirex.Library;
-using DRANOZA.Alvirex.SharePoint.Localization.TranslationServices;
 
 namespace DRANOZA.Alvirex.SharePoint.Localization
 {

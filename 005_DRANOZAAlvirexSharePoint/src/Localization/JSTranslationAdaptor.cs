@@ -1,20 +1,7 @@
 using System;
 using System.IO;
 using DRANOZA.Alvirex.SharePoint.BeldeTo;
-using DRANOZA.Alvirex.SharePoint.BeldeTo.Utils;
-using DRANOZA.Alvirex.SharePoint.Components;
-using DRANOZA.Alvirex.SharePoint.CSOM;
-using DRANOZA.Alvirex.Utils;
-using DRANOZA.Alvirex.SharePoint.Exceptions;
-using DRANOZA.Alvirex.SharePoint.Host;
-using DRANOZA.Alvirex.SharePoint.Properties;
-using DRANOZA.Alvirex.SharePoint.Utils;
-using DRANOZA.Alvirex.Xml;
-using DRANOZA.Alvirex.Xml.Linq;
 using DRANOZA.Alvirex.ServiceContext;
-using DRANOZA.Alvirex.WordPack;
-using DRANOZA.Alvirex.SharePoint.Components.TranslationFile;
-using DRANOZA.Alvirex.Constants;
 
 namespace DRANOZA.Alvirex.SharePoint.Localization
 {

@@ -67,6 +67,9 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
             registrar.Register<IHealthCheckSaga, DateJsFixUpSaga>();
             registrar.Register<IInstallerSaga, DateJsFixUpSaga>();
 
+            //W3P (the CRM web server processes on the native library's channel)
+            registrar.Register<IHealthCheckSaga, W3PHealthCheck>();
+
             //Static Files installation
             registrar.Register<IStaticFilesSaga, StaticFilesSaga>();
             registrar.Register<IInstallerSaga, StaticFilesSaga>();

@@ -10,13 +10,13 @@ namespace DRANOZA.Alvirex.CRM2016.Messages
     /// one-line summary and the help text shown to users.
     /// </summary>
     [Command("ExportTranslation", "Exports a translation (zip) file", @"
-Exports the organization's translation, with the Persian (1065) column filled, to a zip file.
+Uploads user translation file, avoiding the issue with 'RibbonCustomizations.
 Where:
     ServerUrl: Url to server.
     Organization: name of the organization.
     UserName: User name that will be used to connect to organization sevices
     Password: Password that will be used to connect to organizatoion sercices
-    FileName: Path of the zip file to save.
+    SkipRibbonCustomization: When selected ribbon customization entries will be skipped (not translated).
 ")]
     class ExportTranslationCommand
     {

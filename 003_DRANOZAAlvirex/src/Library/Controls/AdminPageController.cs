@@ -61,7 +61,7 @@ namespace DRANOZA.Alvirex.Library.Controls
         /// <value>The controls.</value>
         public ViewControls Controls { get; private set; }
 
-        protected static ILogger log = typeof(AdminPageController).GetAlvirexLogger();
+        protected static ILogger log = typeof(AdminPageController).GetParnianLogger();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AdminPageController"/> class.
@@ -70,12 +70,12 @@ namespace DRANOZA.Alvirex.Library.Controls
         {
             // Runs for the static Instance, so the context and process monitor are resolved when
             // the type is first used.
-            this._context = ServiceContextBase<AlvirexModuleContext, IAlvirexModuleContext>.Instance;
+            this._context = ServiceContextBase<ParnianModuleContext, IParnianModuleContext>.Instance;
             this._ProcessMonitor = _context.Resolve<IAlvirexProcessMonitor>();
         }
 
 
-        private IAlvirexModuleContext _context;
+        private IParnianModuleContext _context;
         private WebBrowserControl _browserControl;
         IAlvirexProcessMonitor _ProcessMonitor;
 

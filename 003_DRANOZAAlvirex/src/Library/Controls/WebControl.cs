@@ -48,12 +48,6 @@ namespace DRANOZA.Alvirex.Library.Controls
             return this;
         }
 
-        /// <summary>Runs the click handlers as a click on the element does.</summary>
-        public void PerformClick()
-        {
-            Element_Click(Element, null);
-        }
-
         void Element_Click(object sender, HtmlElementEventArgs e)
         {
             if (Click != null)

@@ -32,8 +32,6 @@ namespace DRANOZA.Alvirex.Library.Services
         bool IsComServerRegistered(string ProgOrCLSID, bool CurrentUser, bool SysWow64, out string DllFilePath);
         bool IsComServerRegistered(string ProgOrCLSID, bool CurrentUser);
         bool IsComServerRegistered(string ProgOrCLSID, bool CurrentUser, bool SysWow64);
-        object Instantiate(string ProgOrCLSID);
-        bool Regasm(string assemblyFile);
     }
 
     public interface IUtilityService
