@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using DRANOZA.Alvirex.Library;
 using DRANOZA.Alvirex.Modules;
 using DRANOZA.Alvirex.Net20;
 
@@ -31,6 +32,9 @@ namespace DRANOZA.Alvirex.Office
         {
             try
             {
+                // Inside an Office application nothing else has started the library: its module context
+                // (the command handlers) starts here, once per process, as the module's own start does.
+                GNLibInstance<GNLib20, IGNLibInstance>.Extensions.GetParnianLibrary();
                 GNLibInstance<GNLib20, IGNLibInstance>.Context.Resolve<ILib20Application>().ExecuteCommandLine(args);
                 return 0;
             }

@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using DRANOZA.Alvirex.Office;
 using DRANOZA.Alvirex.Office.StandIn;
@@ -54,12 +56,27 @@ namespace DRANOZA.Parnian.Tests.Office
         }
 
         [Fact]
-        public void TheAddinReachesItsCallBackByClassName_AndTheCallBackRunsCommandLines()
+        public void InAnOfficeProcessOfItsOwn_TheCallBackStartsTheLibraryAndRunsTheLicenceCheck()
         {
-            var callback = (IOfficeManagedComHelper)System.Activator.CreateInstance(
-                OfficeApplicationStandIn.CallbackAssembly, OfficeApplicationStandIn.CallbackClass).Unwrap();
-
-            Assert.Equal(0, callback.Execute("help"));
+            var log = Path.Combine(Path.GetTempPath(), "office-com-log-" + System.Guid.NewGuid().ToString("N"));
+            var bin = System.AppDomain.CurrentDomain.BaseDirectory;
+            var code = string.Format("var cb = (DRANOZA.Alvirex.Office.IOfficeManagedComHelper)System.Activator.CreateInstance(\"{0}\", \"{1}\").Unwrap();"
+                + " System.Console.WriteLine(cb.Execute(\"checklicense PRIMAVERA17\")); cb.Execute(\"help\");",
+                OfficeApplicationStandIn.CallbackAssembly, OfficeApplicationStandIn.CallbackClass);
+            var info = new ProcessStartInfo("csharp", string.Format("-r:\"{0}\" -e '{1}'", Path.Combine(bin, "DRANOZA.Parnian.Office.dll"), code))
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            info.EnvironmentVariables["MONO_PATH"] = bin;
+            info.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + log;
+            using (var p = Process.Start(info))
+            {
+                var output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(120000));
+                Assert.StartsWith("0", output);
+                Assert.Contains("checklicense", output);
+            }
+            Assert.Contains(Directory.GetFiles(log, "*", SearchOption.AllDirectories),
+                f => File.ReadAllText(f).Contains("Faled to verify license for : 'CheckLicense(ModuleName=PRIMAVERA17)'"));
+            Directory.Delete(log, true);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using DRANOZA.Alvirex.SharePoint;
 using DRANOZA.Alvirex.SharePoint.Localization;
 using Xunit;
@@ -30,14 +31,22 @@ namespace DRANOZA.Parnian.Tests.SharePoint
         }
 
         [Fact]
-        public void TranslationExport_WritesTheHiveStringsToTheWorkbook()
+        public void SettingsPageExport_WritesTheStringsOfEveryKindOfFile()
         {
             using (var hive = new Hive())
             {
                 var file = Path.Combine(hive.Root, "export.xml");
-                Assert.True(Localization.Build(o => { o.Deploy = false; o.BuildAssemblies = false; o.OutputTranslationFileName = file; }));
-                Assert.Contains("L_Close", File.ReadAllText(file));
-                Assert.Contains("Site Settings", File.ReadAllText(file));
+                var browser = new DRANOZA.Alvirex.Library.Controls.WebBrowserControl();
+                new DRANOZA.Alvirex.SharePoint.UI.SettingsPageController().InitializeControls(browser);
+                browser.GetOrAddControlById("ID_TRANSLATION_OUTFILE").Value = file;
+                var timer = new Timer { Interval = 500 };   // closes the "exported" message
+                timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                timer.Start();
+                browser.GetOrAddControlById("ID_EXPORT_TRANSLATION").PerformClick();
+                timer.Stop();
+                var exported = File.ReadAllText(file);
+                foreach (var text in new[] { "L_Close", "upload", "Team Site", "Site Settings", "Goodbye" })
+                    Assert.Contains(text, exported);
             }
         }
 

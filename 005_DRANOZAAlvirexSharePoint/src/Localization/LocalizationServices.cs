@@ -195,13 +195,15 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                     log.WarnFormat("User translation file not found: {0}", options.UserTranslationFileName);
             }
 
-            var files = GetFiles(x => IsSelected(x, options), true);
-            if (options.BuildFilter != null) files = files.Where(options.BuildFilter).ToList();
+            var all = GetFiles(null, true);
+            if (options.BuildFilter != null) all = all.Where(options.BuildFilter).ToList();
+            var files = all.Where(x => IsSelected(x, options)).ToList();
 
+            // The workbook holds the strings of every localizable file, whichever kinds are built.
             if (!string.IsNullOrEmpty(options.OutputTranslationFileName))
             {
                 var table = new LocalizationTable();
-                files.ForEach(x => { ((LocalizationFile)x).Options = options; table.Merge(x.GetResourceTable(true)); });
+                all.ForEach(x => { ((LocalizationFile)x).Options = options; table.Merge(x.GetResourceTable(true)); });
                 var workbook = new ExcelTranslationFile();
                 workbook.RawAddRows(table.Entries.ToArray());
                 workbook.Save(options.OutputTranslationFileName);
