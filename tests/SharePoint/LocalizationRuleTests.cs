@@ -42,7 +42,7 @@ namespace DRANOZA.Parnian.Tests.SharePoint
                 var timer = new Timer { Interval = 500 };   // closes the "exported" message
                 timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
                 timer.Start();
-                browser.GetOrAddControlById("ID_EXPORT_TRANSLATION").PerformClick();
+                browser.GetOrAddControlById("ID_EXPORT_TRANSLATION").ClickElement();
                 timer.Stop();
                 var exported = File.ReadAllText(file);
                 foreach (var text in new[] { "L_Close", "upload", "Team Site", "Site Settings", "Goodbye" })
