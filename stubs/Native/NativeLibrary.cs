@@ -96,7 +96,7 @@ namespace Interop.AlvirexNativeLibrary
 
         public static void SetConfig(string name, string value)
         {
-            Update(x => { x.Elements("config").Where(e => (string)e.Attribute("name") == name).Remove(); x.Add(new XElement("config", new XAttribute("name", name), new XAttribute("value", value ?? ""))); });
+            Update(x => { Find(x, "config", "name", name)?.Remove(); x.Add(new XElement("config", new XAttribute("name", name), new XAttribute("value", value ?? ""))); });
         }
 
         internal static bool BeldeToActive
@@ -114,7 +114,7 @@ namespace Interop.AlvirexNativeLibrary
 
         public static void StopIPC()
         {
-            Update(x => x.Elements("process").Where(e => (string)e.Attribute("id") == ProcessId.ToString()).Remove());
+            Update(x => Find(x, "process", "id", ProcessId.ToString())?.Remove());
         }
 
         /// <summary>The ids of the recorded processes that still run.</summary>
