@@ -31,7 +31,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
         }
 
         #region Static members
-        private static Dictionary<CalendarId, Calendar> m_CachedCalendar;
+        private static Dictionary<CalendarId, Calendar> m_CachedCalendar = new Dictionary<CalendarId, Calendar>();
         private static Dictionary<string, CultureInfo> m_CultureInfoCache = new Dictionary<string, CultureInfo>();
         private static CultureInfo m_DefaultPersianCulture;
 
@@ -397,8 +397,11 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
             if (m_CachedCalendar == null)
                 m_CachedCalendar = new Dictionary<CalendarId, Calendar>();
 
-            if (m_CachedCalendar.ContainsKey(calendarID))
-                return m_CachedCalendar[calendarID];
+            lock (m_CachedCalendar)
+            {
+                if (m_CachedCalendar.ContainsKey(calendarID))
+                    return m_CachedCalendar[calendarID];
+            }
 
             Calendar calendar = null;
 
@@ -437,9 +440,11 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                 }
             }
 
-            // Only the Add is locked. The lookup above runs outside the lock.
+            // The lookup and the Add are both locked; an entry added meanwhile by another thread wins.
             lock (m_CachedCalendar)
             {
+                if (m_CachedCalendar.ContainsKey(calendarID))
+                    return m_CachedCalendar[calendarID];
                 m_CachedCalendar.Add(calendarID, calendar);
             }
 
@@ -560,8 +565,11 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
             if (m_CultureInfoCache == null)
                 m_CultureInfoCache = new Dictionary<string, CultureInfo>();
 
-            if (m_CultureInfoCache.ContainsKey(key))
-                return m_CultureInfoCache[key];
+            lock (m_CultureInfoCache)
+            {
+                if (m_CultureInfoCache.ContainsKey(key))
+                    return m_CultureInfoCache[key];
+            }
 
             // The culture is stored whether or not the calendar was an optional one, and later
             // calls return this same instance.
@@ -569,6 +577,8 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
 
             lock (m_CultureInfoCache)
             {
+                if (m_CultureInfoCache.ContainsKey(key))
+                    return m_CultureInfoCache[key];
                 m_CultureInfoCache.Add(key, culture);
             }
 
