@@ -124,7 +124,7 @@ namespace DRANOZA.Alvirex.Logging
                         }
                     }
 
-                    AlvirexTraceSource = GetTraceSource(DefualtSourceName);
+                    AlvirexTraceSource = _TraceSources.ContainsKey(DefualtSourceName) ? _TraceSources[DefualtSourceName] : null;
 
                     if (AlvirexTraceSource == null)
                         throw new Exception(string.Format("Failed to configure 'Default Event Log'," + 
@@ -370,7 +370,8 @@ namespace DRANOZA.Alvirex.Logging
                 }
                 catch
                 {
-                    WriteLog(logger, LogLevel.ERROR, "Format Error:{0}", format);
+                    if (!String.IsNullOrEmpty(_CurrentProcessTag))
+                        WriteLog(logger, LogLevel.ERROR, "Format Error:{0}", format);
                 }
                 try
                 {
