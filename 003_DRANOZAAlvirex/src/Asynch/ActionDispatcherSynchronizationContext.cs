@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Threading;
 
 namespace DRANOZA.Alvirex.Asynch
@@ -52,18 +54,37 @@ namespace DRANOZA.Alvirex.Asynch
         ///<param name="state"></param>
         public override void Send(SendOrPostCallback d, object state)
         {
+            ActionDispatcherSynchronizationContext current = SynchronizationContext.Current as ActionDispatcherSynchronizationContext;
+            if (current != null && current.ActionDispatcher == ActionDispatcher)
+            {
+                d(state);
+                return;
+            }
+            Exception error = null;
             using (ManualResetEvent evt = new ManualResetEvent(false))
             {
                 ActionDispatcher.QueueAction(() =>
                 {
-                    d(state);
-                    // Set only after d returns, so Send waits for the work to finish, not just to
-                    // be queued.
-                    evt.Set();
+                    try
+                    {
+                        d(state);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    finally
+                    {
+                        // Set only after d finishes, so Send waits for the work to finish, not just to
+                        // be queued.
+                        evt.Set();
+                    }
                 });
                 // Blocks with no timeout; the event is disposed only after this wait ends.
                 evt.WaitOne();
             }
+            if (error != null)
+                throw new TargetInvocationException(error);
         }
     }
 }
