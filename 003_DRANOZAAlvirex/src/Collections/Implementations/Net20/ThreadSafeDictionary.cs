@@ -105,7 +105,10 @@ namespace DRANOZA.Alvirex.Collections.Implementations.Net20
 
         public bool TryAdd(TKey key, TValue value)
         {
-            return System.Object.ReferenceEquals(value, AddOrUpdate(key, value, (x, y) => value));
+            bool added = false;
+            TValue temp;
+            this.TryGetOrAddOrUpdate(key, out temp, (x) => { added = true; return value; }, null);
+            return added;
         }
 
         public bool TryGetValue(TKey key, out TValue value)
