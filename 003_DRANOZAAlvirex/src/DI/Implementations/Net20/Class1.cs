@@ -557,15 +557,18 @@ using System;
                     && _childrens.Count > 0)
                 {
                     lock (_childrens)
-                        foreach (var item in _childrens)
+                        foreach (var item in _childrens.ToArray())
                         {
                             
-                            // Children are disposed recursively but stay in the list. The Disposed
+                            // Children are disposed recursively and remove themselves from the list. The Disposed
                             // flag makes a second Dispose a no-op.
                             item.Dispose();
                         }
                 } 
                                   
+                if (_parent != null)
+                    lock (_parent._childrens)
+                        _parent._childrens.Remove(this);
                 // Only a root resolver disposes per-thread instances, and only those of the thread
                 // calling Dispose.
                 if (_parent == null && 
@@ -649,6 +652,7 @@ using System;
             // still one handler, job or reporter.
             registrations = registrations.GroupBy(x => x.ToType).Select(x => x.Last()).ToList();
             var options = new DependencyResolvingOptions();
+            if (configure != null) configure(options);
             foreach (var registration in registrations)
             {
                 var instance = Resolve(registration, options);
@@ -660,7 +664,7 @@ using System;
 
         public T[] ResolveAll<T>(string key = null, bool exact = false, Action<IDependencyResolvingOptions> configure = null)
         {
-            return ResolveAll(typeof(T), key, exact).OfType<T>().ToArray();
+            return ResolveAll(typeof(T), key, exact, configure).OfType<T>().ToArray();
         }
         public T Create<T>(bool forceCreate = true)
         {
@@ -675,7 +679,7 @@ using System;
         }
         object IServiceProvider.GetService(Type serviceType)
         {
-            return Resolve(serviceType, null, false, true, null);
+            return TryResolve(serviceType, null, false, true, null);
         }
 
         #endregion
