@@ -72,7 +72,7 @@ namespace DRANOZA.Alvirex.DI.Implementations.Net20
                         list.Remove(existing);
 
                     existing = this._registrations
-                        .Where((x) => x.ToType == registeration.ToType && x.Key == registeration.Key)
+                        .Where((x) => x.FromType == registeration.FromType && x.ToType == registeration.ToType && x.Key == registeration.Key)
                         .FirstOrDefault();
                     if (existing != null)
                         this._registrations.Remove(existing);
@@ -231,7 +231,15 @@ namespace DRANOZA.Alvirex.DI.Implementations.Net20
                 foreach (DependencyRegistration registration in this._registrations.ToArray().ToList())
                 {
                     if (Predicate == null || Predicate(registration))
+                    {
                         this._registrations.Remove(registration);
+                        List<DependencyRegistration> list;
+                        lock (this.index)
+                        {
+                            if (this.index.TryGetValue(registration.FromType, out list))
+                                list.Remove(registration);
+                        }
+                    }
                 }
             }
 
