@@ -37,6 +37,7 @@ namespace DRANOZA.Alvirex.Library.Controls
         private IParnianModule m_Module;
         private System.Resources.ResourceManager _rm = null;
         private List<WebControl> m_controls;
+        private List<HtmlElement> m_componentElements = new List<HtmlElement>();
 
         #endregion
 
@@ -164,11 +165,12 @@ namespace DRANOZA.Alvirex.Library.Controls
             var cFactory = GlobalContextNet20.Current.Resolve<IControllerFactory>();
             foreach (HtmlElement elem in all)
             {
-                if (!string.IsNullOrEmpty(elem.GetAttribute("Component")))
+                if (!string.IsNullOrEmpty(elem.GetAttribute("Component")) && !m_componentElements.Any(x => x == elem))
                 {
                     var c = cFactory.GetController(elem.GetAttribute("Component"));
                     if(c!=null ) {
                         Components.Add((IBrowserComponent)c);
+                        m_componentElements.Add(elem);
                         c.Element = elem;
                         c.InitializeComponent(this, elem);
                         // Calling back with refresh false binds only inside this component's
@@ -194,6 +196,7 @@ namespace DRANOZA.Alvirex.Library.Controls
                 // new element once ids are matched again.
                 if(refresh) {
                     Components = new List<IBrowserComponent>();
+                    m_componentElements = new List<HtmlElement>();
                     m_controls.ForEach(x=>x.SetElement(null));
                 }
                 BindComponents(all);
@@ -230,7 +233,7 @@ namespace DRANOZA.Alvirex.Library.Controls
                         // same element is bound again, for example by Refresh.
                         if (string.IsNullOrEmpty(item.GetAttribute("NoEvent")))
                         {
-                            item.DetachEventHandler("Click", elem_Click);
+                            item.Click -= elem_Click;
                             item.Click += elem_Click;
                         }
                         // A bind handler may add child elements. Children that have an id are
@@ -244,7 +247,7 @@ namespace DRANOZA.Alvirex.Library.Controls
 
                                 if (!string.IsNullOrEmpty(item2.Id))
                                 {
-                                    item2.DetachEventHandler("Click", elem_Click);
+                                    item2.Click -= elem_Click;
                                     item2.Click += elem_Click;
                                 }
                             }
@@ -524,9 +527,8 @@ namespace DRANOZA.Alvirex.Library.Controls
         /// </summary>
         public void ShowView(int ShowSeconds)
         {
-            // Url is null before any navigation, so reading AbsolutePath here needs a page to have
-            // been loaded already.
-            if (string.IsNullOrEmpty(this.Url.AbsolutePath))
+            // Url is null before any navigation, in which case the default page is loaded.
+            if (this.Url == null || string.IsNullOrEmpty(this.Url.AbsolutePath))
             {
                 NavigateTo("default.htm");
             }
