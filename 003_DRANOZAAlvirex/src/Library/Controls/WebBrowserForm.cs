@@ -51,7 +51,7 @@ namespace DRANOZA.Alvirex.Library.Controls
 		{
 			// Only the page titled "Default" is bound. Help, AboutUs and other pages load without
 			// any handlers attached.
-			if (Browser.DocumentTitle == ELEMENT_TITLE)
+			if (Browser.DocumentTitle == ELEMENT_TITLE && Module != null)
 			{
 				if (GetElementByID(ELEMENT_DISPLAYNAME) != null)
 					GetElementByID(ELEMENT_DISPLAYNAME).InnerText = Module.DisplayName;
@@ -73,32 +73,32 @@ namespace DRANOZA.Alvirex.Library.Controls
 					// handlers, since BindElements runs on every DocumentCompleted. Each
 					// GetElementByID call looks the element up again; the page can be reloaded
 					// between binds.
-					GetElementByID(ELEMENT_ENABLE).DetachEventHandler("Click", new EventHandler(Enable_Click));
+					GetElementByID(ELEMENT_ENABLE).Click -= new HtmlElementEventHandler(Enable_Click);
 					GetElementByID(ELEMENT_ENABLE).Click += new HtmlElementEventHandler(Enable_Click);
 				}
 
 
 				if (GetElementByID(ELEMENT_SETTINGS) != null)
 				{
-					GetElementByID(ELEMENT_SETTINGS).DetachEventHandler("Click", new EventHandler(Settings_Click));
+					GetElementByID(ELEMENT_SETTINGS).Click -= new HtmlElementEventHandler(Settings_Click);
 					GetElementByID(ELEMENT_SETTINGS).Click += new HtmlElementEventHandler(Settings_Click);
 				}
 
 				if (GetElementByID(ELEMENT_DIAGNOSTICS) != null)
 				{
-					GetElementByID(ELEMENT_DIAGNOSTICS).DetachEventHandler("Click", new EventHandler(Diagnostics_Click));
+					GetElementByID(ELEMENT_DIAGNOSTICS).Click -= new HtmlElementEventHandler(Diagnostics_Click);
 					GetElementByID(ELEMENT_DIAGNOSTICS).Click += new HtmlElementEventHandler(Diagnostics_Click);
 				}
 
 				if (GetElementByID(ELEMENT_LICENSEMANAGEMENT) != null)
 				{
-					GetElementByID(ELEMENT_LICENSEMANAGEMENT).DetachEventHandler("Click", new EventHandler(LicenseManagement_Click));
+					GetElementByID(ELEMENT_LICENSEMANAGEMENT).Click -= new HtmlElementEventHandler(LicenseManagement_Click);
 					GetElementByID(ELEMENT_LICENSEMANAGEMENT).Click += new HtmlElementEventHandler(LicenseManagement_Click);
 				}
 
 				if (GetElementByID(ELEMENT_HELP) != null)
 				{
-					GetElementByID(ELEMENT_HELP).DetachEventHandler("Click", new EventHandler(Help_Click));
+					GetElementByID(ELEMENT_HELP).Click -= new HtmlElementEventHandler(Help_Click);
 					GetElementByID(ELEMENT_HELP).Click += new HtmlElementEventHandler(Help_Click);
 				}
 
@@ -275,7 +275,7 @@ namespace DRANOZA.Alvirex.Library.Controls
 			}
 
 			// Null means no module was found. Initialize then only navigates, and BindElements
-			// would dereference a null Module.
+			// skips binding while Module is null.
 			return null;
 
 		}
