@@ -82,6 +82,7 @@ namespace DRANOZA.Alvirex.Library.Controls
     public bool Install()
     {
       bool result = m_Items.Install();
+      dataGridView1.DataSource = null;
       dataGridView1.DataSource = m_Items;
       return result;
     }
@@ -89,6 +90,7 @@ namespace DRANOZA.Alvirex.Library.Controls
     public bool Uninstall()
     {
       bool result = m_Items.Uninstall();
+      dataGridView1.DataSource = null;
       dataGridView1.DataSource = m_Items;
       return result;
     }
