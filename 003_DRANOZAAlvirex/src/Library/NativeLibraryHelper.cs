@@ -34,7 +34,7 @@ namespace DRANOZA.Alvirex.Library
             {
                 // Returns true whenever the native instance exists. The native call's own result
                 // is not examined.
-                Instance.ConfigureTraceSource(traceSourceName,true, iLevel, false);
+                Instance.ConfigureTraceSource(traceSourceName,CreateIfNotFound, iLevel, Save);
                 return true;
             }
             else
