@@ -20,7 +20,7 @@ namespace DRANOZA.Alvirex.Library
         const int HijriCalendarMaximumYear = 1500;
         private static ILogger __logger = new NullLogger(typeof(PersianCalendarHelper));
 
-        static Dictionary<CalendarId, Calendar> m_CachedCalendar;
+        static Dictionary<CalendarId, Calendar> m_CachedCalendar = new Dictionary<CalendarId, Calendar>();
         static Dictionary<string, CultureInfo> m_CultureInfoCache = new Dictionary<string, CultureInfo>();
         static CultureInfo m_DefaultPersianCulture;
         
@@ -204,12 +204,10 @@ namespace DRANOZA.Alvirex.Library
         #region Calendar Helpers
         static Calendar _getCachedCalendar(CalendarId calendarID)
         {
-            // Created lazily on first use; later calls return the same cached instance for each
-            // id.
-            if (m_CachedCalendar == null)
-                m_CachedCalendar = new Dictionary<CalendarId, Calendar>();
-            if (m_CachedCalendar.ContainsKey(calendarID))
-                return m_CachedCalendar[calendarID];
+            // Later calls return the same cached instance for each id.
+            lock (m_CachedCalendar)
+                if (m_CachedCalendar.ContainsKey(calendarID))
+                    return m_CachedCalendar[calendarID];
 
             Calendar calendar = null;
 
@@ -233,8 +231,13 @@ namespace DRANOZA.Alvirex.Library
                     // Ids not listed here, such as GREGORIAN_US, throw instead of being cached.
                     default: throw new Exception("Unsupported Calendar");
                 }
+            // An entry added meanwhile by another thread wins.
             lock (m_CachedCalendar)
+            {
+                if (m_CachedCalendar.ContainsKey(calendarID))
+                    return m_CachedCalendar[calendarID];
                 m_CachedCalendar.Add(calendarID, calendar);
+            }
             return calendar;
         }
         public static Calendar GetCalendar(CalendarId calendarID)
@@ -330,10 +333,12 @@ namespace DRANOZA.Alvirex.Library
              
             if (m_CultureInfoCache == null)
                 m_CultureInfoCache = new Dictionary<string, CultureInfo>();
-            if (m_CultureInfoCache.ContainsKey(item))
-                return m_CultureInfoCache[item];
-            // The culture is built outside the lock; only the Add is locked.
-            CultureInfo culture = _buildCulture(lcid, calendar);
+            CultureInfo culture;
+            lock (m_CultureInfoCache)
+                if (m_CultureInfoCache.TryGetValue(item, out culture))
+                    return culture;
+            // The culture is built outside the lock; only the lookup and the Add are locked.
+            culture = _buildCulture(lcid, calendar);
             lock (m_CultureInfoCache)
                 m_CultureInfoCache.Add(item, culture);
             return culture;
