@@ -116,7 +116,7 @@ namespace DRANOZA.Alvirex.Library.Services
             {
                 string mockName = GetInfo($"Mock#{counter}");
                 if (string.IsNullOrEmpty(mockName))
-                    return counter-1;
+                    return counter;
                 else
                     counter++;
             }
