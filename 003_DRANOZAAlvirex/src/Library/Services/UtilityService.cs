@@ -288,12 +288,12 @@ namespace DRANOZA.Alvirex.Library.Services
 
             if (string.IsNullOrEmpty(folder))
             {
-                // An empty folder means search the startup path, the current directory and this
-                // assembly's folder in order, keeping the first module found for each assembly
-                // path.
+                // An empty folder means search the startup path, the application base directory
+                // and this assembly's folder in order, keeping the first module found for each
+                // assembly path.
                 List<IParnianModule> m = LoadParnianModulesInFolder(Application.StartupPath);
                 _AddModules(retval, m);
-                m = LoadParnianModulesInFolder(Environment.CurrentDirectory);
+                m = LoadParnianModulesInFolder(AppDomain.CurrentDomain.BaseDirectory);
                 _AddModules(retval, m);
                 m = LoadParnianModulesInFolder(System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location));
                 _AddModules(retval, m);
@@ -393,11 +393,11 @@ namespace DRANOZA.Alvirex.Library.Services
                     System.Security.AccessControl.DirectorySecurity sec = info.GetAccessControl();
 
                     System.Security.Principal.SecurityIdentifier usersid = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null);
-                    // InheritOnly with container and object inheritance gives Users full control
-                    // over child files and folders but not over the folder's own entry.
+                    // Container and object inheritance without InheritOnly gives Users full control
+                    // over the folder itself and over its child files and folders.
                     System.Security.AccessControl.FileSystemAccessRule rule = new System.Security.AccessControl.FileSystemAccessRule(usersid, System.Security.AccessControl.FileSystemRights.FullControl,
                     System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
-                    System.Security.AccessControl.PropagationFlags.InheritOnly, System.Security.AccessControl.AccessControlType.Allow);
+                    System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow);
                     sec.AddAccessRule(rule);
                     // The change is added to the existing ACL, not replacing it, and setting it
                     // needs permission to change the folder's security.
