@@ -59,7 +59,7 @@ namespace DRANOZA.Alvirex.Library
                     string resName = ExtractFileName(name);                    
                     Stream stream=assembly.GetManifestResourceStream(name);
                     string fName = Path.Combine(xx, resName);
-                    ret = WriteStreamToFile(stream, fName);
+                    ret = WriteStreamToFile(stream, fName) && ret;
                 }
             }
             catch (Exception)
