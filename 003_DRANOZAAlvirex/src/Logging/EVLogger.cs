@@ -93,7 +93,7 @@ namespace DRANOZA.Alvirex.Logging
 
         public void Error(object message, Exception exception)
         {
-            SendLog(LogLevel.ERROR, exception.ToString());
+            SendLog(LogLevel.ERROR, "{0} {1}", message, exception);
         }
 
         public void ErrorFormat(string format, object arg0)
