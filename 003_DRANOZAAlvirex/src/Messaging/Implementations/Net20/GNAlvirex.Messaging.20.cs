@@ -37,6 +37,7 @@ namespace DRANOZA.Alvirex.Messaging.Implementations.Net20
         public List<IBusSubscriptionNet20> GetSubscriptions(IMessageContext context)
         {
             // Returns a new list of the matches. A subscription with no Selector always matches.
+            lock (_Subscriptions)
             return this._Subscriptions.Where<IBusSubscriptionNet20>((x) =>
             {
                 return (x.Selector == null || x.Selector(context));
