@@ -189,13 +189,16 @@ namespace DRANOZA.Alvirex.Misc
         {
             
             bStop = false;
-            // Resolved AutoStart jobs are added on every call, even when they are already in the
-            // list.
+            // Resolved AutoStart jobs are added only when no job of their type is in the list yet.
             GlobalContextNet20.Current
                 .Resolver.ResolveAll<ISchedulableJob>().Where(x => x.AutoStart).ToList()
                 .ForEach(x =>
                 {
-                    Add(x);
+                    lock (jobs)
+                    {
+                        if (!jobs.Any(j => j.Job.GetType() == x.GetType()))
+                            Add(x);
+                    }
                 });
 
             // Stop only sets a flag, so the loop ends after its current sleep of up to 5 seconds.
