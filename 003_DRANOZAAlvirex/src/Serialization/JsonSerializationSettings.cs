@@ -43,7 +43,7 @@ namespace DRANOZA.Alvirex.Serialization
         {
             Newtonsoft.Json.JsonConvert.DefaultSettings = () =>
             {
-                return JsonSerializationSettings.Default.ToNewtonsoftSerializtionSettings();
+                return new JsonSerializationSettings { TypeNameHandling = JsonSerializationTypeNameHandling.None }.ToNewtonsoftSerializtionSettings();
             };
         }
     }
