@@ -82,7 +82,7 @@ namespace DRANOZA.Alvirex.ServiceContext
 
         static ContextResources()
         {
-            if (!_Resolver.IsRegistered<IContextResources<TContext>>())
+            if (!_Resolver.IsRegistered<IContextResources<TContext>>() || !(_Resolver.Resolve<IContextResources<TContext>>() is T))
                 _Registrar.Register<IContextResources<TContext>, T>();
         }
 
