@@ -33,6 +33,7 @@ namespace DRANOZA.Alvirex.Services.Platform
             // the default instead of writing to the registry.
             var key = OpenRegistryKey(path, false, false, hive, view);
             var value = key == null ? null : key.GetValue(name);
+            if (key != null) key.Dispose();
 
             // The stored value is returned only when its runtime type is assignable to T; a
             // missing key, a missing value or a type mismatch, such as a DWORD read as string,
@@ -53,6 +54,7 @@ namespace DRANOZA.Alvirex.Services.Platform
                 // The write counts as successful when reading the value back gives the same string
                 // form, or when both the written and the read-back values are null.
                 status = setValue == null && value == null || setValue != null && setValue.ToString() == value.ToString();
+                key.Dispose();
             }
             return status;
         }
