@@ -173,6 +173,7 @@ namespace DRANOZA.Parnian.Tests.P6EPPM
             P6EPPMWindowsService.UnInstallStartWindowsService();
 
             var status = (StatusReportService)GlobalContext.GetService<IStatusReportService>();
+            Assert.Equal(60, status.DelaySeconds);   // the default delay between reports
             string reported = null;
             status.OnStatusReport += x => reported = x.GetString();
             status.Execute();

@@ -21,9 +21,10 @@ namespace DRANOZA.Alvirex.StatusReporting
         public override void Recalculate()
         {
             base.Recalculate();
-            // Recalculate sets the delay to 6 seconds, which replaces the 60 set by
-            // ResetToDefaults whenever both run.
-            this.DelayInSeconds = 6;
+            // Recalculate falls back to 6 seconds only when no positive delay has been set,
+            // so a configured or default delay is kept.
+            if (this.DelayInSeconds <= 0)
+                this.DelayInSeconds = 6;
         }
     }
 
