@@ -73,7 +73,8 @@ namespace System.Threading
         }
 
         /// <summary>
-        /// Set once in RunWorkerCompleted; Wait and AsyncWaitHandle block on it.
+        /// Set once, in RunWorkerCompleted or at creation for a completed task; Wait and
+        /// AsyncWaitHandle block on it.
         /// </summary>
         ManualResetEvent _finished = new ManualResetEvent(false);
 
@@ -110,8 +111,6 @@ namespace System.Threading
                 // Status and Exception are assigned before the event is set, so a woken waiter
                 // reads the final state.
                 _finished.Set();
-
-                _finished.Close();
 
             });
 
@@ -281,6 +280,7 @@ namespace System.Threading
             {
                 retValue.Status = TaskStatus.RanToCompletion;
                 retValue.result = value;
+                retValue._finished.Set();
             }
             else
             {
