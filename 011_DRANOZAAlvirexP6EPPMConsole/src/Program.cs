@@ -517,7 +517,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
         {
             //Decompress file name
             byte[] bytes = new byte[4];
-            int Readed = zipStream.Read(bytes, 0, 4);
+            int Readed = ReadFully(zipStream, bytes, 4);
             if (Readed < 4)
                 return false;
 
@@ -529,7 +529,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
             StringBuilder Filename = new StringBuilder();
             for (int i = 0; i < iNameLen; i++)
             {
-                zipStream.Read(bytes, 0, 2);
+                ReadFully(zipStream, bytes, 2);
                 char ch = BitConverter.ToChar(bytes, 0);
                 Filename.Append(ch);
             }
@@ -539,11 +539,11 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
             if (progress != null) progress(finalName);
 
             bytes = new byte[4];
-            zipStream.Read(bytes, 0, 4);
+            ReadFully(zipStream, bytes, 4);
             int iFileLen = BitConverter.ToInt32(bytes, 0);
 
             bytes = new byte[iFileLen];
-            zipStream.Read(bytes, 0, bytes.Length);
+            ReadFully(zipStream, bytes, bytes.Length);
 
             // An empty or null sDir means the current directory. The separator is appended to the
             // prefix so that a sibling such as "binx" does not match the base "bin".
@@ -563,6 +563,19 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
                 outFile.Write(bytes, 0, iFileLen);
 
             return true;
+        }
+        //Read until count bytes are filled or the stream ends
+        private static int ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int n = stream.Read(buffer, total, count - total);
+                if (n <= 0)
+                    break;
+                total += n;
+            }
+            return total;
         }
 
         /// <summary>
