@@ -77,7 +77,7 @@ namespace DRANOZA.Alvirex.SharePoint
 
         /// <summary>
         /// Starts as Ok and turns false on the first file that fails to parse; an exception while
-        /// listing or reading files is logged and leaves Ok unchanged.
+        /// listing or reading files is logged and also turns Ok false.
         /// </summary>
         public SharePointHealthCheckContext CheckJavaScriptFiles(SharePointHealthCheckContext context = null)
         {
@@ -124,6 +124,7 @@ namespace DRANOZA.Alvirex.SharePoint
             catch(Exception ex)
             {
                 log.ErrorFormat("An error occured while trying to CheckHealth of installed java script files: {0}", ex.Message);
+                context.Ok = false;
             }
 
             return context;
