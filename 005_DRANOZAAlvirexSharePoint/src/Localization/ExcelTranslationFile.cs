@@ -94,6 +94,8 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
             if (sheet.Rows.Count < 1) throw new InvalidOperationException("Invalid 'Excel Workbook'. The first sheet should at least has one row.");
             var row = sheet.Rows[0];
             if (row.Cells.Count < 5) throw new InvalidOperationException("Invalid 'Excel Workbook'. The first row on the first sheet should have at least has 5 cells.");
+            // A header without the Prs column gets an empty sixth cell for the label below.
+            ExcelXmlSheetRow.Normalize(row.XmlNode, SPTranslationRow.PrsCellIndex + 1);
             // Overwrites whatever header text the first row held with the fixed column labels.
             row.Cells[SPTranslationRow.FileCellIndex].Value="File";
             row.Cells[SPTranslationRow.TableCellIndex].Value = "Table";
