@@ -167,11 +167,11 @@ namespace DRANOZA.Alvirex.SharePoint.Localization.Helpers
             {
                 throw new InvalidOperationException(string.Format("Invalid langugae code:{0}", langaugeid));
             }
-            if (File.Exists(fileName) && !overwrite)
+            if (File.Exists(string.IsNullOrEmpty(path) ? fileName : Path.Combine(path, fileName)) && !overwrite)
             {
                 throw new InvalidOperationException(string.Format("File already exists: {0}", fileName));
             }
-            CloneAndSave(new System.Globalization.CultureInfo(langaugeid), path, null);
+            SaveAs(o => { o.Path = path; o.FileName = fileName; o.Culture = new System.Globalization.CultureInfo(langaugeid); });
 
         }
 
@@ -191,10 +191,8 @@ namespace DRANOZA.Alvirex.SharePoint.Localization.Helpers
             {
                 throw new InvalidOperationException(string.Format("File already exists: {0}", fileName));
             }
-            // Nothing is written to disk until Save below.
-            var builder = Clone(new System.Globalization.CultureInfo(langaugeCode), null);
-
-            builder.Save(fileName);
+            // The options overload writes manifest and resources into the one named file.
+            SaveAs(o => { o.Path = Path.GetDirectoryName(fileName); o.FileName = Path.GetFileName(fileName); o.Culture = new System.Globalization.CultureInfo(langaugeCode); });
 
         }
 
@@ -303,6 +301,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization.Helpers
             // Saving under the module's own file name makes that module carry the assembly
             // manifest, so the result is a single file.
             builder.Save(moduleName);
+            result = true;
 
             return result;
         }
