@@ -22,7 +22,7 @@ namespace DRANOZA.Parnian.Tests.SharePoint
             ProgramFiles = Path.Combine(Root, "ProgramFiles");
             var h = Path.Combine(ProgramFiles, "Common Files", "microsoft shared", "Web Server Extensions", "16");
             Layouts = Path.Combine(h, "TEMPLATE", "LAYOUTS");
-            Write(Path.Combine(Layouts, "1033", "core.js"), "Type.registerNamespace(\"Strings\");\r\nStrings.STS.L_Save = \"Save\";\r\nStrings.STS.L_Close = \"Close\";\r\n");
+            Write(Path.Combine(Layouts, "1033", "core.js"), "Type.registerNamespace(\"Strings\");\r\nStrings.STS.L_Save = \"Save\";\r\nStrings.STS.L_Close = \"Close\";\r\nStrings.STS.L_Ok = \"OK\";\r\n");
             Write(Path.Combine(Layouts, "1033", "help.htm"), "<html>Help</html>");
             Write(Path.Combine(Layouts, "Next", "spclient", "en-US", "sp-strings.js"), "define(\"sp-strings\", [], function () { return { newItem: \"New item\", upload: \"Upload\" }; });");
             Write(Path.Combine(Layouts, "Next", "spclient", "default", "sp-strings.js"), "define(\"sp-strings\", [], function () { return { newItem: \"New item\" }; });");
@@ -37,7 +37,7 @@ namespace DRANOZA.Parnian.Tests.SharePoint
             WriteSatellite(Path.Combine(h, "Resources", "en-US"));
             Write(Path.Combine(Root, "LangPack", "SPTranslation.xml"), Workbook(
                 new[] { "Save", "ذخیره" }, new[] { "New item", "مورد جدید" }, new[] { "Team Site", "سایت تیمی" },
-                new[] { "Site Settings", "تنظیمات سایت" }, new[] { "Hello", "سلام" }));
+                new[] { "Site Settings", "تنظیمات سایت" }, new[] { "Hello", "سلام" }, new[] { "OK", "\"تایید\"" }));
             Environment.SetEnvironmentVariable("PARNIAN_SP_PROGRAMFILES", ProgramFiles);
             SimpleConfiguration<SharePointModuleConfiguration>.Current.ProgramFilesFolder = ProgramFiles;
             Environment.CurrentDirectory = Root;

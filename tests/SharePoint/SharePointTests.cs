@@ -31,6 +31,7 @@ namespace DRANOZA.Parnian.Tests.SharePoint
                 var core = hive.Read("1065", "core.js");
                 Assert.Contains("ذخیره", core);
                 Assert.Contains("\"Close\"", core);   // no translation: keeps its text
+                Assert.Contains("\\\"تایید\\\"", core);   // a quote in the translation stays escaped
                 Assert.Contains("مورد جدید", hive.Read("Next", "spclient", "fa-IR", "sp-strings.js"));
                 Assert.Contains("مورد جدید", hive.Read("Next", "spclient", "default", "sp-strings.js"));
                 Assert.Contains("سایت تیمی", hive.Read("..", "1065", "XML", "WEBTEMP.XML"));

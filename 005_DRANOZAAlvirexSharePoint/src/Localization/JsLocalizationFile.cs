@@ -283,7 +283,8 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                 return str;
             else
             {
-                var result = str.Replace("\"", "\\");
+                // A quote the parser already holds escaped (\") is kept; only a bare quote is escaped.
+                var result = Regex.Replace(str, "(?<!\\\\)\"", "\\\"");
                 return result;
             }
 
@@ -547,7 +548,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                     // The same layout as FillResourceTable1, but a string here ends at any double
                     // quote, and single quotes and backslashes are treated as ordinary characters.
                     var startingIndex = content.IndexOf("{") + 1;
-                    var endingIndex = content.LastIndexOf("}") - 1;
+                    var endingIndex = content.LastIndexOf("}");
 
                     bool isString = false;
                     var value = "";
@@ -740,7 +741,7 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                 // one character before the "}", and an entry is added only when a comma outside a
                 // string is reached.
                 var startingIndex = content.IndexOf("{") + 1;
-                var endingIndex = content.LastIndexOf("}") - 1;
+                var endingIndex = content.LastIndexOf("}");
 
                 bool isString = false;
                 char startingDelimiter = '"';
