@@ -44,10 +44,12 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
                         return f + "\\public";
                     }
 
-                    f = Path.GetFullPath(Path.Combine(f, ".."));
-                    // Stops at a drive root such as C:\, or at a short or separator-free path, so
-                    // the loop cannot run forever.
-                    if (!f.Contains(@"\") || f.EndsWith(@":\") || f.Length < 5)
+                    var parent = Path.GetFullPath(Path.Combine(f, ".."));
+                    bool atTop = string.Equals(parent, f, StringComparison.OrdinalIgnoreCase);
+                    f = parent;
+                    // Stops when the parent no longer changes (as at a share root), at a drive root
+                    // such as C:\, or at a short or separator-free path, so the loop cannot run forever.
+                    if (atTop || !f.Contains(@"\") || f.EndsWith(@":\") || f.Length < 5)
                     {
                         break;
                     }
