@@ -19,6 +19,11 @@ namespace DRANOZA.Alvirex.SharePoint.Localization
 
                 XmlParser parser = new XmlParser(xmlContent);
 
+                if (!parser.IsValid)
+                {
+                    throw new Exception("Invalid Xml. This file is not a valid Xml file.");
+                }
+
                 foreach (var item in parser.GetTemplates())
                 {
                     foreach (var innerItem in item.GetConfigurations())
