@@ -74,7 +74,7 @@ namespace DRANOZA.Alvirex.SharePoint
         }
 
         /// <summary>
-        /// Returns Acknowledged once gacInstall reports success. A false result or any exception is
+        /// Returns Acknowledged once gacInstall and enableMethod report success. A false result or any exception is
         /// logged with the message and then rethrown.
         /// </summary>
         internal static SagaStatus EnableModule(SagaExecutionContext ctx, FuncNet20<System.Reflection.Assembly, bool> gacInstall, FuncNet20<bool> enableMethod)
@@ -86,6 +86,8 @@ namespace DRANOZA.Alvirex.SharePoint
                 // InstallAssemblyInGac assembly
                 if (!gacInstall(assembly))
                     throw new InvalidProgramException($"Failed to install 'beldeto' assembly in GAC.: {assembly.FullName}");
+                if (enableMethod != null && !enableMethod())
+                    throw new InvalidProgramException("Failed to enable 'SharePoint Module'.");
             }
             catch (Exception ex)
             {
