@@ -173,7 +173,7 @@ namespace DRANOZA.Alvirex.CRM2016
                     serverUrl = y == null ? null : y.GetValue(CrmModuleUtils.REGKEY_ServerUrl).ToString();
                     if (!string.IsNullOrWhiteSpace(serverUrl))
                     {
-                        serverUrl = Uri.IsWellFormedUriString(serverUrl, UriKind.Absolute) ? string.Format("{0}://{1}", new Uri(serverUrl).Scheme, new Uri(serverUrl).Host) : null;
+                        serverUrl = Uri.IsWellFormedUriString(serverUrl, UriKind.Absolute) ? new Uri(serverUrl).GetLeftPart(UriPartial.Authority) : null;
                     }
                 }
             }
@@ -459,7 +459,7 @@ namespace DRANOZA.Alvirex.CRM2016
             string langPackRegKeyRelativePath = @"Software\Microsoft\MSCRM\LangPacks";
             RegistryKey regKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
             RegistryKey langPackKey = regKey.OpenSubKey(langPackRegKeyRelativePath, false);
-            if (langPackKey.GetSubKeyNames().Contains(langId))
+            if (langPackKey != null && langPackKey.GetSubKeyNames().Contains(langId))
             {
                 RegistryKey installedLangPackKey = langPackKey.OpenSubKey(langId);
                 installedLangPackVersion = (string)installedLangPackKey.GetValue("CRM_LangPack_Version", "");
@@ -587,8 +587,10 @@ namespace DRANOZA.Alvirex.CRM2016
 
                 // date.js
                 log.Debug(methodName, "Trying to save 'Date.js' at :{0}", datePath);
+                var tempDatePath = datePath + ".tmp";
+                File.WriteAllText(tempDatePath, originalDateJsFileContents);
                 File.Delete(datePath);
-                File.WriteAllText(datePath, originalDateJsFileContents);
+                File.Move(tempDatePath, datePath);
                 if (!File.Exists(datePath))
                 {
                     throw new Exception(string.Format("Failed to save 'date.js' at: {0}", datePath));
@@ -598,6 +600,7 @@ namespace DRANOZA.Alvirex.CRM2016
             catch (Exception ex)
             {
                 log.Error(methodName, "An error occured while trying to 'Fix Date.Js'. Error: '{0}'", ex.Message);
+                result = false;
             }
             log.Returns(result, methodName);
 
@@ -859,8 +862,10 @@ namespace DRANOZA.Alvirex.CRM2016
                     fileContents = fileFragment + "\r\n" + fileContents;
 
                 log.Debug(methodName, "Trying to save '{0}' at :{1}", targetJsFile, filePath);
+                var tempFilePath = filePath + ".tmp";
+                File.WriteAllText(tempFilePath, fileContents);
                 File.Delete(filePath);
-                File.WriteAllText(filePath, fileContents);
+                File.Move(tempFilePath, filePath);
                 if (!File.Exists(filePath))
                 {
                     throw new Exception(string.Format("Failed to save '{1}' at: {0}", targetJsFile, filePath));
@@ -871,6 +876,7 @@ namespace DRANOZA.Alvirex.CRM2016
             catch (Exception ex)
             {
                 log.Error(methodName, "An error occured while trying to 'Fix Date.Js'. Error: '{0}'", ex.Message);
+                result = false;
             }
 
 
