@@ -24,21 +24,21 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
             };
 
             this.m_worker.ProgressChanged += handler;
-            this.m_worker.RunWorkerAsync();
+            this.m_worker.RunWorkerAsync(action);
         }
 
         private void DoWork(object sender, DoWorkEventArgs e)
         {
-            // The timer ticks every 1000 ms on a thread-pool thread, so the 40 s sleep gives about
-            // forty beats.
+            // The timer ticks every 1000 ms on a thread-pool thread, giving one beat per second
+            // while the action runs.
             this.m_Timer = new System.Timers.Timer(1000);
 
             // Hook up the Elapsed event for the timer.
             this.m_Timer.Elapsed += (x, y) => m_worker.ReportProgress(10);
             this.m_Timer.Start();
 
-            Thread.Sleep(40000); //sleep for about 40s 
-            // Set only after the full sleep.
+            ((Action)e.Argument)(); //run the background work
+            // Set only after the action has finished.
             this.Completed = true;
         }
 
