@@ -252,7 +252,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
                     frm.Button1.Text = CrmModuleResources.LBL_OK;
                     frm.Button2.Text = CrmModuleResources.LBL_TestConnection;
                     frm.Button3.Text = CrmModuleResources.LBL_Cancel;
-                    frm.TextBox1.Text = this.SqlInstanceName;
+                    frm.TextBox1.Text = m_SqlInstance;
                     frm.TextBox2.Text = this.UserName;
                     frm.TextBox3.Text = this.Password;
                     frm.Button1.Click += (x, y) =>
