@@ -43,6 +43,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
             /// </summary>
             public bool TryExtract()
             {
+                bool existed = Directory.Exists(Folder);
                 try
                 {
                     if (!IsExtracted)
@@ -55,6 +56,16 @@ namespace DRANOZA.Alvirex.CRM2016.Installation
                 }
                 catch
                 {
+                    if (!existed && Directory.Exists(Folder))
+                    {
+                        try
+                        {
+                            Directory.Delete(Folder, true);
+                        }
+                        catch
+                        {
+                        }
+                    }
                 }
                 return IsExtracted;
             }
