@@ -92,6 +92,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
         {
             bool result = false;
             int CommitionsOccured = 0;
+            bool anyFailed = false;
             try
             {
 
@@ -121,6 +122,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                             result = false;
                             logger.ErrorFormat("Failed to fix 'app.js'. This may only happen if we somehow fail to overwrite legacy file at: {0}", legacyPath);
                         }
+                        anyFailed |= !result;
                         // A file is counted only when both the array edit and the tag check
                         // succeeded.
                         if (result)
@@ -133,6 +135,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                 }//end of 'foreach'
 
 
+                result = CommitionsOccured > 0 && !anyFailed;
                 // This only logs a warning and leaves result unchanged.
                 if(CommitionsOccured == 0){
                     logger.WarnFormat("No 'app.js' files fixed. It is expected that at least 1 such files be fixed.");
@@ -143,6 +146,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             {
                 // Exceptions are logged, not rethrown, so the caller sees only the returned flag.
                 logger.ErrorFormat("An error occured while trying to commint 'AppUIFixup'. Error: {0}", ex.Message);
+                result = false;
             }
             return result;
         }
@@ -188,10 +192,12 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             bool result = false;
             try
             {
+                bool allPatched = true;
                 foreach (var legacyPath in appjsFiles)
                 {
-                    result = File.Exists(legacyPath) && HasFixup(File.ReadAllText(legacyPath));
+                    if (File.Exists(legacyPath)) { allPatched &= HasFixup(File.ReadAllText(legacyPath)); result = true; }
                 }//end of 'foreach'
+                result = result && allPatched;
 
                 if (result) this.HealthCheckContext.SetOk(true).SetMemo("App UI Fixup is okay.");
                 else this.HealthCheckContext.SetOk(false).SetMemo("Something is wrong with App UI Fixup. Re-applying this fixup may help.");
