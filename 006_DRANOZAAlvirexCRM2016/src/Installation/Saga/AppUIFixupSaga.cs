@@ -141,6 +141,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             }
             catch (Exception e)
             {
+                success = false;
                 logger.ErrorFormat("An error occured while trying to commint 'AppUIFixup'. Error: {0}", e.Message);
             }
             return success;
