@@ -1427,6 +1427,7 @@ namespace DRANOZA.Alvirex.CRM2016
             catch (Exception ex)
             {
                 log.ErrorFormat("An error occured while trying to 'BuildXmlFiles'. Error: '{0}'", ex.Message);
+                throw;
             }
 
             return result;

@@ -133,7 +133,7 @@ public BuildXmlFilesSaga(IInstallationContext context) : base(context)
                 result = new DRANOZA.Alvirex.CRM2016.Translation.LangPack(lang, UtilsEx.GetWorkingFolder());
                 
                 // Every invariant XML file must have arrived. Otherwise the throw is logged by the
-                // outer catch, and this reloaded pack is returned.
+                // outer catch and passed on to the caller.
                 if (!(result.GetXmlFiles(false).Count == invariant.XmlFiles.Count))
                 {
                     throw new InvalidProgramException(string.Format("Invalid number of Xml Files. Expected:{0}, Actual:{1}", invariant.GetXmlFiles(false).Count, result.GetXmlFiles(false).Count));
@@ -246,9 +246,9 @@ public BuildXmlFilesSaga(IInstallationContext context) : base(context)
             }
             catch (Exception ex)
             {
-                // Errors are logged and swallowed, and the caller gets whatever result held at
-                // that point.
+                // Errors are logged and then passed on to the caller.
                 log.ErrorFormat("An error occured while trying to 'BuildXmlFiles'. Error: '{0}'", ex.Message);
+                throw;
             }
 
             return result;
