@@ -140,10 +140,12 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                 // Re-appending after the removal above keeps exactly one marked block in the file.
                 if (!remove) date = (saveFile ? fragment + "\r\n" + date : date + "\r\n // Alvirex Start \r\n" + datePersian + "\r\n // Alvirex End \r\n");
                 log.Debug(methodName, "Trying to save 'Date.js' at :{0}", datejPath);
-                // The file is deleted before it is written. A failure in between leaves no
-                // date.js, which the existence check just below reports.
+                // The new content is written to a temporary file first and then moved into
+                // place, so a failed write leaves the original date.js intact.
+                var tempDatejPath = datejPath + ".tmp";
+                File.WriteAllText(tempDatejPath, date);
                 File.Delete(datejPath);
-                File.WriteAllText(datejPath, date);
+                File.Move(tempDatejPath, datejPath);
                 if (!File.Exists(datejPath))
                 {
                     throw new Exception(string.Format("Failed to save 'date.js' at: {0}", datejPath));
