@@ -423,7 +423,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
                                 }
 
                                 WR1065.SetResxDictionary(newResxDictionary);
-                                if (newResxDictionary.Count() > 0) WR1025.ContentJson = serializer.Serialize(newResxDictionary);
+                                if (newResxDictionary.Count() > 0 && WR1065.HasJsonContent) WR1065.ContentJson = serializer.Serialize(newResxDictionary);
                                 // The percentage truncates, so 49 of 100 gives 49 and 1 of 3 gives
                                 // 33, both of which warn. The entry-count check avoids dividing by
                                 // zero for an empty resx.
