@@ -28,7 +28,7 @@ namespace DRANOZA.Alvirex.CRM2016.Installation.Saga
             try
             {
                 // Any exception from the native call is logged below and not rethrown.
-                nativeLibrary.Invoke<bool>(s =>
+                success = nativeLibrary.Invoke<bool>(s =>
                 {
                     // The count is re-read on each pass, so the bound follows processes that start
                     // or stop during the walk.
