@@ -82,7 +82,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 {
                     Logger.Talk(method, "Parnian.Crm.dll is founded in GAC.");
                     Logger.Debug(method, "Trying to uninstall {0} from GAC.", assembly.FullName);
-                    if (GACHelper.UnInstall(assembly.GetName(),"Parnian", " Parnian.Crm.dll"))
+                    if (GACHelper.UnInstall(assembly.GetName(),"Parnian7", "Parnian.Crm.dll"))
                     {
                         Logger.Debug(method, "Microsoft.Crm.dll is Uninstalled successfully.");
                         Success = true;
