@@ -86,7 +86,7 @@ namespace DRANOZA.Alvirex.CRM2016
             string method = typeof(Is_faDate_JS_Installed) + ".UnInstall";
             CRMUtility helper = new CRMUtility();
             bool Success = false;
-            string formsControlsPath = "\\_static\\_forms\\controls\\";
+            string formsControlsPath = "\\_static\\_controls\\datetime\\";
             string fadateJsPath = helper.GetCRMWebSitePath() + formsControlsPath + "fadate.js";
 
             Logger.Start(method, " Starts");

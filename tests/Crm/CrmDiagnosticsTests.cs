@@ -10,13 +10,15 @@ namespace DRANOZA.Parnian.Tests.Crm
     public class CrmDiagnosticsTests
     {
         [Fact]
-        public void TheItemsFindTheCrmServerInstallFaDateAndReportTheLicenceRefused()
+        public void TheItemsFindTheCrmServerInstallAndRemoveFaDateAndReportTheLicenceRefused()
         {
             CrmProgram.Execute("help");
             var items = AlvirexModule.Instance.DiagnosticItems.ToDictionary(x => x.GetType().Name, x => x);
             Assert.True(items["IsMicrosoftCRMInstalled"].Install());
             Assert.True(items["Is_faDate_JS_Installed"].Install());
             Assert.True(File.Exists(CrmProgram.Web(@"_static/_controls/datetime/fadate.js")));
+            Assert.True(items["Is_faDate_JS_Installed"].Uninstall());
+            Assert.False(File.Exists(CrmProgram.Web(@"_static/_controls/datetime/fadate.js")));
             Assert.False(items["IsCRMLicenseValid"].Install());
         }
     }
