@@ -82,7 +82,7 @@ namespace DRANOZA.Alvirex.CRM2016
                     // The presence check uses CustomPersianCulture's assembly, but removal and the
                     // final check use NativeLibraryHelper's. The results agree only while both
                     // types live in the same assembly.
-                    if (GACHelper.UnInstall(typeof(NativeLibraryHelper).Assembly.GetName(), "Parnian Library", " WelveVex Parnian Library"))
+                    if (GACHelper.UnInstall(typeof(NativeLibraryHelper).Assembly.GetName(), "Parnian7", "WelveVex.Parnian.Library"))
                     {
                         Logger.Debug(method, "library {0} is UnInstalled successfully.",assembly.FullName);
                         Success = true;
