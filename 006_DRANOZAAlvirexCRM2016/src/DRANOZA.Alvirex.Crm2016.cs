@@ -741,6 +741,7 @@ namespace DRANOZA.Alvirex.CRM2016
                     frm.ComboBox1.Width = frm.TextBox1.Width;
                     frm.ComboBox1.Visible = true;
                     frm.ComboBox1.Enabled = false;
+                    frm.ComboBox1.Text = This.OrganizationName;
                     frm.Label2.Text = "Url";
                     frm.TextBox2.Text = This.ServerUrl;
                     frm.TextBox2.Enabled = true;
@@ -771,7 +772,7 @@ namespace DRANOZA.Alvirex.CRM2016
                     frm.Button2.Click += (x, y) =>
                     {
                         frm.MessageLabel.Text = "Connecting";
-                        This.OrganizationName = frm.TextBox1.Text;
+                        This.OrganizationName = frm.ComboBox1.Text;
                         This.UserName = frm.TextBox3.Text;
                         This.Password = frm.TextBox4.Text;
                         if (Uri.IsWellFormedUriString(frm.TextBox2.Text, UriKind.Absolute))

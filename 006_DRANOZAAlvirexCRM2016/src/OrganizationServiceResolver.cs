@@ -44,6 +44,7 @@ namespace DRANOZA.Alvirex.CRM2016
                     frm.ComboBox1.Width = frm.TextBox1.Width;
                     frm.ComboBox1.Visible = true;
                     frm.ComboBox1.Enabled = false;
+                    frm.ComboBox1.Text = this.options.OrganizationName;
 
                     frm.Label2.Text = "Url";
                     frm.TextBox2.Enabled = true;
@@ -77,7 +78,7 @@ namespace DRANOZA.Alvirex.CRM2016
 
 
                         frm.MessageLabel.Text = "Connecting";
-                        this.options.OrganizationName = frm.TextBox1.Text;
+                        this.options.OrganizationName = frm.ComboBox1.Text;
                         this.options.ServerUrl = frm.TextBox2.Text;
                         this.options.UserName = frm.TextBox3.Text;
                         this.options.Password = frm.TextBox4.Text;
