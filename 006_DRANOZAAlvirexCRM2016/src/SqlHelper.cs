@@ -644,6 +644,8 @@ namespace DRANOZA.Alvirex.CRM2016
         public void TestConnection(string sqlInstance)
         {
             SqlConnection sc = CreateSQLConnection(sqlInstance);
+            if (sc == null)
+                return;
             var cmd = sc.CreateCommand();
             var fnExist = default(int?);
             try
@@ -653,6 +655,10 @@ namespace DRANOZA.Alvirex.CRM2016
             }
             catch
             {
+            }
+            finally
+            {
+                sc.Close();
             }
         }
 
