@@ -111,11 +111,12 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Helpers
             {
                 throw new InvalidOperationException($"Invalid langugae code:{langaugeid}");
             }
-            if (File.Exists(fileName) && !overwrite)
+            var filePath = String.IsNullOrEmpty(path) ? fileName : Path.Combine(path, fileName);
+            if (File.Exists(filePath) && !overwrite)
             {
-                throw new InvalidOperationException($"File already exists: {fileName}");
+                throw new InvalidOperationException($"File already exists: {filePath}");
             }
-            CloneAndSave(new CultureInfo(langaugeid), path, null);
+            SaveAs(o => { o.Path = path; o.FileName = fileName; o.Culture = new CultureInfo(langaugeid); });
         }
 
         public void SaveAs(string fileName, string langaugeCode, bool overwrite)
@@ -128,8 +129,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Helpers
             {
                 throw new InvalidOperationException($"File already exists: {fileName}");
             }
-            var biulder = Clone(new CultureInfo(langaugeCode), null);
-            biulder.Save(fileName);
+            SaveAs(o => { o.Path = Path.GetDirectoryName(fileName); o.FileName = Path.GetFileName(fileName); o.Culture = new CultureInfo(langaugeCode); });
         }
 
         public AssemblyBuilder Clone(CultureInfo cultureInfo, byte[] publicToken)
@@ -190,7 +190,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Helpers
                 }
             }
             builder.Save(fileName);
-
+            result = true;
 
             return result;
         }
@@ -538,7 +538,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Helpers
             {
                 get
                 {
-                    return m_Entry.Value.ToString();
+                    return m_Entry.Value?.ToString();
                 }
             }
         }
