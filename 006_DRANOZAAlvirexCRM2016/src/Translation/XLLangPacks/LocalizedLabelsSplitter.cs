@@ -106,7 +106,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
 
 			// Removes data rows 1..count and keeps the header. When count reaches past the last
 			// row, everything after the header goes.
-			if (count > 0 && count < block.Children.Count + 1){
+			if (count > 0 && block.Children.Count > 1){
 				var start = block.Children[1].Start;
 				var end = count + 1 < block.Children.Count
 					? block.Children[count + 1].Start
