@@ -40,7 +40,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
                 }
             }
             else {
-                foreach (var e in Directory.GetFiles(Path.GetDirectoryName(m_FileName)))
+                foreach (var e in Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(m_FileName))))
                 {
                     m_entries.Add(new TranslationEntry(this, null, e));
 
@@ -105,6 +105,8 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
                 }
                 foreach (var item in this.Entries)
                 {
+                    if (string.IsNullOrEmpty(item.Name))
+                        continue;
                     var Name = Path.Combine(directoryName, item.Name);
                     // Content comes from the cached bytes, so changes made with SetContent are
                     // written. Only Name is used, which drops folder paths, so entries with the
@@ -137,6 +139,8 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
                         {
                             // Entries are written under Name only, so folder paths inside the
                             // source archive are not kept.
+                            if (string.IsNullOrEmpty(item.Name))
+                                continue;
                             var Entry = zipArchive.CreateEntry(item.Name);
 
                             var Content = item.GetContent(false);
