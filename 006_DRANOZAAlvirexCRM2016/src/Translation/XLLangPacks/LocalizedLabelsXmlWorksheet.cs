@@ -355,7 +355,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
                 throw new InvalidProgramException("Invalid 'Localized Labels' sheet. There is no '1065' column. We expect to have one column for english language (1065).");
             }
 
-            return base.Validate(Throw);
+            return ret && base.Validate(Throw);
         }
 
         /// <summary>
