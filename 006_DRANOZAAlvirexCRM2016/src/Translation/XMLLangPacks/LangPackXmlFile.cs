@@ -42,7 +42,8 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XMLLangPacks
         /// </summary>
         public bool Validate()
         {
-            return GetEntityNode() != null && GetEntityNode().GUID.HasValue;
+            Guid parsedId;
+            return GetEntityNode() != null && Guid.TryParse(GetEntityNode().Id, out parsedId);
         }
         public string FileName
         {
