@@ -24,7 +24,9 @@ namespace DRANOZA.Alvirex.CRM2016.Translation
         {
             get
             {
-                return this.CrmEntity.GetAttributeValue<Guid?>("solutionid");
+                var value = this.CrmEntity.GetAttributeValue<object>("solutionid");
+                var reference = value as EntityReference;
+                return reference != null ? reference.Id : (Guid?)value;
             }
             set
             {
