@@ -201,11 +201,13 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
                 case 2:
                 case DateRangeInput.ThisWeek:
                     startDate.setDate(startDate.getDay() === SUNDAY ? startDate.getDate() : startDate.getDate() - startDate.getDay() - 1)
+                    endDate = new Date(startDate.getTime());
                     endDate.setDate(startDate.getDate() + 6);
                     break;
                 case 3:
                 case DateRangeInput.LastWeek:
                     startDate.setDate(startDate.getDay() === SUNDAY ? startDate.getDate() - 6 : startDate.getDate() - startDate.getDay() - 6-1);
+                    endDate = new Date(startDate.getTime());
                     endDate.setDate(startDate.getDate() + 6);
                     
                     
@@ -264,7 +266,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
                     var d = startDate.persianDay();
                     m = 3 * Math.floor(m / 3) - 3;
                     if (m<0){
-                        m = 0;
+                        m = 9;
                         y = y-1;
                     }
                     startDate = Date.persianToDate(y, m, 1);
