@@ -157,7 +157,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
 
             // The key constructor is non-public, so it is created through Activator with those
             // binding flags.
-            var systemLabelDictionaryCacheKey = Activator.CreateInstance(
+            var systemLabelDictionaryCacheKey = languagePackVersionCacheData == null ? null : Activator.CreateInstance(
                 typeof(SystemLabelDictionaryCacheKey),
                 BindingFlags.NonPublic | BindingFlags.Instance,
                 null,
