@@ -409,14 +409,15 @@ namespace DRANOZA.Alvirex.Modules
         }
 
         /// <summary>
-        /// The result reflects only the last step that sets it. The native library check is
-        /// overwritten by the folder permission result, and in silent mode that is overwritten
-        /// again by the registration for the last program in the loop.
+        /// A failed native library check always makes the result false. Otherwise the result
+        /// reflects the folder permission result, and in silent mode that is overwritten by the
+        /// registration for the last program in the loop.
         /// </summary>
         public bool Installer_Install(bool SilentMode = false, bool AllUsers = true)
         {
             string MethodName = this.GetType().Name + ".Installer_Install";
             bool result = false;
+            bool nativeLibraryOk = false;
             try
             {
                 logger.Start(MethodName, "SilentMode:{0}, AllUsers:{1}", SilentMode, AllUsers);
@@ -424,7 +425,7 @@ namespace DRANOZA.Alvirex.Modules
                 // The native library is registered from the process's current directory, not from
                 // the base directory, so the working directory at launch matters.
                 GlobalInsance.Default.NativeLibraryServices.ForceRegisterNativeLibraryInFolder(Environment.CurrentDirectory);
-                result = GlobalInsance.Default.NativeLibraryServices.IsNativeLibraryOk(logIfNotOk: true, DeepCheck: false);
+                nativeLibraryOk = GlobalInsance.Default.NativeLibraryServices.IsNativeLibraryOk(logIfNotOk: true, DeepCheck: false);
 
                 string commonAppDatapath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Parnian7");                
                 result = GlobalInsance.Default.LibraryServices.GetUtility().SetFullControlFolderPermissionForAllBuiltinUsers(commonAppDatapath, true);                
@@ -458,6 +459,7 @@ namespace DRANOZA.Alvirex.Modules
             {
                 logger.Error(MethodName, "An error occured:{0}", ex.Message);
             }
+            result = result && nativeLibraryOk;
 
             logger.Returns(result, MethodName);
             return result;
