@@ -102,7 +102,7 @@ namespace DRANOZA.Alvirex.Office.Helpers
                     case OfficeApplicationVersions.Office2010:
                         return "14.0";
                     case OfficeApplicationVersions.Office2007:
-                        return "13.0";
+                        return "12.0";
                     default:
                         return "12.0";
                 }
@@ -266,14 +266,14 @@ namespace DRANOZA.Alvirex.Office.Helpers
                         // Each value first counts as a disabled entry. Only byte[] values are
                         // decoded and checked for the add-in name, after NUL characters are
                         // removed and the text is lowercased. Values of other types keep the true.
-                        temp = true;
+                        bool match = true;
                         var val = regKey.GetValue(valueNames[i]);
                         if (val != null && val.GetType() == typeof(byte[]))
                         {
                             try
                             {
                                 string StringValue = System.Text.Encoding.UTF8.GetString((byte[])val);
-                                temp = StringValue.Replace("\0", "").ToLowerInvariant().Contains("alvirex");
+                                match = StringValue.Replace("\0", "").ToLowerInvariant().Contains("alvirex");
                             }
                             catch
                             {
@@ -283,7 +283,8 @@ namespace DRANOZA.Alvirex.Office.Helpers
 
                         // With tryFix, a matching value is deleted as soon as it is found, while
                         // the loop is still running.
-                        if (temp && tryFix)
+                        temp |= match;
+                        if (match && tryFix)
                         {
                              regKey.DeleteValue(valueNames[i]);
                         }
@@ -447,9 +448,8 @@ namespace DRANOZA.Alvirex.Office.Helpers
                             //Just in case LoadBehavior value has been changed, restore it.
                             if (CurrentUser.HasLoadBehaviour && CurrentUser.LoadBehavior != CurrentUser.ForceLoadBehavior)
                             {
-                                // The value written is the HKLM ForceLoadBehavior, not the HKCU
-                                // one.
-                                if (!CurrentUser.TrySetLoadBehaviour(LocalMachine.ForceLoadBehavior))
+                                // The value written is the HKCU ForceLoadBehavior.
+                                if (!CurrentUser.TrySetLoadBehaviour(CurrentUser.ForceLoadBehavior))
                                 {
                                     throw ExceptionBase.Create(ParnianOfficeResources.Constants.Exceptions.ERR_LOADBEHAVIOUR,
                                        "Failed to update 'LoadBehavior' registry value in LocalMachine. " +
