@@ -43,7 +43,7 @@ namespace DRANOZA.Alvirex.Office
         private string GetMSOPath(OfficeApplicationVersions version, bool x86)
         {
             // The x86 path is built from a folder name that has "Common Files" in it, while the
-            // 64-bit path uses CommonProgramFiles directly. Example: Office2016 gives
+            // 64-bit path uses CommonProgramW6432, falling back to CommonProgramFiles. Example: Office2016 gives
             // ...\Microsoft Shared\Office16\MSO.DLL if the enum value is 16.
             if (x86)
             {
@@ -51,7 +51,7 @@ namespace DRANOZA.Alvirex.Office
             }
             else
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Microsoft Shared\" + @"Office" + ((Int32)version).ToString() + @"\MSO.DLL");
+                return Path.Combine(Environment.GetEnvironmentVariable("CommonProgramW6432") ?? Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Microsoft Shared\" + @"Office" + ((Int32)version).ToString() + @"\MSO.DLL");
             }
         }
 
@@ -776,8 +776,8 @@ namespace DRANOZA.Alvirex.Office
             string key = string.Format("{0}\\{1}\\Addins\\{2}", OfficeHelper.KEY_ROOT, appname, OfficeHelper.AddinProgID);
             // Wow6432Node and the X64 view are used only for HKLM. A current-user key always uses
             // the plain path.
-            bool useWow6432Node = (isWindows64 && (isCurrentProcess64 != false) && (bitness != Bitness.X86) && !currentUser);
-            bool useX64Registry = ((!isCurrentProcess64 && (bitness == Bitness.X86) && !currentUser));
+            bool useWow6432Node = (isWindows64 && (isCurrentProcess64 != false) && (bitness == Bitness.X86) && !currentUser);
+            bool useX64Registry = ((!isCurrentProcess64 && (bitness == Bitness.X64) && !currentUser));
             //Wow64Node keys will not available when using Current user, so we decided that Current User is "Reader,Writeable" , bitness is "X86"
 
             if (useWow6432Node)
@@ -787,7 +787,7 @@ namespace DRANOZA.Alvirex.Office
 
             if (useX64Registry)
             {
-                //Should be X64Registry key in order to read wow6432node keys
+                //Should be X64Registry key in order to read 64-bit keys
                 UIntPtr resultPtr;
                 X64RegistryKey x64regKey = new X64RegistryKey(currentUser ? RegistryInterop.HKEY_CURRENT_USER : RegistryInterop.HKEY_LOCAL_MACHINE);
                 try

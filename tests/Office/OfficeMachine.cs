@@ -37,7 +37,7 @@ namespace DRANOZA.Parnian.Tests.Office
         protected static string Install(string app)
             => OfficeApplicationStandIn.Install(app, 16, Path.Combine(Path.GetTempPath(), "OfficeStandIn", app));
 
-        /// <summary>The add-in key as OfficeHelper opens it (HKLM of a 64-bit Office goes through Wow6432Node here).</summary>
+        /// <summary>The add-in key as OfficeHelper opens it (HKLM of a 64-bit Office is the plain path here).</summary>
         protected static AddinRegistryHelper Key(OfficeApplicationNames app, bool currentUser)
             => AddinRegistryHelper.Create(app, Bitness.X64, currentUser, false, false);
 
