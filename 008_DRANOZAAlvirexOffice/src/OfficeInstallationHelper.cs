@@ -532,7 +532,7 @@ namespace DRANOZA.Alvirex.Office
                             app.EnableLibraryModule();
                             module.ReadStatus();
 
-                            res = module.IsActive ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedSuccessfuly;
+                            res = module.IsActive ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
 
                             if (res == SagaStatus.ExecutedSuccessfuly)
                             {
@@ -550,7 +550,7 @@ namespace DRANOZA.Alvirex.Office
                             log.DebugFormat($"Trying to Disable Windows Module.");
                             app.DisableLibraryModule();
                             module.ReadStatus();
-                            res = module.IsActive == false ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedSuccessfuly;
+                            res = module.IsActive == false ? SagaStatus.ExecutedSuccessfuly : SagaStatus.ExecutedUnsuccessfuly;
 
                             if (res == SagaStatus.ExecutedSuccessfuly)
                             {
