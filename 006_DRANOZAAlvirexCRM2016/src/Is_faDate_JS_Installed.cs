@@ -86,8 +86,8 @@ namespace DRANOZA.Alvirex.CRM2016
             string method = typeof(Is_faDate_JS_Installed) + ".UnInstall";
             CRMUtility helper = new CRMUtility();
             bool Success = false;
-            string formsControlsPath = "\\_static\\_controls\\datetime\\";
-            string fadateJsPath = helper.GetCRMWebSitePath() + formsControlsPath + "fadate.js";
+            string datetimeControlPath = "\\_static\\_controls\\datetime\\";
+            string fadateJsPath = helper.GetCRMWebSitePath() + datetimeControlPath + "fadate.js";
 
             Logger.Start(method, " Starts");
             Logger.Talk(method, "Trying to UnInstall 'fadate.js'");
