@@ -70,8 +70,6 @@ namespace DRANOZA.Alvirex.SharePoint
                     {
                         InstallationOptionsForm.Instance.Configure(x);
                     });
-
-                var test = (result == true);
             }
             catch (Exception)
             {
