@@ -39,7 +39,7 @@ namespace DRANOZA.Alvirex.SharePoint
             byte[] bytes = new byte[4];
             // A short read here marks the end of the stream. It is the only thing that ends the
             // decompress loops, so an empty archive extracts nothing.
-            int Readed = ReadFully(zipStream, bytes, 4);
+            int Readed = Library.Utility.ReadFully(zipStream, bytes, 4);
             if (Readed < 4)
                 return false;
             int nLength = BitConverter.ToInt32(bytes, 0);
@@ -47,7 +47,7 @@ namespace DRANOZA.Alvirex.SharePoint
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < nLength; i++)
             {
-                ReadFully(zipStream, bytes, 2);
+                Library.Utility.ReadFully(zipStream, bytes, 2);
                 char c = BitConverter.ToChar(bytes, 0);
                 sb.Append(c);
             }
@@ -56,19 +56,10 @@ namespace DRANOZA.Alvirex.SharePoint
                 progress(sFileName);
             //Decompress file content
             bytes = new byte[4];
-            ReadFully(zipStream, bytes, 4);
+            Library.Utility.ReadFully(zipStream, bytes, 4);
             int nFileLength = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[nFileLength];
-            int nRead = 0;
-            // Read may return fewer bytes than asked, so keep reading until the full content
-            // length is filled.
-            while (nRead < nFileLength)
-            {
-                int n = zipStream.Read(bytes, nRead, nFileLength - nRead);
-                if (n <= 0)
-                    break;
-                nRead += n;
-            }
+            Library.Utility.ReadFully(zipStream, bytes, nFileLength);
             string sFilePath = Path.Combine(sDir,
                 sFileName);
             // This check runs on the combined path, because a rooted name or ".." segments make
@@ -82,19 +73,6 @@ namespace DRANOZA.Alvirex.SharePoint
             using (FileStream outFile = new FileStream(sFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
                 outFile.Write(bytes, 0, nFileLength);
             return true;
-        }
-        //Read until count bytes are filled or the stream ends
-        private static int ReadFully(Stream stream, byte[] buffer, int count)
-        {
-            int total = 0;
-            while (total < count)
-            {
-                int n = stream.Read(buffer, total, count - total);
-                if (n <= 0)
-                    break;
-                total += n;
-            }
-            return total;
         }
         //Check that a path lies within the given directory
         private static bool IsInsideDirectory(string sBaseDir, string sPath)

@@ -517,7 +517,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
         {
             //Decompress file name
             byte[] bytes = new byte[4];
-            int Readed = ReadFully(zipStream, bytes, 4);
+            int Readed = Library.Utility.ReadFully(zipStream, bytes, 4);
             if (Readed < 4)
                 return false;
 
@@ -529,7 +529,7 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
             StringBuilder Filename = new StringBuilder();
             for (int i = 0; i < iNameLen; i++)
             {
-                ReadFully(zipStream, bytes, 2);
+                Library.Utility.ReadFully(zipStream, bytes, 2);
                 char ch = BitConverter.ToChar(bytes, 0);
                 Filename.Append(ch);
             }
@@ -539,11 +539,11 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
             if (progress != null) progress(finalName);
 
             bytes = new byte[4];
-            ReadFully(zipStream, bytes, 4);
+            Library.Utility.ReadFully(zipStream, bytes, 4);
             int iFileLen = BitConverter.ToInt32(bytes, 0);
 
             bytes = new byte[iFileLen];
-            ReadFully(zipStream, bytes, bytes.Length);
+            Library.Utility.ReadFully(zipStream, bytes, bytes.Length);
 
             // An empty or null sDir means the current directory. The separator is appended to the
             // prefix so that a sibling such as "binx" does not match the base "bin".
@@ -563,19 +563,6 @@ namespace DRANOZA.Alvirex.P6EPPM.Console
                 outFile.Write(bytes, 0, iFileLen);
 
             return true;
-        }
-        //Read until count bytes are filled or the stream ends
-        private static int ReadFully(Stream stream, byte[] buffer, int count)
-        {
-            int total = 0;
-            while (total < count)
-            {
-                int n = stream.Read(buffer, total, count - total);
-                if (n <= 0)
-                    break;
-                total += n;
-            }
-            return total;
         }
 
         /// <summary>

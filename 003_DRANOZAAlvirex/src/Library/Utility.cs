@@ -106,6 +106,23 @@ namespace DRANOZA.Alvirex.Library
             return ResourceManifestName;
         }
 
+        /// <summary>
+        /// Reads until count bytes are filled or the stream ends, as Read may return fewer bytes
+        /// than asked. Returns the number of bytes read.
+        /// </summary>
+        public static int ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int n = stream.Read(buffer, total, count - total);
+                if (n <= 0)
+                    break;
+                total += n;
+            }
+            return total;
+        }
+
         public static bool WriteStreamToFile(Stream stream,string fileName)
         {
             bool ret = true;

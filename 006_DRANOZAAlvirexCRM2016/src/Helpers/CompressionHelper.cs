@@ -39,7 +39,7 @@ namespace DRANOZA.Alvirex.CRM2016.Helpers
         {
             //Decompress file name
             byte[] bytes = new byte[sizeof(int)];
-            int Readed = ReadFully(zipStream, bytes, sizeof(int));
+            int Readed = Library.Utility.ReadFully(zipStream, bytes, sizeof(int));
             if (Readed < sizeof(int))
                 return false;
 
@@ -48,7 +48,7 @@ namespace DRANOZA.Alvirex.CRM2016.Helpers
             var sb = new StringBuilder();
             for (int i = 0; i < iNameLen; i++)
             {
-                ReadFully(zipStream, bytes, sizeof(char));
+                Library.Utility.ReadFully(zipStream, bytes, sizeof(char));
                 char c = BitConverter.ToChar(bytes, 0);
                 sb.Append(c);
             }
@@ -60,17 +60,10 @@ namespace DRANOZA.Alvirex.CRM2016.Helpers
 
             //Decompress file content
             bytes = new byte[sizeof(int)];
-            ReadFully(zipStream, bytes, sizeof(int));
+            Library.Utility.ReadFully(zipStream, bytes, sizeof(int));
             int iFileLen = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[iFileLen];
-            int iRead = 0;
-            while (iRead < iFileLen)
-            {
-                int iCount = zipStream.Read(bytes, iRead, iFileLen - iRead);
-                if (iCount <= 0)
-                    break;
-                iRead += iCount;
-            }
+            Library.Utility.ReadFully(zipStream, bytes, iFileLen);
             
             // Entry names come from the archive, so the target path is checked before any folder
             // or file is created.
@@ -85,19 +78,6 @@ namespace DRANOZA.Alvirex.CRM2016.Helpers
                 outFile.Write(bytes, 0, iFileLen);
             }
             return true;
-        }
-
-        private static int ReadFully(Stream stream, byte[] buffer, int count)
-        {
-            int iRead = 0;
-            while (iRead < count)
-            {
-                int iCount = stream.Read(buffer, iRead, count - iRead);
-                if (iCount <= 0)
-                    break;
-                iRead += iCount;
-            }
-            return iRead;
         }
 
         private static string GetPathInsideDirectory(string sDir, string sRelativePath)
