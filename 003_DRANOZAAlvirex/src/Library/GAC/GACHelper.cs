@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 using System.IO;
 
@@ -32,6 +33,7 @@ namespace DRANOZA.Alvirex.Library.GAC
             // The cache counts installs per reference. UnInstall must pass the same scheme,
             // identifier and data to remove this reference. The assembly stays while other
             // references hold it.
+            refData[0].cbSize = (uint)Marshal.SizeOf(typeof(FUSION_INSTALL_REFERENCE));
             refData[0].dwFlags = 0;
             refData[0].guidScheme = AssemblyCache.FUSION_REFCOUNT_OPAQUE_STRING_GUID;
             refData[0].szIdentifier = identifier;
@@ -64,6 +66,7 @@ namespace DRANOZA.Alvirex.Library.GAC
 
             FUSION_INSTALL_REFERENCE[] refData = new FUSION_INSTALL_REFERENCE[1];
 
+            refData[0].cbSize = (uint)Marshal.SizeOf(typeof(FUSION_INSTALL_REFERENCE));
             refData[0].dwFlags = 0;
             refData[0].guidScheme = AssemblyCache.FUSION_REFCOUNT_OPAQUE_STRING_GUID;
             refData[0].szIdentifier = identifier;
