@@ -9,6 +9,7 @@ using DRANOZA.Alvirex.BeldeTo.Host;
 using DRANOZA.Alvirex.CRM.TSQL;
 using Microsoft.Crm;
 using Microsoft.Crm.BusinessEntities;
+using Microsoft.Crm.Caching;
 using Microsoft.Crm.Metadata;
 using Microsoft.Crm.Query;
 using Microsoft.Xrm.Sdk.Query;
@@ -82,16 +83,22 @@ namespace DRANOZA.Parnian.Tests.BeldeTo
         [Fact]
         public void GroupBySqlUsesGNDatePartForPersianCallersAndFiscalFunctionsForFiscalGroups()
         {
-            string Sql(ExecutionContext context, DateTimeGroupingType grouping)
+            string Sql(ExecutionContext context, DateTimeGroupingType grouping, bool weekAndYear = false, HookEngine engine = null)
             {
                 var createdOn = new AttributeExpression("opportunity", "createdon");
                 createdOn.DateTimeGroupingInfo.GroupingType = grouping;
-                return (string)Engine.Call("Microsoft.Crm.Query.CrmSqlSelectCommandStrategy.GetDateGroupBySql", new CrmSqlSelectCommandStrategy(context), new object[] { createdOn, false });
+                return (string)(engine ?? Engine).Call("Microsoft.Crm.Query.CrmSqlSelectCommandStrategy.GetDateGroupBySql", new CrmSqlSelectCommandStrategy(context), new object[] { createdOn, weekAndYear });
             }
 
             Assert.Equal("master.dbo.GNDatePart('Month',[opportunity].[createdon])", Sql(SignIn(1065), DateTimeGroupingType.Month));
             Assert.Equal("DATEPART(Quarter,[opportunity].[createdon])", Sql(SignIn(1033), DateTimeGroupingType.Quarter));
             Assert.Equal("dbo.fn_GetFiscalPeriodAndYear(@FiscalCalStart, 1, 12, [opportunity].[createdon], '-1')", Sql(SignIn(1065), DateTimeGroupingType.FiscalPeriod));
+            // ISO weeks (year start week code 2): the Persian week-and-year group passes the parts as SQL strings.
+            var persian = SignIn(1065);
+            var settings = OrganizationCache.Instance().LookupEntry(Org, persian);
+            settings.GetType().GetProperty("YearStartWeekCode").SetValue(settings, 2);
+            foreach (var engine in new[] { Engine, new HookEngine(typeof(DRANOZA.Alvirex.BeldeTo.CRM2019.CrmBeldeTo).Assembly) })
+                Assert.Contains("master.dbo.GNDatePart('ISO_WEEK', [opportunity].[createdon]) >=52 THEN master.dbo.GNDatePart('YEAR', [opportunity].[createdon]) - 1", Sql(persian, DateTimeGroupingType.Year, true, engine));
         }
 
         [Fact]

@@ -182,9 +182,9 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
                         // 2018-12-31 is in ISO week 1, so it goes under 2019.
                         var str = context.CallerLanguageCode == 1065 ? @"(SELECT
 											CASE
-											WHEN MONTH({0}) = 1 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) >=52 THEN master.dbo.GNDatePart(''YEAR'', {0}) - 1
-											WHEN MONTH({0}) = 12 and master.dbo.GNDatePart(''ISO_WEEK'', {0}) = 1 THEN master.dbo.GNDatePart(''YEAR'', {0}) + 1
-											ELSE master.dbo.GNDatePart(''YEAR'', {0})
+											WHEN MONTH({0}) = 1 and master.dbo.GNDatePart('ISO_WEEK', {0}) >=52 THEN master.dbo.GNDatePart('YEAR', {0}) - 1
+											WHEN MONTH({0}) = 12 and master.dbo.GNDatePart('ISO_WEEK', {0}) = 1 THEN master.dbo.GNDatePart('YEAR', {0}) + 1
+											ELSE master.dbo.GNDatePart('YEAR', {0})
 											END)" : @"(SELECT
 											CASE
 											WHEN MONTH({0}) = 1 and DATEPART(ISO_WEEK, {0}) >=52 THEN DATEPART(YEAR, {0}) - 1
