@@ -46,14 +46,15 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
     [Rider("Microsoft.Crm.BusinessEntities.CrmDateTime.ValidateDateTime")]
     public DateTime ValidateDateTime(string parameterName, DateTime dateTime, Behavior behavior) {
 
-        // Runs before the range checks so that Persian input is compared as its Gregorian
-        // equivalent.
-        dateTime = PersianFixup(dateTime);
-
+        // ValidateDate applies the Persian fixup itself, so a date-only value goes to it as given.
         if (behavior == Behavior.DateOnly) {
 
             return ValidateDate(dateTime);
         }
+
+        // Runs before the range checks so that Persian input is compared as its Gregorian
+        // equivalent.
+        dateTime = PersianFixup(dateTime);
 
         if (dateTime < Microsoft.Crm.BusinessEntities.CrmDateTime.CrmMinValue) {
             throw new CrmArgumentOutOfRangeException(parameterName, dateTime, string.Format(CultureInfo.InvariantCulture, 

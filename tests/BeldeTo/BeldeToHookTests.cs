@@ -107,6 +107,9 @@ namespace DRANOZA.Parnian.Tests.BeldeTo
             var hook = new BeldeTo_CrmDateTime();
             Assert.Equal(new DateTime(2023, 3, 21, 10, 30, 15), hook.ValidateDateTime("on", new DateTime(1402, 1, 1, 10, 30, 15, 900), Behavior.UserLocal));
             Assert.Equal(new DateTime(2023, 3, 21), hook.ValidateDate(new DateTime(1402, 1, 1, 10, 30, 0)));
+            // A date-only Persian date is converted once, even when its Gregorian year is still below 1899.
+            Assert.Equal(new DateTime(1891, 3, 21), hook.ValidateDateTime("on", new DateTime(1270, 1, 1), Behavior.DateOnly));
+            Assert.Equal(new DateTime(1891, 3, 21), new DRANOZA.Alvirex.BeldeTo.CRM2019.BeldeTo_CrmDateTime().ValidateDateTime("on", new DateTime(1270, 1, 1), Behavior.DateOnly));
             Assert.Throws<CrmArgumentOutOfRangeException>(() => hook.ValidateDateTime("on", new DateTime(900, 1, 1), Behavior.UserLocal));
         }
 

@@ -24,11 +24,12 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2016
 		[Rider("Microsoft.Crm.BusinessEntities.CrmDateTime.ValidateDateTime")]
 		public DateTime ValidateDateTime(string parameterName, DateTime dateTime, Behavior behavior)
 		{
+			// ValidateDate converts a Persian-calendar year itself, so a date-only value goes to it as given.
+			if (behavior == Behavior.DateOnly)
+				return ValidateDate(dateTime);
 			// Converts a Persian-calendar year before the range checks, so those checks see the
 			// Gregorian value.
 			dateTime = PersianFixup(dateTime);
-			if (behavior == Behavior.DateOnly)
-				return ValidateDate(dateTime);
 
 			if (dateTime < CrmDateTime.CrmMinValue)
 				throw new CrmArgumentOutOfRangeException(parameterName, dateTime, String.Format(CultureInfo.InvariantCulture, "DateTime is less than minumum value supported by CrmDateTime. Actual value: {0}, Minimum value supported: {1}", dateTime, CrmDateTime.CrmMinValue), -2147220935);
