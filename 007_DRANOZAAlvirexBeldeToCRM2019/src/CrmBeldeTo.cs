@@ -827,7 +827,7 @@ namespace DRANOZA.Alvirex.BeldeTo.CRM2019
 					Activator.CreateInstance(
 						typeof(Microsoft.Crm.ApprovedSolutionHelper).Assembly.FullName,
 						"Microsoft.Crm.ApprovedSolutionHelperAdapter"
-					);
+					).Unwrap();
 			}
 			return _solution_helper_adapter_instance;
 		}
