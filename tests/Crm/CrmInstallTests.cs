@@ -41,6 +41,18 @@ namespace DRANOZA.Parnian.Tests.Crm
         }
 
         [Fact]
+        public void RunEndsWhenTheJobEndsAndReportsNoTimeout()
+        {
+            CrmProgram.Execute("help");
+            object reported = null;
+            Action<int, object> progress = (p, s) => { if (s is Exception) reported = s; };
+            Assert.False(CRMUtility.Instance.Run(() => false, progress, null, false, 10, 1));
+            Assert.Null(reported);
+            Assert.False(CRMUtility.Instance.Run(() => { throw new IOException(); }, progress, null, true, 10, 1));
+            Assert.Null(reported);
+        }
+
+        [Fact]
         public void VerifyReportsTheModuleThatIsNotEnabled()
         {
             Assert.Contains("Verify PersianDateEnableModule: Failed", CrmProgram.Execute("Verify PersianDateEnableModule"));
