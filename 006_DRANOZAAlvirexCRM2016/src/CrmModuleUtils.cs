@@ -743,6 +743,7 @@ namespace DRANOZA.Alvirex.CRM2016
                 catch (Exception x2)
                 {
                     if (!ignoreErrors) err = x2;
+                    completed = true;
                 }
             });
             System.Timers.Timer timer = new System.Timers.Timer(interVal);

@@ -48,6 +48,7 @@ namespace DRANOZA.Parnian.Tests.Crm
             Action<int, object> progress = (p, s) => { if (s is Exception) reported = s; };
             Assert.False(CRMUtility.Instance.Run(() => false, progress, null, false, 10, 1));
             Assert.Null(reported);
+            Assert.False(CrmModuleUtils.Instance.Run(() => { throw new IOException(); }, progress, null, true, 10, 1));
             Assert.False(CRMUtility.Instance.Run(() => { throw new IOException(); }, progress, null, true, 10, 1));
             Assert.Null(reported);
         }
