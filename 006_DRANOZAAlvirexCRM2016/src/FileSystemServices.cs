@@ -124,16 +124,18 @@ namespace DRANOZA.Alvirex.CRM2016
                     }
                     catch (Exception ex)
                     {
-                        // Per-file failures go to the callback as Error. Without a callback they
-                        // are swallowed and the loop continues.
+                        // Per-file failures go to the callback as Error. Without a callback the
+                        // copy stops there and XCopy returns false.
                         if (callBack != null) stopped = !callBack(new XCopyContext(files, file, fileCounter, ex, XCopyContext.StatusCodes.Error));
+                        else stopped = true;
                     }
                     if (stopped) break;
                     // CurrentCount is zero-based, so the last Finished report shows (n-1)*100/n,
                     // never 100.
                     fileCounter++;
                 }
-                // True whenever the loop was not stopped, even if some files failed.
+                // True whenever the loop was not stopped, even if some files failed and the
+                // callback let the copy go on.
                 ret = !stopped;
             }
                 catch (Exception ex)

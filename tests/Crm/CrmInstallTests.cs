@@ -54,6 +54,18 @@ namespace DRANOZA.Parnian.Tests.Crm
         }
 
         [Fact]
+        public void XCopyWithoutACallbackReportsAFileItCouldNotCopy()
+        {
+            var source = Path.Combine(CrmProgram.Root, "xcopy-source");
+            var target = Path.Combine(CrmProgram.Root, "xcopy-target");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "a");
+            Directory.CreateDirectory(target);
+            File.WriteAllText(Path.Combine(target, "sub"), "x"); // a file where the folder should go
+            Assert.False(FileSystemServices.XCopy(Path.Combine(source, "*.*"), target + "/"));
+        }
+
+        [Fact]
         public void VerifyReportsTheModuleThatIsNotEnabled()
         {
             Assert.Contains("Verify PersianDateEnableModule: Failed", CrmProgram.Execute("Verify PersianDateEnableModule"));
