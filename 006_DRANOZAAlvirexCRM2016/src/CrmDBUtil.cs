@@ -35,9 +35,8 @@ namespace DRANOZA.Alvirex.CRM2016
                 var deploymentServiceClient =
                    ProxyClientHelper.CreateClient(new Uri(url));
 
-                // This overload authenticates with the running process's default network
-                // credentials.
-                deploymentServiceClient.ClientCredentials.Windows.ClientCredential = CredentialCache.DefaultNetworkCredentials;
+                // This overload also authenticates with the credentials passed in.
+                deploymentServiceClient.ClientCredentials.Windows.ClientCredential = credentails;
                 var org = new RetrieveRequest();
                 org.EntityType = DeploymentEntityType.Organization;
                 org.InstanceTag = new EntityInstanceId();
