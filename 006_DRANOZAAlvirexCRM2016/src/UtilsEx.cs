@@ -2757,7 +2757,7 @@ namespace DRANOZA.Alvirex.CRM2016
 
                 log.Informantion(methodName, "Tring to retrieve web resources.");
                 List<XrmWebResource> webResources1025 = context.GetOrganizationServiceHelper().RetrieveWebResources(1025);
-                List<XrmWebResource> o1025 = context.GetOrganizationServiceHelper().RetrieveWebResources(1025);
+                List<XrmWebResource> o1025 = context.GetOrganizationServiceHelper().RetrieveWebResources(1065);
                 log.Informantion(methodName, "#{0} WebResources Successfully Retrived.", o1025.Count);
 
                 foreach (XrmWebResource WR1025 in webResources1025.Where(x => !x.IsResX))

@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using DRANOZA.Alvirex.CRM2016.Installation;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
+using Microsoft.Xrm.Sdk;
+using Stubs.CrmServer;
 using Xunit;
 
 namespace DRANOZA.Parnian.Tests.CrmTranslation
@@ -73,6 +78,31 @@ namespace DRANOZA.Parnian.Tests.CrmTranslation
         public void RowWithoutEntityName_IsDropped()
         {
             Assert.DoesNotContain(result.LocalizedLabels.Labels, x => x.ObjectId == ExportTranslationRun.OrphanId);
+        }
+
+        [Fact]
+        public void CreateTranslationArchive_KeepsThe1065WebResourcesOfTheOrganization()
+        {
+            // As the module window runs it with Force Replace unchecked.
+            var org = CrmTranslationFixture.NewOrganization(new Dictionary<string, string> { { "account|" + CrmTranslationFixture.AccountId + "|DisplayName", "Account" } });
+            foreach (var lcid in new[] { 1025, 1065 })
+                org.Table("webresource")[Guid.NewGuid()] = new Entity("webresource") { ["name"] = "new_/labels." + lcid + ".js", ["languagecode"] = lcid, ["webresourcetype"] = new OptionSetValue(3), ["content"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("var lcid = " + lcid + ";")) };
+            CrmServerStandIn.Current.Save();
+            string file = Path.Combine(CrmTranslationFixture.Root, org.Name + "-archive.zip");
+            var export = InstallationOptions.Current.ExportTranslationOptions;
+            try
+            {
+                export.ReplaceOption = ReplaceOptions.Auto;
+                export.OutPutFileName = file;
+                CrmTranslationFixture.Run($"Connect {org.Name} /user CONTOSO\\admin /pass secret");
+                Assert.Contains("Run CreateTranslationArchive: Succeeded", CrmTranslationFixture.Run($"Run CreateTranslationArchive /o {org.Name}"));
+                Assert.Equal("var lcid = 1065;", new TranslationZipFile(file).GetByName("labels.1065.js").GetContentString());
+            }
+            finally
+            {
+                export.ReplaceOption = ReplaceOptions.Always;
+                export.OutPutFileName = null;
+            }
         }
     }
 }
