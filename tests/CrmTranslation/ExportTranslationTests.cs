@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DRANOZA.Alvirex.CRM2016.Installation;
+using DRANOZA.Alvirex.CRM2016.Translation;
 using DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks;
+using DRANOZA.Alvirex.Saga;
 using Microsoft.Xrm.Sdk;
 using Stubs.CrmServer;
 using Xunit;
@@ -78,6 +80,25 @@ namespace DRANOZA.Parnian.Tests.CrmTranslation
         public void RowWithoutEntityName_IsDropped()
         {
             Assert.DoesNotContain(result.LocalizedLabels.Labels, x => x.ObjectId == ExportTranslationRun.OrphanId);
+        }
+
+        [Fact]
+        public void ExportSaga_FailsWhenTheArchiveCannotBeSaved()
+        {
+            // The settings page's export saga, writing into a folder that does not exist.
+            CrmTranslationFixture.Run("help");
+            var export = InstallationOptions.Current.ExportTranslationOptions;
+            try
+            {
+                export.OutPutFileName = Path.Combine(CrmTranslationFixture.Root, "no-such-folder", "out.zip");
+                var saga = DRANOZA.GlobalContext.GetService<ITranslationApplicationServices>().GetBuildTranslationZipFileSaga(null, null);
+                saga.Execute(x => x.UseDefaultInteractiveDialogue());
+                Assert.Equal(SagaStatus.Failed, saga.Status);
+            }
+            finally
+            {
+                export.OutPutFileName = null;
+            }
         }
 
         [Fact]

@@ -62,10 +62,10 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.Saga
             catch (Exception )
             {
 
-
+                throw;
             }
-            // The status is Success on every path, including when building or saving the
-            // archive failed.
+            // A failure to build or save the archive is rethrown, so the saga marks this step
+            // failed.
             return SagaStatus.Success;
 
         }
