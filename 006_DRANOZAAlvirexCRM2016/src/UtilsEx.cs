@@ -2074,8 +2074,8 @@ namespace DRANOZA.Alvirex.CRM2016
             if (file.Type == LangPackFileTypes.Xml)
             {
                 string fileName = Path.GetFileName(file.Path);
-                string workingPath = string.IsNullOrEmpty(GetWorkingFolder()) || !Directory.Exists(GetWorkingFolder()) ? null : (string.IsNullOrEmpty(GetXmlFolder(GetWorkingFolder(), correctRoot1033)) || !Directory.Exists(GetXmlFolder(GetWorkingFolder(), correctRoot1033))) ? null : GetXmlFolder(GetWorkingFolder(), correctRoot1033);
-                string serverPath = string.IsNullOrEmpty(GetServerLangPackPath()) || !Directory.Exists(GetServerLangPackPath()) ? null : (string.IsNullOrEmpty(GetXmlFolder(GetServerLangPackPath(), correctRoot1033)) || !Directory.Exists(GetXmlFolder(GetServerLangPackPath(), correctRoot1033))) ? null : GetXmlFolder(GetServerLangPackPath(), correctRoot1033);
+                string workingPath = string.IsNullOrEmpty(GetWorkingFolder()) || !Directory.Exists(GetWorkingFolder()) ? string.Empty : (string.IsNullOrEmpty(GetXmlFolder(GetWorkingFolder(), correctRoot1033)) || !Directory.Exists(GetXmlFolder(GetWorkingFolder(), correctRoot1033))) ? string.Empty : GetXmlFolder(GetWorkingFolder(), correctRoot1033);
+                string serverPath = string.IsNullOrEmpty(GetServerLangPackPath()) || !Directory.Exists(GetServerLangPackPath()) ? string.Empty : (string.IsNullOrEmpty(GetXmlFolder(GetServerLangPackPath(), correctRoot1033)) || !Directory.Exists(GetXmlFolder(GetServerLangPackPath(), correctRoot1033))) ? string.Empty : GetXmlFolder(GetServerLangPackPath(), correctRoot1033);
 
                 file.SeverPath = Path.Combine(serverPath, fileName);
                 file.WorkingPath = Path.Combine(workingPath, fileName);
