@@ -141,7 +141,7 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
             }
             public string[] Split(String text)
             {
-                return text.Split(new char[] { ',' });
+                return text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
             }
             public bool IsSame(WebResourceRow r) {
                 return r.ObjectIdCell!=null && r.ObjectIdCell.Value!=null && r.ObjectIdCell.Value == this.Id;
@@ -167,8 +167,9 @@ namespace DRANOZA.Alvirex.CRM2016.Translation.XLLangPacks
 
 
             /// <summary>
-            /// The text is split on commas, one value per row. "a,b,c" on a single row inserts two
-            /// rows. With 4 rows and 2 values, rows 3 and 4 are cleared and deleted.
+            /// The text is split into lines, one line per row, as GetContent joins them. Three lines
+            /// on a single row insert two rows. With 4 rows and 2 lines, rows 3 and 4 are cleared
+            /// and deleted.
             /// </summary>
             public void  SetContent(String content, String langCode)
             {
